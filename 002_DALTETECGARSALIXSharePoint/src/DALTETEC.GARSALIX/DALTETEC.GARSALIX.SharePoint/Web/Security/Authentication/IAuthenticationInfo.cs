@@ -1,0 +1,7 @@
+namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication
+{
+  internal interface IAuthenticationInfo
+  {
+    string Name { get; }
+  }
+}

@@ -1,0 +1,9 @@
+namespace DALTETEC.GARSALIX.SharePoint.Client.Models {
+    public class SPNavigationWebNode : SPNavigationNode, ISPNavigationWebNode {
+
+        public SPNavigationWebNode() {
+        }
+
+    }
+
+}

@@ -1,0 +1,11 @@
+namespace DALTETEC.GARSALIX.SharePoint.Sx
+{
+    using Microsoft.SharePoint.Client;
+    
+    internal class SxCacheManager
+    {
+        public SxCacheManager()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DALTETEC.GARSALIX.Outlook.Diagnostics
+{
+    public interface ILoggerService
+    {
+        void Run();
+    }
+}

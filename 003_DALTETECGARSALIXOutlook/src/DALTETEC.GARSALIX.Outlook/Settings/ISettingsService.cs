@@ -1,0 +1,7 @@
+namespace DALTETEC.GARSALIX.Outlook.Settings
+{
+  public interface ISettingsService
+  {
+    void ShowSettingsWindow();
+  }
+}

@@ -1,0 +1,7 @@
+namespace DALTETEC.GARSALIX.Outlook.Support
+{
+  public interface ISupportService
+  {
+    void ShowContactSupportForm();
+  }
+}

@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace DALTETEC.GARSALIX.Outlook.TaskPane
+{
+  public interface ITaskPaneShell
+  {
+    object View { get; }
+    UIElement CreateView();
+  }
+}

@@ -1,0 +1,12 @@
+namespace Microsoft.Office.Core
+{
+    using System.Diagnostics.CodeAnalysis;
+    using System.Runtime;
+    using System.Runtime.InteropServices;
+    using System.Runtime.Versioning;
+    using System.Security.Permissions;
+    using AxInterop = System.Runtime.InteropServices;
+
+    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core._CustomTaskPaneEvents_VisibleStateChangeEventHandler")]
+    public delegate void _CustomTaskPaneEvents_VisibleStateChangeEventHandler([In, MarshalAs(UnmanagedType.Interface)] CustomTaskPane CustomTaskPaneInst);
+}

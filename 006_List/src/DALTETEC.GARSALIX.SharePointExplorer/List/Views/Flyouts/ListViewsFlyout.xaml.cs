@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.Flyouts
+{
+    /// <summary>
+    /// Interaction logic for ViewsFlyout.xaml
+    /// </summary>
+    public partial class ListViewsFlyout : UserControl
+    {
+        public ListViewsFlyout()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload
+{
+    public enum UploadIssueType
+    {
+        None,
+        InvalidName,
+        InvalidPath,
+        FolderExists,
+        FileExists,
+        MailPermission
+    }
+}

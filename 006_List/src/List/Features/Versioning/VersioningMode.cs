@@ -1,0 +1,9 @@
+namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning
+{
+    public enum VersioningMode
+    {
+        CheckOut,
+        CheckIn,
+        DiscardCheckOut
+    }
+}

@@ -1,0 +1,9 @@
+using DALTETEC.GARSALIX.SharePoint.Client;
+
+namespace DALTETEC.GARSALIX.SharePointExplorer.List
+{
+    public interface IFieldContext
+    {
+        ISPField SPField { get; }
+    }
+}

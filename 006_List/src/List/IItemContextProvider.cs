@@ -1,0 +1,7 @@
+namespace DALTETEC.GARSALIX.SharePointExplorer.List
+{
+    public interface IItemContextProvider
+    {
+        IItemContext ItemContext { get; }
+    }
+}

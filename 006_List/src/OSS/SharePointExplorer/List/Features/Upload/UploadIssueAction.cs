@@ -1,0 +1,12 @@
+namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload
+{
+    public enum UploadIssueAction
+    {
+        None,
+        Rename,
+        Truncate,
+        Merge,
+        Replace,
+        Skip,
+    }
+}

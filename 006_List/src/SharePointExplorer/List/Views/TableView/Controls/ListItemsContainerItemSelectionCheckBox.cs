@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
+{
+  public class ListItemsContainerItemSelectionCheckBox : CheckBox
+  {
+  }
+}

@@ -1,0 +1,21 @@
+using System.Windows;
+using DALTETEC.GARSALIX.Infrastructure.Interop;
+using DALTETEC.GARSALIX.Outlook.TaskPane;
+
+namespace DALTETEC.GARSALIX.SharePointExplorer.Shell
+{
+    public sealed class TaskPaneShell : ITaskPaneShell
+    {
+        public TaskPaneShell()
+        {
+            this.View = typeof(TaskPaneShellContextPanel).FullName;
+        }
+
+        public object View { get; private set; }
+
+        public System.Windows.UIElement CreateView()
+        {
+            return new TaskPaneShellContextPanel();
+        }
+    }
+}
