@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using DALTETEC.GARSALIX.Infrastructure.Windows.Interop.WinDef;
 
 namespace DALTETEC.GARSALIX.Infrastructure.Native
 {

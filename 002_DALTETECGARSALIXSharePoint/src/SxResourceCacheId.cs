@@ -1,5 +1,3 @@
-using DALTETEC.GARSALIX.Infrastructure.Caching;
-using DALTETEC.GARSALIX.SharePoint.Client.Caching;
 
 namespace DALTETEC.GARSALIX.SharePoint.Sx.Caching
 {

@@ -103,7 +103,7 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             if (this.OutlookItem != null)
             {
-                Marshal.ReleaseComObject(this.OutlookItem);
+                if (Marshal.IsComObject(this.OutlookItem)) Marshal.ReleaseComObject(this.OutlookItem);
 
                 this.OutlookItem = null;
             }

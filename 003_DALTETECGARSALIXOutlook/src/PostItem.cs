@@ -1,9 +1,9 @@
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using System;
 using System.Runtime.InteropServices;
-using Outlook = Microsoft.Office.Interop.Outlook;
 namespace DALTETEC.GARSALIX.Outlook
 {
+    using Outlook = Microsoft.Office.Interop.Outlook;
     public class PostItem : OutlookItem
     {
         public PostItem(Outlook.PostItem outlookItem)
@@ -67,7 +67,7 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             if (OutlookItem != null)
             {
-                Marshal.ReleaseComObject(OutlookItem);
+                if (Marshal.IsComObject(OutlookItem)) Marshal.ReleaseComObject(OutlookItem);
                 OutlookItem = null;
             }
         }

@@ -1,9 +1,9 @@
 using System;
-using Outlook = Microsoft.Office.Interop.Outlook;
 using System.Runtime.InteropServices;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 namespace DALTETEC.GARSALIX.Outlook
 {
+    using Outlook = Microsoft.Office.Interop.Outlook;
     public class SharingItem : OutlookItem
     {
         public SharingItem(Outlook.SharingItem outlookItem)
@@ -67,7 +67,7 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             if (OutlookItem != null)
             {
-                Marshal.ReleaseComObject(OutlookItem);
+                if (Marshal.IsComObject(OutlookItem)) Marshal.ReleaseComObject(OutlookItem);
                 OutlookItem = null;
             }
         }

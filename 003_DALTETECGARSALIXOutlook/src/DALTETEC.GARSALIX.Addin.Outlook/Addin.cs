@@ -20,12 +20,8 @@ using DALTETEC.GARSALIX.Outlook.Diagnostics.Services;
 
 using DALTETEC.GARSALIX.Outlook.Core;
 
-using DALTETEC.GARSALIX.Outlook.TaskPane.ViewModel;
 
-using DALTETEC.GARSALIX.Outlook.Navigation.Services;
-using DALTETEC.GARSALIX.Outlook.TaskPane.Services;
 
-using DALTETEC.GARSALIX.Outlook.Configuration.Services;
 
 using DALTETEC.GARSALIX.Cleaner;
 

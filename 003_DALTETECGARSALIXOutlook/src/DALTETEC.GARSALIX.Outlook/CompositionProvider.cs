@@ -21,6 +21,8 @@ using DALTETEC.GARSALIX.Outlook.Settings.ViewModels;
 using DALTETEC.GARSALIX.Outlook.Settings.Views;
 using DALTETEC.GARSALIX.Outlook.Support;
 using DALTETEC.GARSALIX.Outlook.Support.Services;
+using DALTETEC.GARSALIX.Outlook.TaskPane.ViewModels;
+using DALTETEC.GARSALIX.Outlook.TaskPane.Views;
 
 namespace DALTETEC.GARSALIX.Outlook
 {
@@ -68,9 +70,18 @@ namespace DALTETEC.GARSALIX.Outlook
 			// support
 			compositionContainer.RegisterType(typeof(ISupportService), typeof(SupportService), CreationPolicy.Singleton);
 
-			// icons resources
-			var iconsResources = new ResourceDictionary { Source = new Uri("pack://application:,,,/DALTETEC.GARSALIX.Outlook;component/Assets/Icons.xaml") };
-			Application.Current.Resources.MergedDictionaries.Add(iconsResources);
+			// task pane
+			compositionContainer.RegisterType(typeof(TaskPaneView));
+			compositionContainer.RegisterType(typeof(TaskPaneViewModel));
+
+			// icons and strings resources, merged on the application's thread (composition runs on the loader thread)
+			Application.Current.Dispatcher.Invoke(new Action(delegate
+			{
+				var iconsResources = new ResourceDictionary { Source = new Uri("pack://application:,,,/DALTETEC.GARSALIX.Outlook;component/Assets/Icons.xaml") };
+				Application.Current.Resources.MergedDictionaries.Add(iconsResources);
+				var stringsResources = new ResourceDictionary { Source = new Uri("pack://application:,,,/DALTETEC.GARSALIX.Outlook;component/Assets/Resources/Strings.xaml") };
+				Application.Current.Resources.MergedDictionaries.Add(stringsResources);
+			}));
 		}
 
 		public void OnCompositionComplete(ICompositionContainer compositionContainer)

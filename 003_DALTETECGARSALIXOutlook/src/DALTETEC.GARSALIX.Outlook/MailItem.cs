@@ -157,7 +157,7 @@ namespace DALTETEC.GARSALIX.Outlook
                 {
                     if (sender != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(sender);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(sender)) System.Runtime.InteropServices.Marshal.ReleaseComObject(sender);
                         sender = null;
                     }
                 }
@@ -273,7 +273,7 @@ namespace DALTETEC.GARSALIX.Outlook
                             {
                                 if (!recipients.Contains(outlookRecipient))
                                 {
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookRecipient);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(outlookRecipient)) System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookRecipient);
                                     outlookRecipient = null;
                                 }
                             }
@@ -285,7 +285,7 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (outlookRecipients != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookRecipients);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(outlookRecipients)) System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookRecipients);
                     outlookRecipients = null;
                 }
             }
@@ -328,7 +328,7 @@ namespace DALTETEC.GARSALIX.Outlook
                     {
                         if (recipient != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(recipient);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(recipient)) System.Runtime.InteropServices.Marshal.ReleaseComObject(recipient);
                             recipient = null;
                         }
                     }
@@ -352,7 +352,7 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             if (OutlookItem != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(OutlookItem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(OutlookItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(OutlookItem);
                 OutlookItem = null;
             }
         }

@@ -67,7 +67,7 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             if (OutlookItem != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(OutlookItem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(OutlookItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(OutlookItem);
                 OutlookItem = null;
             }
         }

@@ -72,7 +72,7 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             if (this.OutlookItem != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(this.OutlookItem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(this.OutlookItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.OutlookItem);
                 this.OutlookItem = null;                
             }
         }
@@ -185,7 +185,7 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             if (this.OutlookItem != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(this.OutlookItem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(this.OutlookItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.OutlookItem);
                 this.OutlookItem = null;
             }
         }
@@ -301,7 +301,7 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             if (this.OutlookItem != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(this.OutlookItem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(this.OutlookItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.OutlookItem);
                 this.OutlookItem = null;
             }
         }

@@ -10,7 +10,6 @@ namespace Microsoft.Office.Core
     using AxInterop = System.Runtime.InteropServices;
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("000C033D-0000-0000-C000-000000000046")]
     public interface ICTPFactory
     {

@@ -7,7 +7,6 @@ namespace Microsoft.Office.Core
     using System.Security.Permissions;
     using AxInterop = System.Runtime.InteropServices;
 
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoCTPDockPositionRestrict")]
     public enum MsoCTPDockPositionRestrict
     {
         msoCTPDockPositionRestrictNone = 0,

@@ -8,7 +8,7 @@ namespace Microsoft.Office.Core
     using System.Security.Permissions;
     using AxInterop = System.Runtime.InteropServices;
 
-    [Guid("0739EEEF-D856-414C-9494-F2F791FD1F22"), TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoContactCardStyle")]
+    [Guid("0739EEEF-D856-414C-9494-F2F791FD1F22")]
     public enum MsoContactCardStyle
     {
         msoContactCardFull = 1,

@@ -7,6 +7,5 @@ namespace Microsoft.Office.Core
     using System.Security.Permissions;
     using AxInterop = System.Runtime.InteropServices;
 
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core._CustomTaskPaneEvents_VisibleStateChangeEventHandler")]
     public delegate void _CustomTaskPaneEvents_VisibleStateChangeEventHandler([In, MarshalAs(UnmanagedType.Interface)] CustomTaskPane CustomTaskPaneInst);
 }

@@ -9,7 +9,7 @@ namespace Microsoft.Office.Interop.Outlook
     using System.Security.Permissions;
     using AxInterop = System.Runtime.InteropServices;
 
-    [ComImport, TypeIdentifier, Guid("0006304B-0000-0000-C000-000000000046")]
+    [ComImport, Guid("0006304B-0000-0000-C000-000000000046")]
     public interface AddressEntry
     {
         string Address { [DispId(12291)] [return: MarshalAs(UnmanagedType.BStr)] get; [DispId(12291)] [param: In, MarshalAs(UnmanagedType.BStr)] set; }
@@ -34,7 +34,6 @@ namespace Microsoft.Office.Interop.Outlook
     /// <summary>
     /// Specifies the type of user represented by the AddressEntry object.
     /// </summary>
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.OlAddressEntryUserType")]
     public enum OlAddressEntryUserType
     {
         olExchangeUserAddressEntry = 0, // 0x00000000

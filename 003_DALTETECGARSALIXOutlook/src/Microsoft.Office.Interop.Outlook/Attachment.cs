@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Outlook
     using AxInterop = System.Runtime.InteropServices;
     using System.Collections.Generic;
 
-    [ComImport, TypeIdentifier, Guid("00063007-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00063007-0000-0000-C000-000000000046")]
     public interface Attachment
     {
         string FileName { [DispId(14084)] [return: MarshalAs(UnmanagedType.BStr)] get; }
@@ -22,7 +22,7 @@ namespace Microsoft.Office.Interop.Outlook
         PropertyAccessor PropertyAccessor { [DispId(0xfafd)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("0006303C-0000-0000-C000-000000000046")]
+    [ComImport, Guid("0006303C-0000-0000-C000-000000000046")]
     public interface Attachments : IEnumerable
     {
         int Count { [DispId(80)] get; }
@@ -33,7 +33,6 @@ namespace Microsoft.Office.Interop.Outlook
         Attachment this[[In, MarshalAs(UnmanagedType.Struct)] object Index] { [DispId(0)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.OlAttachmentType")]
     public enum OlAttachmentType
     {
         /// <summary>

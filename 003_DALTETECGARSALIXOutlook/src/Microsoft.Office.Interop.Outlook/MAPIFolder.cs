@@ -9,7 +9,7 @@ namespace Microsoft.Office.Interop.Outlook
     using System.Security.Permissions;
     using AxInterop = System.Runtime.InteropServices;
 
-    [ComImport, TypeIdentifier, Guid("00063006-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00063006-0000-0000-C000-000000000046")]
     public interface MAPIFolder
     {
         string EntryID { [DispId(0xf01e)] [return: MarshalAs(UnmanagedType.BStr)] get; }

@@ -7,7 +7,6 @@ namespace Microsoft.Office.Interop.Outlook
     using System.Security.Permissions;
     using AxInterop = System.Runtime.InteropServices;
 
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.OlEditorType")]
     public enum OlEditorType
     {
         olEditorText = 1, // 0x00000001
@@ -16,7 +15,6 @@ namespace Microsoft.Office.Interop.Outlook
         olEditorWord = 4, // 0x00000004
     }
 
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.OlImportance")]
     public enum OlImportance
     {
         olImportanceLow = 0, // 0x00000000

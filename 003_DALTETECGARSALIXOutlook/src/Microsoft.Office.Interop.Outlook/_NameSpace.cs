@@ -4,7 +4,6 @@ namespace Microsoft.Office.Interop.Outlook
 {
     [ComImport]
     [Guid("00063002-0000-0000-C000-000000000046")]
-    [TypeIdentifier()]
     public interface _NameSpace
     {
         [DispId(8451)]

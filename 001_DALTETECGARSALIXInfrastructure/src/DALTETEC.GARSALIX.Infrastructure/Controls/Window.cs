@@ -14,6 +14,7 @@ using N = DALTETEC.GARSALIX.Infrastructure.Windows.Interop;
 using N2 = DALTETEC.GARSALIX.Infrastructure.Windows.Interop.Constants;
 using SystemParameters2 = Microsoft.Windows.Shell.SystemParameters2;
 using DALTETEC.GARSALIX.Infrastructure.Controls.Utilities;
+using FlagsUtility = DALTETEC.GARSALIX.Infrastructure.Controls.Utilities.IntFlags;
 using System.IO.IsolatedStorage;
 using System.Windows.Interactivity;
 using DALTETEC.GARSALIX.Infrastructure.Controls;

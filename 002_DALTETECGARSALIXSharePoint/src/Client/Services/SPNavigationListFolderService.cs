@@ -368,7 +368,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
                     childFolder.Url = itemFullUrl;
                     childFolder.DisplayName = itemRelativeUrl;
                     childFolder.Children = ConvertFromListItemsXmlEx(childFolder, itemFullUrl, xmlFolders);
-                    items.Add(childFolder);
+                    items.Add((SPNavigationElement)childFolder);
                 }
                 #endregion
             }
@@ -411,7 +411,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
                         childFolder.DisplayName = itemRelativeUrl;
                         childFolder.Children = ConvertFromListItemsXml(childFolder, itemFullUrl, xmlFolders);
 
-                        items.Add(childFolder);
+                        items.Add((SPNavigationElement)childFolder);
                     }
                 }
                 #endregion

@@ -16,13 +16,13 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Controls
     using DALTETEC.GARSALIX.SharePoint.Client.Controls.Browser.Native;
     using DALTETEC.GARSALIX.Infrastructure.Logging;
     using DALTETEC.GARSALIX.Infrastructure.Windows.Interop;
-    using DALTETEC.GARSALIX.Infrastructure.Windows.Interop.User32;
+    using static DALTETEC.GARSALIX.Infrastructure.Windows.Interop.User32;
     using DALTETEC.GARSALIX.Infrastructure.Windows.Interop.OleIdl;
     using DALTETEC.GARSALIX.Infrastructure.Windows.Interop.DocObj;
     using DALTETEC.GARSALIX.Infrastructure.Windows.Interop.Mshtmhst;
     using DALTETEC.GARSALIX.Infrastructure.Windows.Interop.WinDef;
     using DALTETEC.GARSALIX.Infrastructure.Windows.Interop.WinUser;
-    using DALTETEC.GARSALIX.Infrastructure.Windows.Interop.Urlmon;
+    using static DALTETEC.GARSALIX.Infrastructure.Windows.Interop.Urlmon;
     using DALTETEC.GARSALIX.SharePoint.WebServices;
     using DALTETEC.GARSALIX.Infrastructure.Composition;
     using DALTETEC.GARSALIX.SharePoint.WebServices.ServiceLocationManagement;

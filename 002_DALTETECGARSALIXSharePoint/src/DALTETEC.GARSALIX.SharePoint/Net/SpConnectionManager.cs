@@ -5,6 +5,8 @@ using System.Security.Cryptography.X509Certificates;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.SharePoint.Net.Globalization;
 using DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication;
+using DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Management;
+using DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Tokens;
 using DALTETEC.GARSALIX.SharePoint.WebServices;
 using DALTETEC.GARSALIX.SharePoint.WebServices.ServiceLocationManagement;
 

@@ -9,13 +9,10 @@ using System.Xml;
 using System.Xml.Linq;
 using DALTETEC.GARSALIX.Infrastructure;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
-using DALTETEC.GARSALIX.Infrastructure.FileSystem;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
-using DALTETEC.GARSALIX.Infrastructure.Utilities;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePoint.Client.Models;
 using DALTETEC.GARSALIX.SharePoint.Net;
-using DALTETEC.GARSALIX.SharePoint.ServiceEntities;
 using DALTETEC.GARSALIX.SharePoint.WebServices;
 using Microsoft.SharePoint.Client;
 using Microsoft.SharePoint.Client.Search.Query;
@@ -23,6 +20,8 @@ using Microsoft.SharePoint.Client.Utilities;
 
 namespace DALTETEC.GARSALIX.SharePoint.Sx
 {
+    using Web = Microsoft.SharePoint.Client.Web;
+
     /// <summary>
     /// The <see cref="SxDataService"/>
     /// </summary>
@@ -1256,7 +1255,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx
             clientContext.Load(spLocationList, l => l.EffectiveBasePermissions);
             clientContext.ExecuteQuery();
 
-            return spLocationList.EffectiveBasePermissions.Has(permissionKind);
+            return spLocationList.EffectiveBasePermissions.Has((Microsoft.SharePoint.Client.PermissionKind)permissionKind);
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace DALTETEC.GARSALIX.Outlook
 		{
 			if (OutlookItem != null)
 			{
-				Marshal.ReleaseComObject(OutlookItem);
+				if (Marshal.IsComObject(OutlookItem)) Marshal.ReleaseComObject(OutlookItem);
 				OutlookItem = null;
 			}
 		}

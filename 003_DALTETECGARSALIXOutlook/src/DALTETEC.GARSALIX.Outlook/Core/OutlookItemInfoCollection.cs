@@ -74,7 +74,7 @@ namespace DALTETEC.GARSALIX.Outlook
 				{
 					if (currentItem != null)
 					{
-						Marshal.ReleaseComObject(currentItem);
+						if (Marshal.IsComObject(currentItem)) Marshal.ReleaseComObject(currentItem);
 						currentItem = null;
 					}
 				}

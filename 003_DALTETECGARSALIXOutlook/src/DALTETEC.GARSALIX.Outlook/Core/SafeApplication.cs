@@ -10,7 +10,7 @@ namespace DALTETEC.GARSALIX.Outlook.Core
 	/// <summary>
 	/// Provides a "safe" interop wrapper for different Outlook objects.
 	/// </summary>
-	public sealed class SafeApplication : ISafeApplication
+	public sealed class SafeApplication : ISafeApplication, IDisposable
 	{
 		#region " Constructors "
 

@@ -14,6 +14,28 @@ namespace DALTETEC.GARSALIX.Outlook.Core
 
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// Wraps the explorers already open in Outlook and those Outlook opens later.
+        /// </summary>
+        public SafeExplorerCollection(ISafeApplication application)
+        {
+            if (application == null)
+            {
+                throw new ArgumentNullException("application");
+            }
+
+            this.items = new List<ISafeExplorer>();
+            this.Application = application;
+            this.OutlookExplorers = application.OutlookApplication.Explorers;
+
+            this.AddActiveExplorers();
+            this.OutlookExplorers.NewExplorer += this.OutlookExplorers_NewExplorer;
+        }
+
+        #endregion
+
         #region Properties
 
         public Explorers OutlookExplorers { get; private set; }
@@ -109,6 +131,34 @@ namespace DALTETEC.GARSALIX.Outlook.Core
 
             return result;
         }
+        #endregion
+
+        #region IDisposable
+
+        /// <summary>
+        /// Stops following new explorers and disposes the wrapped ones.
+        /// </summary>
+        public void Dispose()
+        {
+            if (this.OutlookExplorers != null)
+            {
+                this.OutlookExplorers.NewExplorer -= this.OutlookExplorers_NewExplorer;
+                if (System.Runtime.InteropServices.Marshal.IsComObject(this.OutlookExplorers)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this.OutlookExplorers);
+                this.OutlookExplorers = null;
+            }
+
+            foreach (var explorer in this.items.ToList())
+            {
+                var disposableExplorer = explorer as IDisposable;
+                if (disposableExplorer != null)
+                {
+                    disposableExplorer.Dispose();
+                }
+            }
+
+            this.items.Clear();
+        }
+
         #endregion
 
         #region Helpers

@@ -225,7 +225,7 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (outlookFolder != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookFolder);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(outlookFolder)) System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookFolder);
                     outlookFolder = null;
                 }
             }
@@ -281,7 +281,7 @@ namespace DALTETEC.GARSALIX.Outlook
                         {
                             if (itemAttachment != null)
                             {
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(itemAttachment);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(itemAttachment)) System.Runtime.InteropServices.Marshal.ReleaseComObject(itemAttachment);
                                 itemAttachment = null;
                             }
                         }
@@ -314,7 +314,7 @@ namespace DALTETEC.GARSALIX.Outlook
                         {
                             if (itemAttachment != null)
                             {
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(itemAttachment);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(itemAttachment)) System.Runtime.InteropServices.Marshal.ReleaseComObject(itemAttachment);
                                 itemAttachment = null;
                             }
                         }
@@ -418,7 +418,7 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (itemPropertyAccessor != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(itemPropertyAccessor);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(itemPropertyAccessor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(itemPropertyAccessor);
                     itemPropertyAccessor = null;
                 }
             }
@@ -517,13 +517,13 @@ namespace DALTETEC.GARSALIX.Outlook
                         {
                             if (attachPA != null)
                             {
-                                Marshal.ReleaseComObject(attachPA);
+                                if (Marshal.IsComObject(attachPA)) Marshal.ReleaseComObject(attachPA);
                                 attachPA = null;
                             }
 
                             if (attachment != null && !result.Contains(attachment))
                             {
-                                Marshal.ReleaseComObject(attachment);
+                                if (Marshal.IsComObject(attachment)) Marshal.ReleaseComObject(attachment);
                                 attachment = null;
                             }
                         }
@@ -534,7 +534,7 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (attachments != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(attachments);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(attachments)) System.Runtime.InteropServices.Marshal.ReleaseComObject(attachments);
                     attachments = null;
                 }
             }
@@ -593,13 +593,13 @@ namespace DALTETEC.GARSALIX.Outlook
                         {
                             if (attachPA != null)
                             {
-                                Marshal.ReleaseComObject(attachPA);
+                                if (Marshal.IsComObject(attachPA)) Marshal.ReleaseComObject(attachPA);
                                 attachPA = null;
                             }
 
                             if (attachment != null && !result.Contains(attachment))
                             {
-                                Marshal.ReleaseComObject(attachment);
+                                if (Marshal.IsComObject(attachment)) Marshal.ReleaseComObject(attachment);
                                 attachment = null;
                             }
                         }
@@ -610,7 +610,7 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (attachments != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(attachments);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(attachments)) System.Runtime.InteropServices.Marshal.ReleaseComObject(attachments);
                     attachments = null;
                 }
             }
@@ -633,7 +633,7 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (recipientPropertyAccessor != null)
                 {
-                    Marshal.ReleaseComObject(recipientPropertyAccessor);
+                    if (Marshal.IsComObject(recipientPropertyAccessor)) Marshal.ReleaseComObject(recipientPropertyAccessor);
                     recipientPropertyAccessor = null;
                 }
             }
@@ -651,7 +651,7 @@ namespace DALTETEC.GARSALIX.Outlook
                 {
                     if (recipientAddressEntry != null)
                     {
-                        Marshal.ReleaseComObject(recipientAddressEntry);
+                        if (Marshal.IsComObject(recipientAddressEntry)) Marshal.ReleaseComObject(recipientAddressEntry);
                         recipientAddressEntry = null;
                     }
                 }
@@ -691,7 +691,7 @@ namespace DALTETEC.GARSALIX.Outlook
                                 {
                                     if (exchangeUser != null)
                                     {
-                                        Marshal.ReleaseComObject(exchangeUser);
+                                        if (Marshal.IsComObject(exchangeUser)) Marshal.ReleaseComObject(exchangeUser);
                                         exchangeUser = null;
                                     }
                                 }
@@ -714,7 +714,7 @@ namespace DALTETEC.GARSALIX.Outlook
                                 {
                                     if (recipientPropertyAccessor != null)
                                     {
-                                        Marshal.ReleaseComObject(recipientPropertyAccessor);
+                                        if (Marshal.IsComObject(recipientPropertyAccessor)) Marshal.ReleaseComObject(recipientPropertyAccessor);
                                         recipientPropertyAccessor = null;
                                     }
                                 }

@@ -13,7 +13,7 @@ using System.Security.Permissions;
 
 namespace Microsoft.Office.Interop.Outlook
 {
-    [ComImport, Guid("0006302F-0000-0000-C000-000000000046"), TypeIdentifier]
+    [ComImport, Guid("0006302F-0000-0000-C000-000000000046")]
     public interface _SharingItem
     {
         Attachments Attachments { [return: MarshalAs(UnmanagedType.Interface)][DispId(0xf815)] get; }

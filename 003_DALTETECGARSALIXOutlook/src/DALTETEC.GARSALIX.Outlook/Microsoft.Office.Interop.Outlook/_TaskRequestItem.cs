@@ -13,7 +13,7 @@ using System.Security.Permissions;
 
 namespace Microsoft.Office.Interop.Outlook
 {
-    [ComImport, TypeIdentifier, Guid("00063036-0000-0000-C000-000000000046")]
+    [ComImport, Guid("00063036-0000-0000-C000-000000000046")]
     public interface _TaskRequestItem
     {
         Attachments Attachments { [return: MarshalAs(UnmanagedType.Interface)][DispId(0xf815)] get; }

@@ -54,7 +54,7 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
 
             if (CurrentSession != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(CurrentSession);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(CurrentSession)) System.Runtime.InteropServices.Marshal.ReleaseComObject(CurrentSession);
                 CurrentSession = null;
             }
              
@@ -71,10 +71,10 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
         {
             string result = string.Empty;
 
-            MailItem categoriesMailItem = null;
+            Microsoft.Office.Interop.Outlook.MailItem categoriesMailItem = null;
             try
             {
-                categoriesMailItem = CurrentApplication.CreateItem(OlItemType.olMailItem) as MailItem;
+                categoriesMailItem = CurrentApplication.CreateItem(OlItemType.olMailItem) as Microsoft.Office.Interop.Outlook.MailItem;
                 categoriesMailItem.ShowCategoriesDialog();
                 string categories = categoriesMailItem.Categories;
                 if (categories != null)
@@ -96,7 +96,7 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
             {
                 if (categoriesMailItem != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(categoriesMailItem);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(categoriesMailItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(categoriesMailItem);
                     categoriesMailItem = null;
                 }
             }
@@ -112,7 +112,7 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
             if (outlookFolder != null)
             {
                 result = outlookFolder.FolderPath;
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookFolder);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(outlookFolder)) System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookFolder);
                 outlookFolder = null;
             }
 
@@ -228,19 +228,19 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
             {
                 if (mailInspector != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mailInspector);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(mailInspector)) System.Runtime.InteropServices.Marshal.ReleaseComObject(mailInspector);
                     mailInspector = null;
                 }
 
                 if (mailItem != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mailItem);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(mailItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(mailItem);
                     mailItem = null;
                 }
 
                 if (mailAttachments != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mailAttachments);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(mailAttachments)) System.Runtime.InteropServices.Marshal.ReleaseComObject(mailAttachments);
                     mailAttachments = null;
                 }
             }
@@ -256,12 +256,12 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
             bool showExpaded,
             bool showWithDelay)
         {
-            MailItem mailItem = null;
+            Microsoft.Office.Interop.Outlook.MailItem mailItem = null;
             Recipients recipients = null;
             Recipient recipient = null;
             try
             {
-                mailItem = CurrentApplication.CreateItem(OlItemType.olMailItem) as MailItem;
+                mailItem = CurrentApplication.CreateItem(OlItemType.olMailItem) as Microsoft.Office.Interop.Outlook.MailItem;
                 recipients = mailItem.Recipients;
                 recipient = recipients.Add(contactAddress);
                 recipient.Resolve();
@@ -287,17 +287,17 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
             {
                 if (mailItem != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mailItem);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(mailItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(mailItem);
                 }
 
                 if (recipient != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(recipient);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(recipient)) System.Runtime.InteropServices.Marshal.ReleaseComObject(recipient);
                 }
 
                 if (recipients != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(recipients);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(recipients)) System.Runtime.InteropServices.Marshal.ReleaseComObject(recipients);
                 }
             }
         }

@@ -9,7 +9,6 @@ using DALTETEC.GARSALIX.Infrastructure;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
-using DALTETEC.GARSALIX.Infrastructure.Presentation;
 using DALTETEC.GARSALIX.Infrastructure.Threading;
 
 namespace DALTETEC.GARSALIX.Cleaner.ViewModels

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Interop.Outlook
 {
 
-    [TypeIdentifier]
     [ComImport]
     [Guid("00063034-0000-0000-C000-000000000046")]
     public interface _MailItem

@@ -49,172 +49,172 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 case OutlookItemType.AppointmentItem:
                     {
-                        outlookItemInfo.EntryId = ((AppointmentItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((AppointmentItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.AppointmentItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.AppointmentItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((AppointmentItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.AppointmentItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.ContactItem:
                     {
-                        outlookItemInfo.EntryId = ((ContactItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((ContactItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.ContactItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.ContactItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((ContactItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.ContactItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.DistListItem:
                     {
-                        outlookItemInfo.EntryId = ((DistListItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((DistListItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.DistListItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.DistListItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((DistListItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.DistListItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.DocumentItem:
                     {
-                        outlookItemInfo.EntryId = ((DocumentItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((DocumentItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.DocumentItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.DocumentItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((DocumentItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.DocumentItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.JournalItem:
                     {
-                        outlookItemInfo.EntryId = ((JournalItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((JournalItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.JournalItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.JournalItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((JournalItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.JournalItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.MailItem:
                     {
-                        outlookItemInfo.EntryId = ((MailItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((MailItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.MailItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.MailItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((MailItem)outlookItem).ReceivedTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.MailItem)outlookItem).ReceivedTime;
 
                         break;
                     }
                 case OutlookItemType.MeetingItem:
                     {
-                        outlookItemInfo.EntryId = ((MeetingItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((MeetingItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.MeetingItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.MeetingItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((MeetingItem)outlookItem).ReceivedTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.MeetingItem)outlookItem).ReceivedTime;
 
                         break;
                     }
                 case OutlookItemType.MobileItem:
                     {
-                        outlookItemInfo.EntryId = ((MobileItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((MobileItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.MobileItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.MobileItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((MobileItem)outlookItem).ReceivedTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.MobileItem)outlookItem).ReceivedTime;
 
                         break;
                     }
                 case OutlookItemType.NoteItem:
                     {
-                        outlookItemInfo.EntryId = ((NoteItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((NoteItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.NoteItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.NoteItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((NoteItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.NoteItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.PostItem:
                     {
-                        outlookItemInfo.EntryId = ((PostItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((PostItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.PostItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.PostItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((PostItem)outlookItem).ReceivedTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.PostItem)outlookItem).ReceivedTime;
 
                         break;
                     }
                 case OutlookItemType.RemoteItem:
                     {
-                        outlookItemInfo.EntryId = ((RemoteItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((RemoteItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.RemoteItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.RemoteItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((RemoteItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.RemoteItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.ReportItem:
                     {
-                        outlookItemInfo.EntryId = ((ReportItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((ReportItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.ReportItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.ReportItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((ReportItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.ReportItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.SharingItem:
                     {
-                        outlookItemInfo.EntryId = ((SharingItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((SharingItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.SharingItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.SharingItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((SharingItem)outlookItem).ReceivedTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.SharingItem)outlookItem).ReceivedTime;
 
                         break;
                     }
                 case OutlookItemType.StorageItem:
                     {
-                        outlookItemInfo.EntryId = ((StorageItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((StorageItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.StorageItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.StorageItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((StorageItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.StorageItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.TaskItem:
                     {
-                        outlookItemInfo.EntryId = ((TaskItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((TaskItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.TaskItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.TaskItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((TaskItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.TaskItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.TaskRequestAcceptItem:
                     {
-                        outlookItemInfo.EntryId = ((TaskRequestAcceptItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((TaskRequestAcceptItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.TaskRequestAcceptItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.TaskRequestAcceptItem)outlookItem).Subject;
                         
-                        outlookItemInfo.CreationOrReceivedTime = ((TaskRequestAcceptItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.TaskRequestAcceptItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.TaskRequestDeclineItem:
                     {
-                        outlookItemInfo.EntryId = ((TaskRequestDeclineItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((TaskRequestDeclineItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.TaskRequestDeclineItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.TaskRequestDeclineItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((TaskRequestDeclineItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.TaskRequestDeclineItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.TaskRequestItem:
                     {
-                        outlookItemInfo.EntryId = ((TaskRequestItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((TaskRequestItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.TaskRequestItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.TaskRequestItem)outlookItem).Subject;
                         
-                        outlookItemInfo.CreationOrReceivedTime = ((TaskRequestItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.TaskRequestItem)outlookItem).CreationTime;
 
                         break;
                     }
                 case OutlookItemType.TaskRequestUpdateItem:
                     {
-                        outlookItemInfo.EntryId = ((TaskRequestUpdateItem)outlookItem).EntryID;
-                        outlookItemInfo.Subject = ((TaskRequestUpdateItem)outlookItem).Subject;
+                        outlookItemInfo.EntryId = ((Microsoft.Office.Interop.Outlook.TaskRequestUpdateItem)outlookItem).EntryID;
+                        outlookItemInfo.Subject = ((Microsoft.Office.Interop.Outlook.TaskRequestUpdateItem)outlookItem).Subject;
 
-                        outlookItemInfo.CreationOrReceivedTime = ((TaskRequestUpdateItem)outlookItem).CreationTime;
+                        outlookItemInfo.CreationOrReceivedTime = ((Microsoft.Office.Interop.Outlook.TaskRequestUpdateItem)outlookItem).CreationTime;
 
                         break;
                     }

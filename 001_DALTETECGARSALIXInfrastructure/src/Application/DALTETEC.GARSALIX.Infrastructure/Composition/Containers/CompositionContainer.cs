@@ -369,7 +369,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Composition.Containers
 
                 if (createdInstance != null)
                 {
-                    if (typeRegistrations.ContainsKey(type) && typeRegistrations[type] == CreationPolicy.NonShared && !instances.ContainsKey(type))
+                    if (typeRegistrations.ContainsKey(type) && typeRegistrations[type] != CreationPolicy.NonShared && !instances.ContainsKey(type))
                     {
                         instances.Add(type, createdInstance);
                     }

@@ -8,10 +8,8 @@ using DALTETEC.GARSALIX.SharePoint.WebServices;
 using DALTETEC.GARSALIX.SharePoint.WebServices.Lists;
 using DALTETEC.GARSALIX.SharePoint.WebServices.Search;
 using DALTETEC.GARSALIX.SharePoint.WebServices.Views;
-using DALTETEC.GARSALIX.SharePoint.WebServices.Webs;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using System.Threading;
-using DALTETEC.GARSALIX.SharePoint.WebServices.Email;
 using DALTETEC.GARSALIX.SharePoint.Sx;
 using DALTETEC.GARSALIX.Infrastructure.Localization;
 

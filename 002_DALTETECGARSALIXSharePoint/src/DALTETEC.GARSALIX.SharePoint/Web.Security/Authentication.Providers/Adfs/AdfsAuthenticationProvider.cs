@@ -11,6 +11,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Adf
     using System.Text;
     using System.Threading;
     using System.Web;
+    using Infrastructure;
     using Infrastructure.Composition;
     using Infrastructure.Configuration;
     using Microsoft.IdentityModel.Protocols.WSTrust;
@@ -110,7 +111,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Adf
             if ((realms == null) || (servers == null)) {
                 var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
                 if (configurationService != null) {
-                    var configurationProvider = configurationService.GetConfigurationProvider<ConfigurationProvider>();
+                    var configurationProvider = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.SharePoint.ConfigurationProvider>();
                     if (configurationProvider != null) {
                         realms = ParseConfigurationValue(configurationProvider.WebSecurityAuthenticationProvidersAdfsRealms);
                         servers = ParseConfigurationValue(configurationProvider.WebSecurityAuthenticationProvidersAdfsServers);

@@ -12,7 +12,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Utilities.MUI
         static object syncLock = new object();
 
         static LanguageSwitcher current;
-        ConfigurationProvider configurationProvider;
+        DALTETEC.GARSALIX.SharePoint.ConfigurationProvider configurationProvider;
         ILocalizationService localizationService;
 
         public static LanguageSwitcher Current
@@ -33,7 +33,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Utilities.MUI
         LanguageSwitcher()
         {
             this.localizationService = Infrastructure.Composition.ServiceLocator.Current.GetInstance<ILocalizationService>();
-            this.configurationProvider = Infrastructure.Composition.ServiceLocator.Current.GetInstance<IConfigurationService>().GetConfigurationProvider<ConfigurationProvider>();
+            this.configurationProvider = Infrastructure.Composition.ServiceLocator.Current.GetInstance<IConfigurationService>().GetConfigurationProvider<DALTETEC.GARSALIX.SharePoint.ConfigurationProvider>();
         }
 
         string GetPreferredLangugaeNames()

@@ -67,7 +67,7 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (outlookFolder != null)
                 {
-                    Marshal.ReleaseComObject(outlookFolder);
+                    if (Marshal.IsComObject(outlookFolder)) Marshal.ReleaseComObject(outlookFolder);
                     outlookFolder = null;
                 }
             }
@@ -107,7 +107,7 @@ namespace DALTETEC.GARSALIX.Outlook
                         {
                             if (subFolder != null)
                             {
-                                Marshal.ReleaseComObject(subFolder);
+                                if (Marshal.IsComObject(subFolder)) Marshal.ReleaseComObject(subFolder);
                                 subFolder = null;
                             }
                         }
@@ -118,13 +118,13 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (outlookFolder != null)
                 {
-                    Marshal.ReleaseComObject(outlookFolder);
+                    if (Marshal.IsComObject(outlookFolder)) Marshal.ReleaseComObject(outlookFolder);
                     outlookFolder = null;
                 }
 
                 if (subFolders != null)
                 {
-                    Marshal.ReleaseComObject(subFolders);
+                    if (Marshal.IsComObject(subFolders)) Marshal.ReleaseComObject(subFolders);
                     subFolders = null;
                 }
             } 
@@ -166,7 +166,7 @@ namespace DALTETEC.GARSALIX.Outlook
                         {
                             if (item != null)
                             {
-                                Marshal.ReleaseComObject(item);
+                                if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                                 item = null;
                             }
                         }
@@ -181,13 +181,13 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 if (outlookFolder != null)
                 {
-                    Marshal.ReleaseComObject(outlookFolder);
+                    if (Marshal.IsComObject(outlookFolder)) Marshal.ReleaseComObject(outlookFolder);
                     outlookFolder = null;
                 }
 
                 if (items != null)
                 {
-                    Marshal.ReleaseComObject(items); 
+                    if (Marshal.IsComObject(items)) Marshal.ReleaseComObject(items); 
                     items = null;
                 }
             }
@@ -258,7 +258,7 @@ namespace DALTETEC.GARSALIX.Outlook
                         }
                         finally
                         {
-                            Marshal.ReleaseComObject(subFolders);
+                            if (Marshal.IsComObject(subFolders)) Marshal.ReleaseComObject(subFolders);
                             subFolders = null;
                         }
                     }

@@ -23,9 +23,9 @@ namespace DALTETEC.GARSALIX.Outlook.Support.Services
         {
             IConfigurationService configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
 
-            ConfigurationProvider configuration = configurationService.GetConfigurationProvider<ConfigurationProvider>();
+            DALTETEC.GARSALIX.Outlook.ConfigurationProvider configuration = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Outlook.ConfigurationProvider>();
 
-            MapiUtility.Current.CreateAndDisplayMail(emailTo: configuration.SupportEmailAddress);
+            MapiUtility.Current.CreateAndDisplayMail(null, null, null, configuration.SupportEmailAddress);
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Tokens;
 
 namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication
 {

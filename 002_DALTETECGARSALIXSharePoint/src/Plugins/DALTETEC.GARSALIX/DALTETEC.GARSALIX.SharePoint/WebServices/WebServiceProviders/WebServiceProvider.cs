@@ -8,7 +8,6 @@ using System.Xml;
 using DALTETEC.GARSALIX.SharePoint.WebServices.WebServiceProviders.Native;
 using DALTETEC.GARSALIX.SharePoint.WebServices.Lists;
 using System.Threading;
-using DALTETEC.GARSALIX.SharePoint.WebServices.Users;
 using DALTETEC.GARSALIX.SharePoint.WebServices;
 
 namespace DALTETEC.GARSALIX.SharePoint.WebServices.WebServiceProviders {

@@ -19,7 +19,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Bro
                 if (!string.IsNullOrWhiteSpace(serviceUrl) && cookieContainer != null && cookieContainer.Count > 0)
                 {
                     var cm = ServiceLocator.Current.GetInstance<SpConnectionManager>();
-                    var request = new SpConnectionRequest(serviceUrl);
+                    var request = new SpConnectionRequest(serviceUrl, null, default(System.Threading.CancellationToken), false, false);
                     using (var context = cm.CreateClientContext(request))
                     {
                         context.WebRequestProperties.CookieContainer = cookieContainer;

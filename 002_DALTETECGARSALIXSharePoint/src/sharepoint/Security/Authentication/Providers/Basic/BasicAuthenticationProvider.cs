@@ -4,7 +4,6 @@ using System.Threading;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.Infrastructure.Diagnostics;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
-using DALTETEC.GARSALIX.Infrastructure.Resources;
 using DALTETEC.GARSALIX.SharePoint.Net;
 using DALTETEC.GARSALIX.SharePoint.Web.Security.CredentialManagement;
 using DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Tokens;
@@ -96,7 +95,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Bas
             try
             {                                
                 SpConnectionManager cxManager = ServiceLocator.Current.GetInstance<SpConnectionManager>();
-                SpConnectionRequest cxRequest = new SpConnectionRequest(this.webServiceContract.ServiceUrl);
+                SpConnectionRequest cxRequest = new SpConnectionRequest(this.webServiceContract.ServiceUrl, null, default(CancellationToken), false, false);
 
                 Guid webId = Guid.Empty;
                 string loginName = null;

@@ -3,7 +3,7 @@ using System.Net;
 
 namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Tokens
 {
-    public interface IAuthenticationToken
+    internal interface IAuthenticationToken
     {
 
         #region Properties

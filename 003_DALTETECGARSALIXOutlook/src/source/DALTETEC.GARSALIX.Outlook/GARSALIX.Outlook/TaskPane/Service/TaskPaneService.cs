@@ -196,7 +196,7 @@ namespace DALTETEC.GARSALIX.Outlook.TaskPane.Service
                 {
                     if (this.OfficeCustomTaskPaneFactory != null)
                     {
-                        Marshal.ReleaseComObject(this.OfficeCustomTaskPaneFactory);
+                        if (Marshal.IsComObject(this.OfficeCustomTaskPaneFactory)) Marshal.ReleaseComObject(this.OfficeCustomTaskPaneFactory);
                         this.OfficeCustomTaskPaneFactory = null;
                     }
 

@@ -6,7 +6,6 @@ using DALTETEC.GARSALIX.SharePoint.Net;
 using System.Windows.Threading;
 using DALTETEC.GARSALIX.Infrastructure.Threading;
 using System.Net;
-using DALTETEC.GARSALIX.Infrastructure.Resources;
 using System.Threading;
 using Microsoft.SharePoint.Client;
 using System.Linq.Expressions;
@@ -184,7 +183,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Cla
             }
 
             SpConnectionManager cxManager = ServiceLocator.Current.GetInstance<SpConnectionManager>();
-            SpConnectionRequest cxRequest = new SpConnectionRequest(this.webServiceContract.ServiceUrl);
+            SpConnectionRequest cxRequest = new SpConnectionRequest(this.webServiceContract.ServiceUrl, null, default(CancellationToken), false, false);
 
             Guid webId = Guid.Empty;
             string loginName = null;

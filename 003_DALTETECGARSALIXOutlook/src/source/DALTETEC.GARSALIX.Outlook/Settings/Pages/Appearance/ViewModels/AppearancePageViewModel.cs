@@ -23,7 +23,7 @@ namespace DALTETEC.GARSALIX.Outlook.Settings.Pages.Appearance.ViewModels
             this.Themes = this.ThemeService.Themes;
             this.DefaultTheme = this.ThemeService.CurrentTheme;
 
-            ConfigurationProvider ConfigurationProvider = configurationService.GetConfigurationProvider<ConfigurationProvider>();
+            DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider ConfigurationProvider = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>();
             this.taskPaneUseOfficeTheme = ConfigurationProvider.TaskPaneUseOfficeTheme;
 
             this.Locales = new ObservableCollection<LocaleViewModel>();
@@ -82,8 +82,8 @@ namespace DALTETEC.GARSALIX.Outlook.Settings.Pages.Appearance.ViewModels
                 {
                     this.taskPaneUseOfficeTheme = value;
                     
-                    ConfigurationProvider configurationProvider = 
-                        this.ConfigurationService.GetConfigurationProvider<ConfigurationProvider>();
+                    DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider configurationProvider = 
+                        this.ConfigurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>();
                     configurationProvider.TaskPaneUseOfficeTheme = this.taskPaneUseOfficeTheme;
 
                     // Suspend or resume office theme manager
@@ -131,7 +131,7 @@ namespace DALTETEC.GARSALIX.Outlook.Settings.Pages.Appearance.ViewModels
                 this.ThemeService.LoadTheme(theme);
                 this.DefaultTheme = theme;
 
-                ConfigurationProvider configurationProvider = this.ConfigurationService.GetConfigurationProvider<ConfigurationProvider>();
+                DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider configurationProvider = this.ConfigurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>();
                 configurationProvider.Theme = theme.Name;
             }
         }
@@ -149,7 +149,7 @@ namespace DALTETEC.GARSALIX.Outlook.Settings.Pages.Appearance.ViewModels
                 var locale = localeViewModel.Locale;
                 this.LocalizationService.LoadLocale(locale);
                 
-                ConfigurationProvider configurationProvider = this.ConfigurationService.GetConfigurationProvider<ConfigurationProvider>();
+                DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider configurationProvider = this.ConfigurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>();
                 configurationProvider.Language = locale.CultureInfo.Name;
             }
         }

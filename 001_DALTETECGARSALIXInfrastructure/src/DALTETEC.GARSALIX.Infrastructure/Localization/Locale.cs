@@ -1,0 +1,17 @@
+using System.Globalization;
+
+namespace DALTETEC.GARSALIX.Infrastructure.Localization
+{
+    /// <summary>
+    /// A language the user interface can be shown in.
+    /// </summary>
+    public class Locale
+    {
+        public Locale(CultureInfo cultureInfo)
+        {
+            CultureInfo = cultureInfo;
+        }
+
+        public CultureInfo CultureInfo { get; private set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace DALTETEC.GARSALIX.Infrastructure.Windows.Interop
+{
+    /// <summary>
+    /// Flags of SetWindowPos.
+    /// </summary>
+    [Flags]
+    public enum SetWindowPosFlags
+    {
+        SWP_NOSIZE = 0x0001,
+        SWP_NOMOVE = 0x0002,
+        SWP_NOZORDER = 0x0004,
+        SWP_NOACTIVATE = 0x0010,
+    }
+}

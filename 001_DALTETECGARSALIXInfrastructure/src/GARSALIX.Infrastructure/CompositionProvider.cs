@@ -1,0 +1,29 @@
+namespace DALTETEC.GARSALIX.Infrastructure
+{
+    using Composition;
+    using Configuration;
+    using Localization;
+    using Themes;
+    using Themes.Services;
+
+    /// <summary>
+    /// Registers the Infrastructure services.
+    /// </summary>
+    public sealed class CompositionProvider : ICompositionProvider
+    {
+        /// <see cref="ICompositionProvider"/>
+        public void ComposeParts(ICompositionContainer compositionContainer)
+        {
+            compositionContainer.RegisterType(typeof(IConfigurationXmlHelper), typeof(ConfigurationXmlHelper), CreationPolicy.Singleton);
+            compositionContainer.RegisterType(typeof(IConfigurationService), typeof(ConfigurationService), CreationPolicy.Singleton);
+            compositionContainer.RegisterType(typeof(IConfigurationProvider), typeof(ConfigurationProvider), CreationPolicy.Singleton);
+            compositionContainer.RegisterType(typeof(ILocalizationService), typeof(LocalizationService), CreationPolicy.Singleton);
+            compositionContainer.RegisterType(typeof(IThemeService), typeof(ThemeService), CreationPolicy.Singleton);
+        }
+
+        /// <see cref="ICompositionProvider"/>
+        public void OnCompositionComplete(ICompositionContainer compositionContainer)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DALTETEC.GARSALIX.SharePoint.Client
+{
+    /// <summary>
+    /// Represents a yes/no field.
+    /// </summary>
+    public interface ISPFieldBoolean : ISPField
+    {
+    }
+}

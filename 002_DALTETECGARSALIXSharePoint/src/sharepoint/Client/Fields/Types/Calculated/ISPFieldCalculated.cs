@@ -1,0 +1,9 @@
+namespace DALTETEC.GARSALIX.SharePoint.Client
+{
+    /// <summary>
+    /// Represents a calculated field.
+    /// </summary>
+    public interface ISPFieldCalculated : ISPField
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DALTETEC.GARSALIX.SharePoint.Client
+{
+    /// <summary>
+    /// Represents a person or group field.
+    /// </summary>
+    public interface ISPFieldUser : ISPField
+    {
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the Outlook interop type NoteItem (Microsoft.Office.Interop.Outlook), declared as a [ComImport] interface compiled into the Outlook assembly;
+// only the members this add-in calls.
+using System;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Outlook
+{
+    /// <summary>
+    /// The NoteItem object: its members are those of <see cref="_NoteItem" />.
+    /// </summary>
+    [ComImport, Guid("00063025-0000-0000-C000-000000000046")]
+    public interface NoteItem : _NoteItem
+    {
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Threading;
+
+using ConfigurationProvider = DALTETEC.GARSALIX.Cleaner.ConfigurationProvider;
+using DALTETEC.GARSALIX.Cleaner.ViewModels;
+using DALTETEC.GARSALIX.Infrastructure.Composition;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
+using DALTETEC.GARSALIX.Infrastructure.Configuration;
+using DALTETEC.GARSALIX.Infrastructure.Threading;
+using Xunit;
+
+namespace DALTETEC.GARSALIX.Tests.Cleaner
+{
+    /// <summary>
+    /// The Cleaner as its Bootstrapper joins it, up to the WPF-only steps (theme service, window, message box).
+    /// </summary>
+    public class CleanerTests
+    {
+        private static IConfigurationService StartConfiguration()
+        {
+            // Bootstrapper.Initialize, except that the Cleaner's CompositionProvider also registers the WPF Shell, which
+            // cannot load here: its other registrations are made as it makes them.
+            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
+            var container = new CompositionContainer();
+            container.SetCompositionProviders(new[] { new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider() });
+            container.RegisterType(typeof(IConfigurationProvider), typeof(ConfigurationProvider), CreationPolicy.Singleton);
+            container.RegisterType(typeof(ShellViewModel));
+            ServiceLocator.SetLocatorProvider(() => container);
+            container.RegisterInstance(typeof(IServiceLocator), container);
+
+            var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
+            configurationService.Run();
+            return configurationService;
+        }
+
+        [Fact]
+        public void Clean_job_empties_the_temp_folder_and_keeps_it()
+        {
+            var configurationService = StartConfiguration();
+            var tempPath = configurationService.TempPath;
+            Directory.CreateDirectory(Path.Combine(tempPath, "a", "b"));
+            File.WriteAllText(Path.Combine(tempPath, "top.txt"), "x");
+            File.WriteAllText(Path.Combine(tempPath, "a", "b", "deep.txt"), "x");
+            var readOnly = Path.Combine(tempPath, "a", "locked.txt");
+            File.WriteAllText(readOnly, "x");
+            File.SetAttributes(readOnly, FileAttributes.ReadOnly);
+
+            var viewModel = ServiceLocator.Current.GetInstance<ShellViewModel>();
+            Assert.True(viewModel.CleanCommand.CanExecute(null));
+            viewModel.CleanCommand.Execute(null);
+
+            Assert.True(SpinWait.SpinUntil(() => Directory.GetFileSystemEntries(tempPath).Length == 0, TimeSpan.FromSeconds(10)));
+            Assert.True(Directory.Exists(tempPath));
+        }
+
+        [Fact]
+        public void Missing_temp_folder_takes_the_error_path()
+        {
+            var configurationService = StartConfiguration();
+            if (Directory.Exists(configurationService.TempPath))
+            {
+                Directory.Delete(configurationService.TempPath, true);
+            }
+
+            var viewModel = ServiceLocator.Current.GetInstance<ShellViewModel>();
+            viewModel.CleanCommand.Execute(null);
+            Thread.Sleep(1000);
+
+            // The error handler is queued on the dispatcher; it shows a message box, which needs WPF.
+            var frame = new DispatcherFrame();
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+            var error = Record.Exception(() => Dispatcher.PushFrame(frame));
+            Assert.NotNull(error);
+            Assert.Contains("PresentationFramework", error.ToString());
+            Assert.Equal(1, viewModel.ProgressMaximum);
+        }
+
+        [Fact]
+        public void Settings_saved_are_read_back_by_the_next_run()
+        {
+            var configurationService = StartConfiguration();
+            var settings = configurationService.GetConfigurationProvider<ConfigurationProvider>();
+            var file = Path.Combine(configurationService.ConfigurationPath, settings.Name + ".config");
+            File.Delete(file);
+            configurationService.Run();
+            settings = configurationService.GetConfigurationProvider<ConfigurationProvider>();
+            Assert.False(settings.CleanAtStartup);
+            Assert.False(settings.CleanOnExit);
+            Assert.True(settings.ShowProgressDialogWhileCleaning);
+
+            settings.CleanAtStartup = true;
+            settings.ShowProgressDialogWhileCleaning = false;
+            configurationService.Save();
+
+            var next = StartConfiguration().GetConfigurationProvider<ConfigurationProvider>();
+            Assert.True(next.CleanAtStartup);
+            Assert.False(next.CleanOnExit);
+            Assert.False(next.ShowProgressDialogWhileCleaning);
+            File.Delete(file);
+        }
+    }
+}
