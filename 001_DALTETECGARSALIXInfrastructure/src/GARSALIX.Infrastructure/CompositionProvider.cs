@@ -2,6 +2,7 @@ namespace DALTETEC.GARSALIX.Infrastructure
 {
     using Composition;
     using Configuration;
+    using Input;
     using Localization;
     using Themes;
     using Themes.Services;
@@ -19,6 +20,7 @@ namespace DALTETEC.GARSALIX.Infrastructure
             compositionContainer.RegisterType(typeof(IConfigurationProvider), typeof(ConfigurationProvider), CreationPolicy.Singleton);
             compositionContainer.RegisterType(typeof(ILocalizationService), typeof(LocalizationService), CreationPolicy.Singleton);
             compositionContainer.RegisterType(typeof(IThemeService), typeof(ThemeService), CreationPolicy.Singleton);
+            compositionContainer.RegisterType(typeof(IKeyboardInputService), typeof(KeyboardInputService), CreationPolicy.Singleton);
         }
 
         /// <see cref="ICompositionProvider"/>
