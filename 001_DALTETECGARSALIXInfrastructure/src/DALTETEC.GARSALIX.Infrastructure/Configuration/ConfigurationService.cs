@@ -15,7 +15,6 @@ namespace DALTETEC.GARSALIX.Infrastructure.Configuration
     /// </summary>
     public class ConfigurationService : IConfigurationService
     {
-        private const string ProductFolder = @"DALTETEC\GARSALIX";
         private const string ServiceSectionName = "DALTETEC.GARSALIX";
 
         private readonly IServiceLocator serviceLocator;
@@ -57,7 +56,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Configuration
         /// <see cref="IConfigurationService"/>
         public string GlobalConfigurationPath
         {
-            get { return EnsureFolder(Environment.SpecialFolder.CommonApplicationData, string.Empty); }
+            get { return GetProductFolder(Environment.SpecialFolder.CommonApplicationData); }
         }
 
         /// <see cref="IConfigurationService"/>
@@ -109,9 +108,14 @@ namespace DALTETEC.GARSALIX.Infrastructure.Configuration
 
         private static string EnsureFolder(Environment.SpecialFolder root, string subFolder)
         {
-            var path = Path.Combine(Environment.GetFolderPath(root), ProductFolder.Replace('\\', Path.DirectorySeparatorChar), subFolder);
+            var path = Path.Combine(GetProductFolder(root), subFolder);
             Directory.CreateDirectory(path);
             return path;
+        }
+
+        private static string GetProductFolder(Environment.SpecialFolder root)
+        {
+            return Path.Combine(Environment.GetFolderPath(root), "DALTETEC", "GARSALIX");
         }
 
         private static string GetFilePath(string folder, string sectionName)
