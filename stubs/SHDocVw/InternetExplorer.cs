@@ -1,5 +1,5 @@
 // Stand-in for SHDocVw.InternetExplorer (the IWebBrowser2 dispatch interface of Internet Explorer), not served here.
-// Only the member the SharePoint part reads; called through IDispatch with the DISPID of exdisp.h.
+// Only the member the SharePoint part reads, called through IDispatch with the DISPID of exdisp.h, and the events it hooks.
 using System.Runtime.InteropServices;
 
 namespace SHDocVw
@@ -7,7 +7,7 @@ namespace SHDocVw
     [ComImport]
     [Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-    public interface InternetExplorer
+    public interface InternetExplorer : DWebBrowserEvents2_Event
     {
         /// <summary>The parent of the browser object (DISPID 201).</summary>
         [DispId(201)]

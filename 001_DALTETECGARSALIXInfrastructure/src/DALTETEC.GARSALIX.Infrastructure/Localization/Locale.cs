@@ -13,5 +13,13 @@ namespace DALTETEC.GARSALIX.Infrastructure.Localization
         }
 
         public CultureInfo CultureInfo { get; private set; }
+
+        /// <summary>
+        /// Gets the name of the locale (language-region, e.g. "de-DE"), as used in an Accept-Language header.
+        /// </summary>
+        public string GetLocaleName()
+        {
+            return CultureInfo.Name;
+        }
     }
 }

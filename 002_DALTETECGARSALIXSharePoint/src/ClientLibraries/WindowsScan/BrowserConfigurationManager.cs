@@ -288,8 +288,8 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Controls.Browser
       }
 
       Urlmon.InternetSetFeatureEnabled(
-        Urlmon.INTERNETFEATURELIST.FEATURE_DISABLE_NAVIGATION_SOUNDS,
-        Urlmon.INTERNETSETFEATUREFLAGS.SET_FEATURE_ON_PROCESS,
+        Urlmon.INTERNETFEATURELIST.DISABLE_NAVIGATION_SOUNDS,
+        Urlmon.INTERNETSETFEATUREFLAGS.PROCESS,
         true
         );
 
@@ -434,7 +434,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Controls.Browser
       if (!BrowserConfigurationManager.IsSplnuEnabled.HasValue)
       {
         var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
-        var webUtilities = configurationService.GetConfigurationProvider<ConfigurationProvider>(); //ensure registration
+        var webUtilities = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.SharePoint.ConfigurationProvider>(); //ensure registration
         var webUtilitiesUseSplnu = webUtilities.WebUtilitiesUseSplnu;
         BrowserConfigurationManager.IsSplnuEnabled = webUtilitiesUseSplnu;
       }
