@@ -4,6 +4,7 @@ namespace DALTETEC.GARSALIX.Infrastructure
     using Configuration;
     using Input;
     using Localization;
+    using Serialization;
     using Themes;
     using Themes.Services;
 
@@ -21,6 +22,7 @@ namespace DALTETEC.GARSALIX.Infrastructure
             compositionContainer.RegisterType(typeof(ILocalizationService), typeof(LocalizationService), CreationPolicy.Singleton);
             compositionContainer.RegisterType(typeof(IThemeService), typeof(ThemeService), CreationPolicy.Singleton);
             compositionContainer.RegisterType(typeof(IKeyboardInputService), typeof(KeyboardInputService), CreationPolicy.Singleton);
+            compositionContainer.RegisterType(typeof(ISerializationService), typeof(SerializationService), CreationPolicy.Singleton);
         }
 
         /// <see cref="ICompositionProvider"/>

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
-using DALTETEC.GARSALIX.SharePoint.Model;
 using DALTETEC.GARSALIX.SharePoint.Client;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation

@@ -7,7 +7,6 @@ using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.Outlook.Support;
 using DALTETEC.GARSALIX.SharePoint;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation;
-using DALTETEC.GARSALIX.SharePointExplorer.Navigation.Columns;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation.Views;
 using DALTETEC.GARSALIX.SharePointExplorer.Shell;
 

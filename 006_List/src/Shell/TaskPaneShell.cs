@@ -1,5 +1,4 @@
 using System.Windows;
-using DALTETEC.GARSALIX.Infrastructure.Interop;
 using DALTETEC.GARSALIX.Outlook.TaskPane;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.Shell

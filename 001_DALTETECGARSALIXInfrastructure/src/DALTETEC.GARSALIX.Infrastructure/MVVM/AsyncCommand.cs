@@ -45,6 +45,12 @@ namespace DALTETEC.GARSALIX.Infrastructure.MVVM
             return canExecute == null || canExecute(parameter);
         }
 
+        /// <summary> Runs the command without a parameter. </summary>
+        public void Execute()
+        {
+            Execute(null);
+        }
+
         /// <summary> Runs the execute action on a new background thread. </summary>
         public void Execute(object parameter)
         {

@@ -11,6 +11,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.MVVM
         private ICommand loadCommand;
         private ICommand unloadCommand;
         private bool isBusy;
+        private bool isLoaded;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -55,6 +56,23 @@ namespace DALTETEC.GARSALIX.Infrastructure.MVVM
                 }
             }
         }
+
+        /// <summary> Gets or sets a value indicating whether the view model has loaded its data. </summary>
+        public bool IsLoaded
+        {
+            get { return isLoaded; }
+            set
+            {
+                if (isLoaded != value)
+                {
+                    isLoaded = value;
+                    NotifyPropertyChanged("IsLoaded");
+                }
+            }
+        }
+
+        /// <summary> Gets or sets data handed to the view model by whoever opened it. </summary>
+        public object Tag { get; set; }
 
         /// <summary>
         /// Raises PropertyChanged for all properties (an empty property name).

@@ -18,5 +18,11 @@ namespace DALTETEC.GARSALIX.Infrastructure.Threading
             };
             timer.Start();
         }
+
+        /// <summary>Runs an action that takes an argument after a delay.</summary>
+        public static void ExecuteWithDelay<T>(Action<T> action, T arg, TimeSpan delay)
+        {
+            ExecuteWithDelay(() => action(arg), delay);
+        }
     }
 }

@@ -1,4 +1,3 @@
-using DALTETEC.GARSALIX.Infrastructure.Validation;
 using DALTETEC.GARSALIX.SharePoint.Client;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels

@@ -10,7 +10,6 @@ using DALTETEC.GARSALIX.SharePoint.Client.Models;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Models;
 using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels;
-using DALTETEC.GARSALIX.Infrastructure.Modularity;
 using DALTETEC.GARSALIX.SharePointExplorer.Settings.ViewModels;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using DALTETEC.GARSALIX.Infrastructure.Interop;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using DALTETEC.GARSALIX.Infrastructure.Caching;
-using DALTETEC.GARSALIX.Infrastructure.Events;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.SharePoint;

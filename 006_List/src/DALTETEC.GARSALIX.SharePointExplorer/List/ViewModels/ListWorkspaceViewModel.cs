@@ -3,6 +3,7 @@ using DALTETEC.GARSALIX.Infrastructure.Logging;
 using System;
 using System.Windows.Input;
 using DALTETEC.GARSALIX.SharePoint.Client;
+using Client = DALTETEC.GARSALIX.SharePoint.Client;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using DALTETEC.GARSALIX.SharePoint.Model;
-using DALTETEC.GARSALIX.SharePoint.Model.Navigation;
 using System.Windows.Input;
 using System.Windows.Interactivity;
 using System.Windows;
@@ -9,8 +7,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 
 using System.IO;
-using DALTETEC.GARSALIX.Outlook.MVVM;
-using DALTETEC.GARSALIX.Outlook.MVVM.Behaviors;
 namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Behaviors {
   public class NavigationTaskPaneDropLinkBehavior : Behavior<FrameworkElement> {
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using DALTETEC.GARSALIX.Infrastructure.Events;
 using DALTETEC.GARSALIX.Infrastructure.IO;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;

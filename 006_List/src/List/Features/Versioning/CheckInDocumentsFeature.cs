@@ -4,7 +4,6 @@ using DALTETEC.GARSALIX.SharePoint.Client;
 using System.ComponentModel.Composition;
 using System.Resources;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Events;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
-using DALTETEC.GARSALIX.Infrastructure.Validation;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.DialogPages;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Xml;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePoint.Client.Models;
-using DALTETEC.GARSALIX.SharePoint.Client.XmlSchema;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Fields
 {	

@@ -7,17 +7,11 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
     using System.Threading;
     using System.Windows.Input;
     using DALTETEC.GARSALIX.Infrastructure;
-    using DALTETEC.GARSALIX.Infrastructure.Conversion;
     using DALTETEC.GARSALIX.Infrastructure.Diagnostics;
-    using DALTETEC.GARSALIX.Infrastructure.Http;
     using DALTETEC.GARSALIX.Infrastructure.IO;
     using DALTETEC.GARSALIX.Infrastructure.MVVM;
-    using DALTETEC.GARSALIX.Infrastructure.Services;
     using DALTETEC.GARSALIX.SharePoint.Client;
-    using DALTETEC.GARSALIX.SharePoint.Client.Meta.JSLink;
     using DALTETEC.GARSALIX.SharePoint.Client.Models;
-    using DALTETEC.GARSALIX.SharePoint.Client.ViewModels;
-    using DALTETEC.GARSALIX.SharePointExplorer.ViewModels.DialogViewModels;
 
     public class ViewViewModel : ViewModel, IViewContext
     {
@@ -424,7 +418,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                     }
                 }
 
-                ISPQuery spQuery = this.query.GetSPQuery(isUserSearchQuery: true, searchWhereUseUserValue: true, searchInputUseDefaultValue: true, searchOrderByUseUserValue: true, searchGroupByUseUserValue: true);
+                ISPQuery spQuery = this.query.GetSPQuery(includeGroupByFields: true, includeOrderByFields: true, includeDefaultWhereFields: true, includeUserWhereFields: true, includeSearchWhereFields: true);
                 var spQueryOptions = new SPQueryOptions();
                 spQueryOptions.Folder = spList.NavigationModel.Url;
                 if (this.Query.SearchWhereFields.Count > 0)
@@ -684,7 +678,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                             dtailGetExpanded = dtailCacheGetExpanded.Value;
 
                         // Detail-Item
-                        var newDetailNode = new ItemGroupViewModel(groupByField1, thisColVal1, thisColDisp1, isGroup: false, isExpanded: niveauGetExpanded && dtailGetExpanded, containerItemsSource: this);
+                        var newDetailNode = new ItemGroupViewModel(groupByField1, thisColVal1, thisColDisp1, isRootGroup: false, isExpanded: niveauGetExpanded && dtailGetExpanded, view: this);
                         detailGroepen.Add(tsDetailVal, newDetailNode);
 
                         if (niveauGroepen.ContainsKey(tsNiveauVal))
@@ -697,7 +691,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         else
                         {
                             // Niveau-Item
-                            var newNiveauNode = new ItemGroupViewModel(groupByField0, thisColVal0, thisColDisp0, isGroup: true, isExpanded: niveauGetExpanded, containerItemsSource: this);
+                            var newNiveauNode = new ItemGroupViewModel(groupByField0, thisColVal0, thisColDisp0, isRootGroup: true, isExpanded: niveauGetExpanded, view: this);
                             niveauGroepen.Add(tsNiveauVal, newNiveauNode);
                             this.Items.Add(newNiveauNode);
 
@@ -738,7 +732,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                             niveauGetExpanded = niveauCacheGetExpanded.Value;
 
                         // Niveau-Item
-                        var newNiveauNode = new ItemGroupViewModel(groupByField0, thisColVal0, thisColDisp0, isGroup: true, isExpanded: niveauGetExpanded, containerItemsSource: this);
+                        var newNiveauNode = new ItemGroupViewModel(groupByField0, thisColVal0, thisColDisp0, isRootGroup: true, isExpanded: niveauGetExpanded, view: this);
                         niveauGroepen.Add(tsNiveauVal, newNiveauNode);
                         this.Items.Add(newNiveauNode);
 

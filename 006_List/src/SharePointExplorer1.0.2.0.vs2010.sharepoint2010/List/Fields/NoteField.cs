@@ -5,8 +5,6 @@ using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePoint.Client.Models;
 using System.Xml;
 using DALTETEC.GARSALIX.Infrastructure.Extensions;
-using DALTETEC.GARSALIX.Infrastructure.Security;
-using DALTETEC.GARSALIX.Infrastructure.Web;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Utilities;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Fields

@@ -34,6 +34,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
     using DALTETEC.GARSALIX.SharePoint.WebServices.Lists;
 
     using DALTETEC.GARSALIX.Outlook;
+    using ConfigurationProvider = DALTETEC.GARSALIX.SharePointExplorer.ConfigurationProvider;
 
     #endregion Using Directives
 

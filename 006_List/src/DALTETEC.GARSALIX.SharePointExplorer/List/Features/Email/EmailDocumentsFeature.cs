@@ -7,8 +7,6 @@ using DALTETEC.GARSALIX.Infrastructure.Extensions;
 using DALTETEC.GARSALIX.Infrastructure.IO;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
-using DALTETEC.GARSALIX.Infrastructure.SharePoint;
-using DALTETEC.GARSALIX.Infrastructure.UI.Users;
 using DALTETEC.GARSALIX.Outlook.Utilities;
 using DALTETEC.GARSALIX.SharePoint;
 using DALTETEC.GARSALIX.SharePoint.Client;

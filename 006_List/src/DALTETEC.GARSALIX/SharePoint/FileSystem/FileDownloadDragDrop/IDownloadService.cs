@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading;
-using DALTETEC.GARSALIX.Infrastructure.FileSystem;
 using DALTETEC.GARSALIX.SharePoint;
 using DALTETEC.GARSALIX.SharePoint.Client;
 

@@ -6,15 +6,11 @@ using System.Net;
 
 using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
-using DALTETEC.GARSALIX.Infrastructure.Events;
-using DALTETEC.GARSALIX.Infrastructure.Facades;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
-using DALTETEC.GARSALIX.Infrastructure.Services;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePoint.Client.Models;
 using DALTETEC.GARSALIX.SharePointExplorer.List;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation.Events;
-using DALTETEC.GARSALIX.SharePointExplorer.Shell.Events;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation.Views;
 

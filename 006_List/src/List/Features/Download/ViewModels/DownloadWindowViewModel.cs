@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Download.Models;
-using DALTETEC.GARSALIX.Infrastructure.UI.Windows;
 using System.Threading;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Download.ViewModels

@@ -11,15 +11,7 @@ using System.Windows.Interop;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Views;
 using System.Windows.Media.Effects;
 using DALTETEC.GARSALIX.Infrastructure.Extensions;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.MessageBar;
 using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels;
-using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels.Items;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Dialogs;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.DataForms;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.TaskPane;
-using DALTETEC.GARSALIX.SharePointExplorer.Core;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Outlook;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.TaskPane.Models;
 using System.Diagnostics;
 using System.Security.Policy;
 using DALTETEC.GARSALIX.SharePoint.Client;
@@ -28,11 +20,7 @@ using DALTETEC.GARSALIX.SharePoint.WebServices;
 using System.Web;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Models;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.ContextMenu;
-using DALTETEC.GARSALIX.SharePoint.Converters;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Models;
-using DALTETEC.GARSALIX.SharePoint.Linq.Converters;
 using System.Windows.Forms.Integration;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Forms.Controls

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using DALTETEC.GARSALIX.SharePoint.WebServices;
-using DALTETEC.GARSALIX.SharePoint.Client.XmlSchema;
 using System.IO;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Models

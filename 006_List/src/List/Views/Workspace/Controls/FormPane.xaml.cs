@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using DALTETEC.GARSALIX.Infrastructure.Interop;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.ViewModels;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using System.Windows.Interop;
 using DALTETEC.GARSALIX.Infrastructure.Controls;
-using DALTETEC.GARSALIX.Infrastructure.Outlook.Common;
 using DALTETEC.GARSALIX.Infrastructure;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.Workspace.Controls

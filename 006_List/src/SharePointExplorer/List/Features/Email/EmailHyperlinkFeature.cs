@@ -1,7 +1,6 @@
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Email
 {
     using DALTETEC.GARSALIX.Infrastructure.Composition;
-    using DALTETEC.GARSALIX.Infrastructure.Help;
     using DALTETEC.GARSALIX.Infrastructure.Localization;
     using DALTETEC.GARSALIX.Infrastructure.Logging;
     using DALTETEC.GARSALIX.Infrastructure.MVVM;

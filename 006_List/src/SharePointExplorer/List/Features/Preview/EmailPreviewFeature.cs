@@ -1,7 +1,6 @@
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Preview
 {
     using DALTETEC.GARSALIX.Infrastructure.Composition;
-    using DALTETEC.GARSALIX.Infrastructure.Help;
     using DALTETEC.GARSALIX.Infrastructure.IO;
     using DALTETEC.GARSALIX.Infrastructure.Localization;
     using DALTETEC.GARSALIX.Infrastructure.Logging;
@@ -11,9 +10,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Preview
     using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Download;
     using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Email;
     using DALTETEC.GARSALIX.SharePointExplorer.List.Services;
-    using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels.Fields;
     using DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Fields.LinkFilename;
-    using DALTETEC.GARSALIX.SharePointExplorer.Preview;
     using System;
     using System.ComponentModel.Composition;
     using System.Windows;

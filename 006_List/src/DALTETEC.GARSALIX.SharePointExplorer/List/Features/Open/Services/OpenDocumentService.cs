@@ -7,7 +7,6 @@ using System.Windows;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
 using DALTETEC.GARSALIX.Infrastructure.IO;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
-using DALTETEC.GARSALIX.SharePoint.Client.WebServices;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Open.Services
 {

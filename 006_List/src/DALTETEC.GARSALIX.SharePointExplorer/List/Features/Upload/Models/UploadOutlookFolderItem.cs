@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DALTETEC.GARSALIX.Infrastructure.Extensions;
 using DALTETEC.GARSALIX.Infrastructure.IO;
-using DALTETEC.GARSALIX.Outlook.Protocols.Collaboration;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Models
 {

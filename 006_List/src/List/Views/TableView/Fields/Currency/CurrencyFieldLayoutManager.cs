@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using DALTETEC.GARSALIX.Infrastructure.Client.Windows;
 using System.Windows;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Fields.Currency

@@ -5,7 +5,6 @@ using System.Windows;
 using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels;
 using DALTETEC.GARSALIX.SharePoint;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
-using DALTETEC.GARSALIX.Infrastructure.Services;
 using System.Windows.Data;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls

@@ -6,7 +6,6 @@ using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels;
 using DALTETEC.GARSALIX.SharePointExplorer.Shell;
-using DALTETEC.GARSALIX.SharePointExplorer.Shell.ViewModels;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Controls
 {

@@ -5,11 +5,8 @@ using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Windows;
 using System.Windows.Forms;
-using DALTETEC.GARSALIX.Composite;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
-using DALTETEC.GARSALIX.Infrastructure.Performance;
 using DALTETEC.GARSALIX.Infrastructure.Threading;
-using DALTETEC.GARSALIX.Infrastructure.UI.Users;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePoint.Client.Controls;
 

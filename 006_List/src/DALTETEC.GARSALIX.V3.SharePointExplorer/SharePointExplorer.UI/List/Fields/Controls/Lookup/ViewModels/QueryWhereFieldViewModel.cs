@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Fields;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Fields.Controls.ViewModels;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.ViewModels;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Services;
 using System.ComponentModel;
 using DALTETEC.GARSALIX.SharePoint;
 using DALTETEC.GARSALIX.SharePoint.WebServices;

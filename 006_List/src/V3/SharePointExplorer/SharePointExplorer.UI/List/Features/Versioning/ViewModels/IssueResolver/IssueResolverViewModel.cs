@@ -9,7 +9,6 @@ using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.Views.IssueResolver;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Models;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewModels.IssueResolver
 {

@@ -9,7 +9,6 @@ using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Fields;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Fields.Controls;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewModels;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewModels.IssueResolver;
 
