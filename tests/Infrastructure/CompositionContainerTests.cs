@@ -63,19 +63,19 @@ namespace DALTETEC.GARSALIX.Tests.Infrastructure
             Assert.NotNull(container.GetInstance<PreferringConsumer>().Part);
         }
 
-        [Theory]
-        [InlineData(CreationPolicy.Singleton, true)]
-        [InlineData(CreationPolicy.Shared, true)]
-        [InlineData(CreationPolicy.NonShared, false)]
-        public void Shared_policies_hand_out_one_instance(CreationPolicy policy, bool same)
+        [Fact]
+        public void Shared_policies_hand_out_one_instance()
         {
-            var container = new CompositionContainer();
-            container.RegisterType(typeof(IPart), typeof(PartA), policy);
+            foreach (var policy in new[] { CreationPolicy.Singleton, CreationPolicy.Shared, CreationPolicy.NonShared })
+            {
+                var container = new CompositionContainer();
+                container.RegisterType(typeof(IPart), typeof(PartA), policy);
 
-            var first = container.GetInstance<IPart>();
-            var second = container.GetInstance<IPart>();
+                var first = container.GetInstance<IPart>();
+                var second = container.GetInstance<IPart>();
 
-            Assert.Equal(same, ReferenceEquals(first, second));
+                Assert.Equal(policy != CreationPolicy.NonShared, ReferenceEquals(first, second));
+            }
         }
 
         [Fact]

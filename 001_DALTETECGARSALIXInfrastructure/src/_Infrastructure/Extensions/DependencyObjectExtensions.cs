@@ -34,6 +34,16 @@ namespace DALTETEC.GARSALIX.Infrastructure.Extensions
             return null;
         }
 
+        /// <summary>
+        /// Gets the parent of the element: the visual parent, or the logical one where there is no visual one.
+        /// </summary>
+        /// <param name="element">The element to start from.</param>
+        /// <returns>The parent, or <c>null</c>.</returns>
+        public static DependencyObject GetParent(this DependencyObject element)
+        {
+            return GetParentObject(element);
+        }
+
         private static DependencyObject GetParentObject(DependencyObject element)
         {
             if (element == null)

@@ -161,7 +161,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
             NavigationItemViewModelBase oResult = null;
             if (spNavigationElement != null)
             {
-                if ((spNavigationElement.Type == SPNavigationElementType.GROUP) && (spNavigationElement.ClientType == SPNavigationElement.ClientTypes.NavigationGroup))
+                if ((spNavigationElement.Type == SPNavigationElementType.GROUP) && (spNavigationElement.ClientType == SharePoint.Client.Models.SPNavigationElement.ClientTypes.NavigationGroup))
                 {                   
                     oResult = new NavigationItemGroupViewModel(Navigation, (NavigationItemViewModelBase)this, spNavigationElement);
                 }

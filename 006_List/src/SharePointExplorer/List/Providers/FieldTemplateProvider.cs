@@ -18,6 +18,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Providers
     using System;
     using System.ComponentModel.Composition;
     using System.Windows;
+    using ConfigurationProvider = DALTETEC.GARSALIX.SharePointExplorer.ConfigurationProvider;
 
     internal sealed class FieldTemplateProvider : ICustomFieldTemplateProvider
     {

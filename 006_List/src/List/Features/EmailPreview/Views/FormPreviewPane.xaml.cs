@@ -201,7 +201,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Views
                     // Reload ParentView items
                     if (ParentView.LoadItemsCommand.CanExecute(null))
                     {
-                        ParentView.Clear();
+                        ParentView.Clear(true, true, false, false, false, false, false);
                         ParentView.IsBusy = true;
                         ParentView.LoadItemsCommand.Execute(null);
                     }

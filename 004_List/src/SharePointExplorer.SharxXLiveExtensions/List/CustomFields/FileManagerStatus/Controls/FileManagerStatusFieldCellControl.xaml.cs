@@ -6,7 +6,6 @@ using DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomField
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePoint.Client.Models;
 using Microsoft.Win32;
-using DALTETEC.GARSALIX.SharePoint.Common;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomFields.FileManagerStatus.Controls
 {

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using DALTETEC.GARSALIX.Infrastructure.Data.Serialization;
-using DALTETEC.GARSALIX.Infrastructure.Data;
 using DALTETEC.GARSALIX.SharePoint.Client;
-using DALTETEC.GARSALIX.SharePoint.Client.Extensions;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomFields.SmartActionPro  {
     public class SmartActionProExecuteField : CustomFieldBase {

@@ -4,6 +4,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Views
     using DALTETEC.GARSALIX.Infrastructure.Controls;
     using DALTETEC.GARSALIX.Infrastructure.Localization;
     using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.ViewModels;
+    using ConfigurationProvider = DALTETEC.GARSALIX.SharePointExplorer.ConfigurationProvider;
     using System;
     using System.Collections.Generic;
     using System.Text;

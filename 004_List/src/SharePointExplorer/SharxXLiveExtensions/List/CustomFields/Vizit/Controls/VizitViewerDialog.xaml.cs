@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DALTETEC.GARSALIX.Infrastructure;
 using DALTETEC.GARSALIX.Infrastructure.Converters;
-using DALTETEC.GARSALIX.Infrastructure.BoolExpression;
 using DALTETEC.GARSALIX.Infrastructure.Extensions;
 using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.Infrastructure.Threading;
@@ -13,7 +12,6 @@ using System.Windows;
 using Forms = System.Windows.Forms;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using DALTETEC.GARSALIX.SharePoint.WebServices.Document.Download;
 using Window = DALTETEC.GARSALIX.Infrastructure.Controls.Window;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomFields.Vizit.Controls {
