@@ -54,6 +54,12 @@ namespace DALTETEC.GARSALIX.Tests.Cleaner
 
             Assert.True(SpinWait.SpinUntil(() => Directory.GetFileSystemEntries(tempPath).Length == 0, TimeSpan.FromSeconds(10)));
             Assert.True(Directory.Exists(tempPath));
+
+            // Progress reaches the view model on the dispatcher; completion then shuts the application down, which needs WPF.
+            Thread.Sleep(1000);
+            Assert.Contains("PresentationFramework", RunQueuedCallbacks().ToString());
+            Assert.Equal(5, viewModel.ProgressMaximum);
+            Assert.Equal(5, viewModel.ProgressValue);
         }
 
         [Fact]
@@ -70,12 +76,19 @@ namespace DALTETEC.GARSALIX.Tests.Cleaner
             Thread.Sleep(1000);
 
             // The error handler is queued on the dispatcher; it shows a message box, which needs WPF.
+            Assert.Contains("PresentationFramework", RunQueuedCallbacks().ToString());
+            Assert.Equal(1, viewModel.ProgressMaximum);
+            Assert.Equal(0, viewModel.ProgressValue);
+        }
+
+        /// <summary>
+        /// Runs what the command queued on this thread's dispatcher; returns the exception the first failing callback threw.
+        /// </summary>
+        private static Exception RunQueuedCallbacks()
+        {
             var frame = new DispatcherFrame();
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
-            var error = Record.Exception(() => Dispatcher.PushFrame(frame));
-            Assert.NotNull(error);
-            Assert.Contains("PresentationFramework", error.ToString());
-            Assert.Equal(1, viewModel.ProgressMaximum);
+            return Record.Exception(() => Dispatcher.PushFrame(frame));
         }
 
         [Fact]
