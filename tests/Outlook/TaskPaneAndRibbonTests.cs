@@ -120,11 +120,15 @@ namespace DALTETEC.GARSALIX.Tests.Outlook
             ribbonService.InvalidateNavigationToggleButtons();
             var navigationIds = ribbon.InvalidatedControls.ToList();
             ribbon.InvalidatedControls.Clear();
+            ribbonService.InvalidateGroups();
+            var groupIds = ribbon.InvalidatedControls.ToList();
+            ribbon.InvalidatedControls.Clear();
             ribbonService.InvalidateOptionsButtons();
             ribbonService.InvalidateContactSupportButtons();
 
             Assert.Equal(new[] { "GARSALIXGroup", "GARSALIXNavigationPaneToggleButton", "GARSALIXOptionsButton", "GARSALIXContactSupportButton" }, allIds);
             Assert.Equal(new[] { "GARSALIXNavigationPaneToggleButton" }, navigationIds);
+            Assert.Equal(new[] { "GARSALIXGroup" }, groupIds);
             Assert.Equal(new[] { "GARSALIXOptionsButton", "GARSALIXContactSupportButton" }, ribbon.InvalidatedControls);
             Assert.Same(explorer, application.Explorers.Single().OutlookExplorer);
             Assert.Same(application.Explorers.Single(), application.Explorers.GetExplorerFromContext(explorer));

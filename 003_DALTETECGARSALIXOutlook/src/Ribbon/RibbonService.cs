@@ -65,7 +65,7 @@ namespace DALTETEC.GARSALIX.Outlook.Ribbon
 			{
 				foreach (string controlId in ribbonControlIds)
 				{
-					if (controlId.StartsWith(GroupIdSuffix))
+					if (controlId.EndsWith(GroupIdSuffix))
 					{
 						Invalidate(controlId);
 					}
