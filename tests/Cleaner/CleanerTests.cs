@@ -6,10 +6,7 @@ using System.Windows.Threading;
 using ConfigurationProvider = DALTETEC.GARSALIX.Cleaner.ConfigurationProvider;
 using DALTETEC.GARSALIX.Cleaner.ViewModels;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
-using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
-using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
-using DALTETEC.GARSALIX.Infrastructure.Threading;
 using Xunit;
 
 namespace DALTETEC.GARSALIX.Tests.Cleaner
@@ -21,19 +18,7 @@ namespace DALTETEC.GARSALIX.Tests.Cleaner
     {
         private static IConfigurationService StartConfiguration()
         {
-            // Bootstrapper.Initialize, except that the Cleaner's CompositionProvider also registers the WPF Shell, which
-            // cannot load here: its other registrations are made as it makes them.
-            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
-            var container = new CompositionContainer();
-            container.SetCompositionProviders(new[] { new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider() });
-            container.RegisterType(typeof(IConfigurationProvider), typeof(ConfigurationProvider), CreationPolicy.Singleton);
-            container.RegisterType(typeof(ShellViewModel));
-            ServiceLocator.SetLocatorProvider(() => container);
-            container.RegisterInstance(typeof(IServiceLocator), container);
-
-            var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
-            configurationService.Run();
-            return configurationService;
+            return TestComposition.StartConfiguration(typeof(ConfigurationProvider), typeof(ShellViewModel));
         }
 
         [Fact]

@@ -1,13 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Threading;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
-using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
-using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
 using DALTETEC.GARSALIX.Infrastructure.Serialization;
-using DALTETEC.GARSALIX.Infrastructure.Threading;
 using DALTETEC.GARSALIX.SharePoint.Client.Models;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation.Services;
 using Xunit;
@@ -25,16 +21,7 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
     {
         private static IConfigurationService StartConfiguration()
         {
-            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
-            var container = new CompositionContainer();
-            container.SetCompositionProviders(new[] { new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider() });
-            container.RegisterType(typeof(IConfigurationProvider), typeof(ConfigurationProvider), CreationPolicy.Singleton);
-            ServiceLocator.SetLocatorProvider(() => container);
-            container.RegisterInstance(typeof(IServiceLocator), container);
-
-            var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
-            configurationService.Run();
-            return configurationService;
+            return TestComposition.StartConfiguration(typeof(ConfigurationProvider));
         }
 
         [Fact]

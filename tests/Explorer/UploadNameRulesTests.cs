@@ -1,11 +1,6 @@
 using System.Linq;
 using System.Threading;
-using System.Windows.Threading;
-using DALTETEC.GARSALIX.Infrastructure.Composition;
-using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
-using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
-using DALTETEC.GARSALIX.Infrastructure.Threading;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Models;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services;
@@ -23,16 +18,7 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
     {
         private static IConfigurationService StartConfiguration()
         {
-            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
-            var container = new CompositionContainer();
-            container.SetCompositionProviders(new[] { new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider() });
-            container.RegisterType(typeof(IConfigurationProvider), typeof(ConfigurationProvider), CreationPolicy.Singleton);
-            ServiceLocator.SetLocatorProvider(() => container);
-            container.RegisterInstance(typeof(IServiceLocator), container);
-
-            var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
-            configurationService.Run();
-            return configurationService;
+            return TestComposition.StartConfiguration(typeof(ConfigurationProvider));
         }
 
         private static IUploadItem AddFile(UploadItemCollection items, string fileName)

@@ -1,0 +1,38 @@
+using System;
+using System.Windows.Threading;
+
+using DALTETEC.GARSALIX.Infrastructure.Composition;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
+using DALTETEC.GARSALIX.Infrastructure.Configuration;
+using DALTETEC.GARSALIX.Infrastructure.Threading;
+
+namespace DALTETEC.GARSALIX.Tests
+{
+    /// <summary>
+    /// A part composed as its bootstrapper composes it, up to its WPF registrations, which cannot load under Mono: the
+    /// Infrastructure assembly's provider, the part's configuration provider and the other types its provider registers,
+    /// the container as service locator, then the configuration run.
+    /// </summary>
+    internal static class TestComposition
+    {
+        public static IConfigurationService StartConfiguration(Type configurationProviderType, params Type[] partTypes)
+        {
+            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
+            var container = new CompositionContainer();
+            container.SetCompositionProviders(new[] { new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider() });
+            container.RegisterType(typeof(IConfigurationProvider), configurationProviderType, CreationPolicy.Singleton);
+            foreach (var partType in partTypes)
+            {
+                container.RegisterType(partType);
+            }
+
+            ServiceLocator.SetLocatorProvider(() => container);
+            container.RegisterInstance(typeof(IServiceLocator), container);
+
+            var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
+            configurationService.Run();
+            return configurationService;
+        }
+    }
+}
