@@ -108,6 +108,11 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         this.List = new RecentDocumentsListViewModel(spNavigation, this);
                     }
 
+                    if (this.List != null && this.List.LoadCommand.CanExecute(null))
+                    {
+                        this.List.LoadCommand.Execute(null);
+                    }
+
                     this.UpdateTitle(spNavigation);
                 }
             }
@@ -150,6 +155,11 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         spNavigation.ClientType == Client.Models.SPNavigationElement.ClientTypes.RecentDocuments)
                     {
                         this.List = new RecentDocumentsListViewModel(spNavigation, this);
+                    }
+
+                    if (this.List != null && this.List.LoadCommand.CanExecute(null))
+                    {
+                        this.List.LoadCommand.Execute(null);
                     }
 
                     this.UpdateTitle(spNavigation);

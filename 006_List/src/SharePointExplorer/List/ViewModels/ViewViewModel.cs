@@ -510,7 +510,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
             finally
             {
                 this.IsSuspended = false;
-                CommandManager.InvalidateRequerySuggested();
+                this.InvalidateRequerySuggested();
             }
         }
 
@@ -789,6 +789,14 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
             {
                 this.ColumnAutoSizingRequested(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Asks the views to query the commands again (WPF's CommandManager, apart from the work of the callers).
+        /// </summary>
+        protected void InvalidateRequerySuggested()
+        {
+            CommandManager.InvalidateRequerySuggested();
         }
 
         #endregion

@@ -740,7 +740,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
         private void LoadListAsyncCommandOnExecuted(ISPList spList, ISPViewCollection spViews, ISPView defaultView)
         {
             this.SPList = spList;
-            this.SelectedView = new ViewViewModel(defaultView, this);
+            this.SelectViewCommand.Execute(new ViewViewModel(defaultView, this));
 
             if (spViews != null)
             {
@@ -971,7 +971,13 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                     return;
                 }
 
+                if (this.SelectedView != null)
+                {
+                    this.SelectedView.UnloadCommand.Execute(null);
+                }
+
                 this.SelectedView = targetFolder;
+                this.SelectedView.LoadCommand.Execute(null);
             }
         }
         #endregion

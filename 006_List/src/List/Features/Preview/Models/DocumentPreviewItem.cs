@@ -1,7 +1,7 @@
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Preview.Models
 {
     /// <summary>
-    /// A document shown in the document preview (the preview itself is not implemented by the explorer yet).
+    /// A document shown in the document preview (DocumentPreviewItemViewModel holds it; no caller reads a member of it).
     /// </summary>
     public class DocumentPreviewItem
     {

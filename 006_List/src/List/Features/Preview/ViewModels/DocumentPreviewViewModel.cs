@@ -3,7 +3,7 @@ using DALTETEC.GARSALIX.Infrastructure.MVVM;
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Preview.ViewModels
 {
     /// <summary>
-    /// The view model of the document preview view (the preview itself is not implemented by the explorer yet).
+    /// The view model of the document preview view (DocumentPreview builds it with no arguments; its markup binds no member).
     /// </summary>
     public class DocumentPreviewViewModel : ViewModel
     {

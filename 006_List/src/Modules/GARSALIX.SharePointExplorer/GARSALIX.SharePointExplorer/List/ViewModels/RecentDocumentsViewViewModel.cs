@@ -144,7 +144,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
             {
                 this.IsSuspended = false;
 
-                CommandManager.InvalidateRequerySuggested();
+                this.InvalidateRequerySuggested();
             }
         }
 

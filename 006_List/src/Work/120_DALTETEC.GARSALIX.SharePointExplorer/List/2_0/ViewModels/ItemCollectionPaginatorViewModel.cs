@@ -12,6 +12,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
         {
             this.View = view;
             this.Pages = new ItemsSource<ItemCollectionPage>();
+            this.NextPageCommand = new Command(this.NextPageCommandExecute, this.NextPageCommandCanExecute);
         }
 
         public ViewViewModel View { get; private set; }
@@ -24,6 +25,9 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
             get { return this.Pages.Count > 0 && !String.IsNullOrEmpty(this.Pages[this.Pages.Count - 1].PagePosition); }
         }
 
+        /// <summary>Gets the command that loads the next page after the items loaded so far.</summary>
+        public Command NextPageCommand { get; private set; }
+
         public void AddPage(String itemCount, String nextPagePosition)
         {
             this.Pages.Add(new ItemCollectionPage { ItemCount = itemCount, PagePosition = nextPagePosition });
@@ -34,6 +38,18 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
         {
             this.Pages.Clear();
             this.NotifyPropertyChanged("HasNextPage");
+        }
+
+        private Boolean NextPageCommandCanExecute(Object param)
+        {
+            return this.HasNextPage && !this.View.IsBusy && this.View.LoadItemsCommand.CanExecute(null);
+        }
+
+        private void NextPageCommandExecute(Object param)
+        {
+            // LoadItemsCommand asks for the page after the position of the last page and adds its items to the view's.
+            this.View.IsBusy = true;
+            this.View.LoadItemsCommand.Execute(null);
         }
 
         /// <summary>A loaded page.</summary>
