@@ -335,6 +335,9 @@ namespace SharePointStandIn
             new[] { "_UIVersionString", "Text", "Version" },
             new[] { "File_x0020_Size", "Lookup", "File Size" },
             new[] { "DocIcon", "Computed", "Type" },
+            new[] { "FileSizeDisplay", "Computed", "File Size" },
+            new[] { "LinkTitle", "Computed", "Title" },
+            new[] { "LinkFilename", "Computed", "Name" },
         };
 
         public static SiteModel Load(string seedXml)
