@@ -178,10 +178,14 @@ namespace DALTETEC.GARSALIX.SharePointExplorer
             compositionContainer.RegisterType(typeof(SaveToViewModel));
             compositionContainer.RegisterType(typeof(MoveToView));
             compositionContainer.RegisterType(typeof(MoveToViewModel));
+            compositionContainer.RegisterType(typeof(Navigation.Views.Flyouts.NewLinkFlyout));
+            compositionContainer.RegisterType(typeof(RenameLinkFlyoutViewModel));
 
             compositionContainer.RegisterType(typeof(ITaskPaneShell), typeof(TaskPaneShell), CreationPolicy.Singleton);
             compositionContainer.RegisterType(typeof(TaskPaneShellContextPanel));
             compositionContainer.RegisterType(typeof(ShellView));
+            compositionContainer.RegisterType(typeof(SitesView));
+            compositionContainer.RegisterType(typeof(FavoritesView));
             compositionContainer.RegisterType(typeof(ActivationView));
             compositionContainer.RegisterType(typeof(Shell.ProgressView));
 
@@ -196,6 +200,11 @@ namespace DALTETEC.GARSALIX.SharePointExplorer
             compositionContainer.RegisterType(typeof(HelpView));
 
             // resources
+            Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary
+            {
+                Source = new Uri("pack://application:,,,/DALTETEC.GARSALIX.SharePointExplorer;component/Assets/Resources/Strings.xaml")
+            });
+
             var iconsResourceDictionary = new ResourceDictionary
             {
                 Source = new Uri("pack://application:,,,/DALTETEC.GARSALIX.SharePointExplorer;component/Assets/Icons.xaml")

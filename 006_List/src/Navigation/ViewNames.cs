@@ -14,5 +14,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation
         public static readonly String ExtendToMailLibraryView = typeof(ExtendToMailLibraryView).FullName;
         public static readonly String SaveToView = typeof(SaveToView).FullName;
         public static readonly String MoveToView = typeof(MoveToView).FullName;
+        public static readonly String ErrorView = typeof(ErrorView).FullName;
+        public static readonly String RenameLinkView = typeof(Views.Flyouts.NewLinkFlyout).FullName;
     }
 }

@@ -47,7 +47,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer
 
       this.Splash = typeof(ProgressView);
 
-      this.Shell = typeof(NavigationView);
+      this.Shell = typeof(ShellView);
 
       this.Error = typeof(ActivationView);
 

@@ -467,7 +467,9 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
 
                 case nameof(SPNavigationElementType.Link):
                     {
-                        element.Type = SPNavigationElementType.Link;
+                        // the followed sites and recent documents links are the nodes the explorer expands and opens under these types
+                        element.Type = sxNode.ClientType == SPNavigationElement.ClientTypes.Followed ? SPNavigationElementType.Follows
+                            : sxNode.ClientType == SPNavigationElement.ClientTypes.RecentDocuments ? SPNavigationElementType.AllItems : SPNavigationElementType.Link;
                         break;
                     }
 

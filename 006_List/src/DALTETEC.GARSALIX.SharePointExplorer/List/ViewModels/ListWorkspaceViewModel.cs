@@ -96,13 +96,13 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         this.List = null;
                     }
 
-                    if (spNavigation.Type == Client.Models.SPNavigationElementType.Library ||
+                    if (spNavigation.Type == Client.Models.SPNavigationElementType.Folder ||
                         spNavigation.Type == Client.Models.SPNavigationElementType.List)
                     {
                         this.List = new ListViewModel(spNavigation, this);
                     }
                     else if (
-                        spNavigation.Type == Client.Models.SPNavigationElementType.ArtificialGroup &&
+                        spNavigation.Type == Client.Models.SPNavigationElementType.AllItems &&
                         spNavigation.ClientType == Client.Models.SPNavigationElement.ClientTypes.RecentDocuments)
                     {
                         this.List = new RecentDocumentsListViewModel(spNavigation, this);
@@ -140,13 +140,13 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         this.List = null;
                     }
                     
-                    if (spNavigation.Type == Client.Models.SPNavigationElementType.Library ||
+                    if (spNavigation.Type == Client.Models.SPNavigationElementType.Folder ||
                         spNavigation.Type == Client.Models.SPNavigationElementType.List)
                     {
                         this.List = new ListViewModel(spNavigation, this);
                     }
                     else if (
-                        spNavigation.Type == Client.Models.SPNavigationElementType.ArtificialGroup &&
+                        spNavigation.Type == Client.Models.SPNavigationElementType.AllItems &&
                         spNavigation.ClientType == Client.Models.SPNavigationElement.ClientTypes.RecentDocuments)
                     {
                         this.List = new RecentDocumentsListViewModel(spNavigation, this);

@@ -175,6 +175,32 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
 
         private void SaveSiteToCacheCommandExecute(object param)
         {
+            try
+            {
+                if (string.IsNullOrWhiteSpace(this.LinkTitle))
+                {
+                    this.HasError = true;
+                    this.NotifyPropertyChanged("LinkTitle");
+                    return;
+                }
+
+                this.NavigationItem.Title = this.LinkTitle;
+                this.NavigationItem.SPNavigationElement.DisplayName = this.LinkTitle;
+
+                if (this.NavigationCacheService.SaveCommand.CanExecute(null))
+                {
+                    this.NavigationCacheService.SaveCommand.Execute(null);
+                }
+
+                if (this.CloseCommand.CanExecute(null))
+                {
+                    this.CloseCommand.Execute(null);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Current.Log(ex.ToString(), Category.Exception, Priority.High);
+            }
         }
         #endregion SaveSiteToCacheCommand
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -65,6 +66,18 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Views
             catch (Exception ex)
             {
                 Logger.Current.Log(ex.ToString(), Category.Exception, Priority.High);
+            }
+        }
+
+        /// <summary>
+        /// Shows the rename dialog for the selected link.
+        /// </summary>
+        private void RenameMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            var parameters = new List<object> { ViewNames.RenameLinkView, this.ViewModel.SelectedItem };
+            if (this.ViewModel.ShowDialogCommand.CanExecute(parameters))
+            {
+                this.ViewModel.ShowDialogCommand.Execute(parameters);
             }
         }
 

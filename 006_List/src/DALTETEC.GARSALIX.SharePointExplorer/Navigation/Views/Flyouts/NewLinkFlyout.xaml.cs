@@ -12,7 +12,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Views.Flyouts
         /// <summary>
         /// Initializes a new instance of the <see cref="NewLinkFlyout"/> class. 
         /// </summary>
-        public NewLinkFlyout(NewLinkFlyoutViewModel viewModel)
+        public NewLinkFlyout(RenameLinkFlyoutViewModel viewModel)
         {
             ViewModel = viewModel;
             this.DataContext = ViewModel;
@@ -23,7 +23,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Views.Flyouts
         /// <summary>
         /// Gets the view model.
         /// </summary>
-        public NewLinkFlyoutViewModel ViewModel { get; private set; }
+        public RenameLinkFlyoutViewModel ViewModel { get; private set; }
         #endregion
     }
 }

@@ -671,8 +671,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
                 {
                     switch (navigationElement.Type)
                     {
-                        case SPNavigationElementType.Link:
-                        case SPNavigationElementType.RecycleBin:
+                        case SPNavigationElementType.List:
+                        case SPNavigationElementType.Folder:
                             return true;
                         case SPNavigationElementType.AllItems:
                             if (navigationElement.ClientType == SPNavigationElement.ClientTypes.RecentDocuments)
@@ -703,8 +703,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
 
             switch (navigationItemViewModel.SPNavigationElement.Type)
             {
-                case SPNavigationElementType.Link:
-                case SPNavigationElementType.RecycleBin:
+                case SPNavigationElementType.List:
+                case SPNavigationElementType.Folder:
                     var service = ServiceLocator.Current.GetInstance<IListWorkspaceService>();
                     service.OpenWorkspace(navigationItemViewModel.SPNavigationElement, null, false);
                     break;
@@ -734,8 +734,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
                 {
                     if (navigationItemViewModel.SPNavigationElement != null)
                     {
-                        if (navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.Link ||
-                            navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.RecycleBin ||
+                        if (navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.List ||
+                            navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.Folder ||
                             (
                                 navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.AllItems
                                 &&
@@ -768,8 +768,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
             {
                 if (navigationItemViewModel.SPNavigationElement != null)
                 {
-                    if (navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.Link ||
-                            navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.RecycleBin ||
+                    if (navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.List ||
+                            navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.Folder ||
                             (
                                 navigationItemViewModel.SPNavigationElement.Type == SPNavigationElementType.AllItems
                                 &&
@@ -850,6 +850,13 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
         /// <param name="param">Command parameter</param>
         private void OpenItemFromHeaderCommandExecute(object param)
         {
+            // the tree's double-click hands the item with the clicked element
+            IList<object> multiParams = param as IList<object>;
+            if (multiParams != null && multiParams.Count > 0)
+            {
+                param = multiParams[0];
+            }
+
             if (OpenItemCommand.CanExecute(param))
             {
                 OpenItemCommand.Execute(param);
@@ -1152,8 +1159,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
                     var ivm = ViewItems[i] as NavigationItemViewModel;
                     if (ivm != null && ivm.SPNavigationElement != null)
                     {
-                        if (ivm.SPNavigationElement.Type == SPNavigationElementType.Link ||
-                            ivm.SPNavigationElement.Type == SPNavigationElementType.RecycleBin)
+                        if (ivm.SPNavigationElement.Type == SPNavigationElementType.List ||
+                            ivm.SPNavigationElement.Type == SPNavigationElementType.Folder)
                         {
                             if (ivm.SPNavigationElement.WebServiceContract.ServiceUrl.Equals(e.SPNavigation.WebServiceContract.ServiceUrl, StringComparison.InvariantCultureIgnoreCase) &&
                                 ivm.SPNavigationElement.Url.Equals(e.SPNavigation.Url, StringComparison.InvariantCultureIgnoreCase))
@@ -1164,7 +1171,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
                                 }
                             }
                         }
-                        else if (ivm.SPNavigationElement.Type == SPNavigationElementType.Site)
+                        else if (ivm.SPNavigationElement.Type == SPNavigationElementType.Web)
                         {
                             if (ivm.SPNavigationElement.WebServiceContract.ServiceUrl.Equals(e.SPNavigation.WebServiceContract.ServiceUrl, StringComparison.InvariantCultureIgnoreCase) &&
                                 ivm.SPNavigationElement.Url.Equals(e.SPNavigation.Url, StringComparison.InvariantCultureIgnoreCase))

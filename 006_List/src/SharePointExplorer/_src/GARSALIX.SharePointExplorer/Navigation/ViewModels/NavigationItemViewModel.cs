@@ -271,6 +271,12 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
                     this.NavigationItem.CanExpand = false;
                 }
 
+                // Tell the user that the node could not be expanded
+                if (this.NavigationItem.Navigation.ShowDialogCommand.CanExecute(ViewNames.ErrorView))
+                {
+                    this.NavigationItem.Navigation.ShowDialogCommand.Execute(ViewNames.ErrorView);
+                }
+
                 // Execute next task in the queue if it's exists
                 this.ExecuteNext();
             }
