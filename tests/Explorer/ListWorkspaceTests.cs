@@ -340,7 +340,7 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
                 var workspace = ServiceLocator.Current.GetInstance<ListWorkspaceViewModel>();
                 var node = new SPNavigationElement
                 {
-                    Type = SPNavigationElementType.ArtificialGroup,
+                    Type = SPNavigationElementType.AllItems,
                     ClientType = SPNavigationElement.ClientTypes.RecentDocuments,
                     DisplayName = "Recent documents",
                     Url = server.Url,
