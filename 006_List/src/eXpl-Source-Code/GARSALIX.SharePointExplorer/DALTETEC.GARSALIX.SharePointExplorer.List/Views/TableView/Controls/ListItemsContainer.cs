@@ -57,6 +57,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
         {
             this.Loaded += new RoutedEventHandler(ListItemsContainer_Loaded);
             this.Unloaded += new RoutedEventHandler(ListItemsContainer_Unloaded);
+            this.DataContextChanged += new DependencyPropertyChangedEventHandler(ListItemsContainer_DataContextChanged);
         }
 
         #endregion
@@ -152,6 +153,22 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
             this.PreviewDragOver += new DragEventHandler(NavigationTree_PreviewDragOver);
             this.PreviewDragLeave += new DragEventHandler(NavigationTree_PreviewDragLeave);
             this.PreviewDrop += new DragEventHandler(NavigationTree_PreviewDrop);
+        }
+
+        /// <summary>
+        /// The workspace keeps this container when another view of the list is selected and only hands it the new view.
+        /// </summary>
+        private void ListItemsContainer_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (this.IsLoaded)
+            {
+                this.ViewModel = this.DataContext as ViewViewModel;
+
+                if (CachedContextMenu != null)
+                {
+                    CachedContextMenu.DataContext = this.DataContext;
+                }
+            }
         }
 
         private void ListItemsContainer_Unloaded(object sender, RoutedEventArgs e)
