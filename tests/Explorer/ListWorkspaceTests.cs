@@ -191,6 +191,12 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
                 Assert.IsType<ContactLookupField>(view.Fields.Single(f => f.InternalName == "Contacts").SPField);
                 Assert.Equal(new List<string> { "Contoso", "Fabrikam" }, agenda["Contacts"]);
 
+                // "Select all" selects every item, and clears the selection when there is one.
+                view.SelectAllItemsCommand.Execute(null);
+                Assert.Equal(4, view.GetSelectedItems().Count);
+                view.SelectAllItemsCommand.Execute(null);
+                Assert.Empty(view.Selection);
+
                 // Another view chosen: the previous one is unloaded, the chosen one loads its own fields and items.
                 var byCategory = list.Views.Single(v => v.Title == "By Category");
                 list.SelectViewCommand.Execute(byCategory);
