@@ -21,7 +21,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
         /// <summary>Gets or sets the cookies sent and received (authentication cookies).</summary>
         public CookieContainer CookieContainer { get; set; }
 
-        /// <summary>Gets or sets a value indicating whether the Windows credentials of the user are sent.</summary>
+        /// <summary>Gets or sets a value indicating whether the Windows credentials of the user are sent when the request carries no other credentials.</summary>
         public bool UseDefaultCredentials { get; set; }
 
         /// <summary>Gets or sets a value indicating whether the authorization header is sent with the first request.</summary>
@@ -52,7 +52,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
                 request.CookieContainer = this.CookieContainer;
             }
 
-            if (this.UseDefaultCredentials)
+            if (this.UseDefaultCredentials && request.Credentials == null)
             {
                 request.UseDefaultCredentials = true;
             }

@@ -217,9 +217,6 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Management
                         if (hasCustomWebServiceCredentials)
                             maxLoopCount = 2;
 
-                        if (requestSystemCredentials && usePromptCredentialsCall)
-                            maxLoopCount = 1;
-
                         while (retval == null)
                         {
                             cancellationToken.ThrowIfCancellationRequested();

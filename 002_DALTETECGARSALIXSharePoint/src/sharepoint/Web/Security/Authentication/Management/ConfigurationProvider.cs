@@ -17,11 +17,11 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Management
         {
             get
             {
-                return this.ConfigurationService.Get<bool>("Web.Security.Authentication.UseBrowserAuthenticationWheneverIsPossible");
+                return this.ConfigurationService.GetConfigurationProvider<DALTETEC.GARSALIX.SharePoint.ConfigurationProvider>().WebSecurityAuthenticationUseBrowserAuthenticationWheneverIsPossible;
             }
             set
             {
-                this.ConfigurationService.Set<bool>("Web.Security.Authentication.UseBrowserAuthenticationWheneverIsPossible", value);
+                this.ConfigurationService.GetConfigurationProvider<DALTETEC.GARSALIX.SharePoint.ConfigurationProvider>().WebSecurityAuthenticationUseBrowserAuthenticationWheneverIsPossible = value;
             }
         }
 
