@@ -69,6 +69,24 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
         }
 
         [Fact]
+        public void Contract_credentials_sign_in_through_the_forms_login_and_a_wrong_password_is_refused()
+        {
+            Compose();
+            var locator = ServiceLocator.Current.GetInstance<IWebServiceLocator>();
+
+            using (var server = SharePointStandInHost.Start(FormsSite))
+            {
+                // As WebServiceProvider.GetService asks for the Lists service of the licence path.
+                var lists = locator.GetService<Lists>(ContractWithCredentials(server.Url, "alice", "secret"), CancellationToken.None, true, false);
+                Assert.NotNull(lists.CookieContainer.GetCookies(new Uri(server.Url))["FedAuth"]);
+
+                var refused = Record.Exception(() => { locator.GetService<Lists>(ContractWithCredentials(server.Url, "alice", "wrong"), CancellationToken.None, true, false); });
+                Assert.IsType<UnauthorizedAccessException>(refused);
+                Assert.Contains(this.log.Entries, entry => entry.Contains("PasswordNotMatch"));
+            }
+        }
+
+        [Fact]
         public void Typed_credentials_stay_on_the_request_that_asked_for_default_credentials()
         {
             Compose();
