@@ -101,7 +101,7 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
                 context.Credentials = typed;
                 context.ExecutingWebRequest += (sender, e) => sent = e.WebRequestExecutor.WebRequest.Credentials;
                 context.Load(context.Web, w => w.Id);
-                Record.Exception(() => context.ExecuteQuery());
+                context.ExecuteQuery();
             }
 
             Assert.Same(typed, sent);
