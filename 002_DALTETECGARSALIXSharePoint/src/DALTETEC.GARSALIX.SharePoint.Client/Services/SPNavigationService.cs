@@ -275,7 +275,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
 
             try
             {
-                string hostUrl = uri.Scheme + Uri.SchemeDelimiter + uri.Host;
+                string hostUrl = uri.GetLeftPart(UriPartial.Authority);
 
                 bool isSpSite = this.DataService.IsSharePointWeb(new WebServiceContract(hostUrl), hostUrl, cancellationToken);
 
