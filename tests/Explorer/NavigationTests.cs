@@ -192,6 +192,7 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
                 Assert.Null(navigation.DialogName);
 
                 var group = navigation.RootItem.SubItems.OfType<NavigationItemGroupViewModel>().Single();
+                group.IsExpanded = true;
                 var site = Expand(navigation, Child(group, "Contoso"));
                 Assert.Equal(SPNavigationElementType.Web, site.SPNavigationElement.Type);
                 Assert.Equal(server.Url, site.SPNavigationElement.Url.TrimEnd('/'));
@@ -210,6 +211,10 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
                 navigation.OpenItemInNewWindowCommand.Execute(library);
                 Assert.Equal(new[] { list.SPNavigationElement, folder.SPNavigationElement, library.SPNavigationElement }, workspaces.Opened.ToArray());
                 Assert.False(navigation.OpenItemCommand.CanExecute(site));
+
+                // A list changed in its workspace (its dialogs notify the change): its node in the tree is populated again.
+                ServiceLocator.Current.GetInstance<INavigationChangeNotificationService>().NotifyChange(library.SPNavigationElement);
+                RunDispatcherUntil(() => library.IsPopulatedOnDemand && library.SubItems.Count == 2 && !library.SubItems.Contains(folder));
 
                 // The workspace makes a list of the opened list or folder.
                 var workspace = new ListWorkspaceViewModel();
