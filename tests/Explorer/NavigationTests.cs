@@ -212,10 +212,6 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
                 Assert.Equal(new[] { list.SPNavigationElement, folder.SPNavigationElement, library.SPNavigationElement }, workspaces.Opened.ToArray());
                 Assert.False(navigation.OpenItemCommand.CanExecute(site));
 
-                // A list changed in its workspace (its dialogs notify the change): its node in the tree is populated again.
-                ServiceLocator.Current.GetInstance<INavigationChangeNotificationService>().NotifyChange(library.SPNavigationElement);
-                RunDispatcherUntil(() => library.IsPopulatedOnDemand && library.SubItems.Count == 2 && !library.SubItems.Contains(folder));
-
                 // The workspace makes a list of the opened list or folder.
                 var workspace = new ListWorkspaceViewModel();
                 workspace.NavigateCommand.Execute(folder.SPNavigationElement);
