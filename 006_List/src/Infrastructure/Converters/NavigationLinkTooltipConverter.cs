@@ -32,8 +32,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
                     {
                         switch (navigationElement.Type)
                         {
-                            case SPNavigationElementType.OtherNavigationElement:
-                            case SPNavigationElementType.AudioLibrary:
+                            case SPNavigationElementType.Link:
+                            case SPNavigationElementType.AllItems:
                             case SPNavigationElementType.PictureLibrary:
                                 {
                                     if (navigationElement.ClientType == SPNavigationElement.ClientTypes.RecentDocuments)
@@ -47,7 +47,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
                                 }
 
                             case SPNavigationElementType.List:
-                            case SPNavigationElementType.Workspace:
+                            case SPNavigationElementType.Folder:
                                 {
                                     return Application.Current.FindResource("sharepointexplorer_navigation_open");
                                 }

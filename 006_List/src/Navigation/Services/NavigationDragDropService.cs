@@ -18,7 +18,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Services
 
         public DragDropEffects DragOver(DALTETEC.GARSALIX.SharePoint.Client.ISPNavigationElement spNavigation, DataObject dataObject)
         {
-            if (spNavigation.Type == SPNavigationElementType.List || spNavigation.Type == SPNavigationElementType.Library)
+            if (spNavigation.Type == SPNavigationElementType.List || spNavigation.Type == SPNavigationElementType.Folder)
                 return this.ListDragDropService.DragOver(spNavigation, dataObject);
             else
                 return DragDropEffects.None;
@@ -26,7 +26,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Services
 
         public void Drop(DALTETEC.GARSALIX.SharePoint.Client.ISPNavigationElement spNavigation, DataObject dataObject, FrameworkElement originalSource)
         {
-            if (spNavigation.Type == SPNavigationElementType.List || spNavigation.Type == SPNavigationElementType.Library)
+            if (spNavigation.Type == SPNavigationElementType.List || spNavigation.Type == SPNavigationElementType.Folder)
             {
                 ListDragDropService.Drop(spNavigation, dataObject, originalSource);
             }

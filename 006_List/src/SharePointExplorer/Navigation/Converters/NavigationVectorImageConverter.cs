@@ -25,7 +25,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
           {
             switch (navigationItemViewModel.SPNavigationElement.Type)
             {
-              case SPNavigationElementType.Subsite:
+              case SPNavigationElementType.GROUP:
                 resourceKey = GetResourceKeyForNavigationGroup(navigationItemViewModel);
                 break;
 
@@ -33,7 +33,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
                 resourceKey = GetResourceKeyForFolderNavigation(navigationItemViewModel);
                 break;
                               
-              case SPNavigationElementType.PageLink:
+              case SPNavigationElementType.Link:
                 resourceKey = GetResourceKeyeForLinkNavigation(navigationItemViewModel);
                 break;
                             
@@ -45,7 +45,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
                 resourceKey = null;
                 break;
               
-              case SPNavigationElementType.Heading:
+              case SPNavigationElementType.Follows:
+              case SPNavigationElementType.AllItems:
                 resourceKey = GetResourceKeyeForLinkNavigation(navigationItemViewModel);
                 break;
               
@@ -53,7 +54,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
                 resourceKey = null;
                 break;
               
-              case SPNavigationElementType.SharepointSite:
+              case SPNavigationElementType.Web:
                 resourceKey = GetResourceKeyForWebNavigation(navigationItemViewModel);
                 break;
                               
