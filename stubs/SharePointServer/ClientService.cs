@@ -53,43 +53,99 @@ namespace SharePointStandIn
         }
 
         /// <summary>The site's objects as CSOM names them.</summary>
-        private sealed class RequestContext { }
+        private sealed class RequestContext
+        {
+        }
 
-        private sealed class Lists { public WebModel Web; }
+        private sealed class Lists
+        {
+            public WebModel Web { get; set; }
+        }
 
-        private sealed class Webs { public List<WebModel> Items; }
+        private sealed class Webs
+        {
+            public List<WebModel> Items { get; set; }
+        }
 
-        private sealed class Fields { public ListModel List; }
+        private sealed class Fields
+        {
+            public ListModel List { get; set; }
+        }
 
-        private sealed class FieldObject { public ListModel List; public XElement Schema; }
+        private sealed class FieldObject
+        {
+            public ListModel List { get; set; }
 
-        private sealed class Views { public ListModel List; }
+            public XElement Schema { get; set; }
+        }
 
-        private sealed class ViewObject { public ListModel List; public XElement Schema; }
+        private sealed class Views
+        {
+            public ListModel List { get; set; }
+        }
 
-        private sealed class FolderObject { public ListModel List; public string Url; public ItemModel Item; }
+        private sealed class ViewObject
+        {
+            public ListModel List { get; set; }
 
-        private sealed class Folders { public List<FolderObject> Items; }
+            public XElement Schema { get; set; }
+        }
 
-        private sealed class ItemObject { public ListModel List; public ItemModel Item; }
+        private sealed class FolderObject
+        {
+            public ListModel List { get; set; }
 
-        private sealed class Items { public List<ItemObject> Rows; }
+            public string Url { get; set; }
 
-        private sealed class UserObject { }
+            public ItemModel Item { get; set; }
+        }
 
-        private sealed class Regional { }
+        private sealed class Folders
+        {
+            public List<FolderObject> Items { get; set; }
+        }
 
-        private sealed class TimeZoneObject { }
+        private sealed class ItemObject
+        {
+            public ListModel List { get; set; }
 
-        private sealed class Navigation { public WebModel Web; }
+            public ItemModel Item { get; set; }
+        }
 
-        private sealed class NavNodes { public IEnumerable<XElement> Nodes; }
+        private sealed class UserObject
+        {
+        }
 
-        private sealed class NavNode { public XElement Node; }
+        private sealed class Regional
+        {
+        }
 
-        private sealed class SearchExecutor { }
+        private sealed class TimeZoneObject
+        {
+        }
 
-        private sealed class FollowingManager { }
+        private sealed class Navigation
+        {
+            public WebModel Web { get; set; }
+        }
+
+        private sealed class NavNodes
+        {
+            public IEnumerable<XElement> Nodes { get; set; }
+        }
+
+        private sealed class NavNode
+        {
+            public XElement Node { get; set; }
+        }
+
+        private sealed class SearchExecutor
+        {
+        }
+
+        private sealed class FollowingManager
+        {
+        }
 
         private sealed class Context
         {
@@ -509,13 +565,38 @@ namespace SharePointStandIn
 
             private IEnumerable Children(object target)
             {
-                if (target is Lists) return ((Lists)target).Web.Lists;
-                if (target is Webs) return ((Webs)target).Items;
-                if (target is Fields) return ((Fields)target).List.Fields.Select(f => new FieldObject { List = ((Fields)target).List, Schema = f }).ToList();
-                if (target is Views) return ((Views)target).List.Views.Select(v => new ViewObject { List = ((Views)target).List, Schema = v }).ToList();
-                if (target is Folders) return ((Folders)target).Items;
-                if (target is Items) return ((Items)target).Rows;
-                if (target is NavNodes) return ((NavNodes)target).Nodes.Select(n => new NavNode { Node = n }).ToList();
+                Fields fields = target as Fields;
+                Views views = target as Views;
+                if (target is Lists)
+                {
+                    return ((Lists)target).Web.Lists;
+                }
+
+                if (target is Webs)
+                {
+                    return ((Webs)target).Items;
+                }
+
+                if (fields != null)
+                {
+                    return fields.List.Fields.Select(f => new FieldObject { List = fields.List, Schema = f }).ToList();
+                }
+
+                if (views != null)
+                {
+                    return views.List.Views.Select(v => new ViewObject { List = views.List, Schema = v }).ToList();
+                }
+
+                if (target is Folders)
+                {
+                    return ((Folders)target).Items;
+                }
+
+                if (target is NavNodes)
+                {
+                    return ((NavNodes)target).Nodes.Select(n => new NavNode { Node = n }).ToList();
+                }
+
                 return null;
             }
 
