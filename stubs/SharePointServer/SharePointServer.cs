@@ -128,6 +128,7 @@ namespace SharePointStandIn
             string path = Uri.UnescapeDataString(request.Url.AbsolutePath);
             string lower = path.ToLowerInvariant();
             byte[] body = ReadBody(request);
+            string text = Encoding.UTF8.GetString(body).TrimStart('\uFEFF');
 
             if (request.HttpMethod == "OPTIONS")
             {
@@ -138,7 +139,7 @@ namespace SharePointStandIn
 
             if (lower.EndsWith("/_vti_bin/authentication.asmx"))
             {
-                return this.Login(Encoding.UTF8.GetString(body));
+                return this.Login(text);
             }
 
             if (!this.IsSignedIn(request))
@@ -154,7 +155,6 @@ namespace SharePointStandIn
             {
                 web = this.Site.FindWeb(path.Substring(0, vtiBin)) ?? this.Site.RootWeb;
                 string service = lower.Substring(vtiBin + "/_vti_bin/".Length);
-                string text = Encoding.UTF8.GetString(body);
                 switch (service)
                 {
                     case "sites.asmx":

@@ -102,6 +102,8 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
 
             var folders = this.Navigation.LoadListOrFolderElementChildren(children.First(), false, new List<string>(), CancellationToken.None);
             Assert.Equal(new[] { "Plans", "Reports" }, folders.Select(f => f.DisplayName).OrderBy(n => n).ToArray());
+            var plans = this.Navigation.LoadListOrFolderElementChildren(folders.Single(f => f.DisplayName == "Plans"), false, new List<string>(), CancellationToken.None);
+            Assert.Equal(new[] { "Old" }, plans.Select(f => f.DisplayName).ToArray());
             Assert.True(this.Navigation.ListHasFolders(children.First(), CancellationToken.None));
         }
 
