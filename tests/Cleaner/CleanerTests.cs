@@ -7,6 +7,7 @@ using ConfigurationProvider = DALTETEC.GARSALIX.Cleaner.ConfigurationProvider;
 using DALTETEC.GARSALIX.Cleaner.ViewModels;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
+using DALTETEC.GARSALIX.Infrastructure.IO;
 using Xunit;
 
 namespace DALTETEC.GARSALIX.Tests.Cleaner
@@ -48,22 +49,22 @@ namespace DALTETEC.GARSALIX.Tests.Cleaner
         }
 
         [Fact]
-        public void Missing_temp_folder_takes_the_error_path()
+        public void Missing_temp_folder_ends_as_an_empty_folder()
         {
             var configurationService = StartConfiguration();
-            if (Directory.Exists(configurationService.TempPath))
+            if (Directory.Exists(TempFolderHelper.GetTempRootFolderPath()))
             {
-                Directory.Delete(configurationService.TempPath, true);
+                Directory.Delete(TempFolderHelper.GetTempRootFolderPath(), true);
             }
 
             var viewModel = ServiceLocator.Current.GetInstance<ShellViewModel>();
             viewModel.CleanCommand.Execute(null);
             Thread.Sleep(1000);
 
-            // The error handler is queued on the dispatcher; it shows a message box, which needs WPF.
+            // The job counts nothing to delete and completes; completion shuts the application down, which needs WPF.
             Assert.Contains("PresentationFramework", RunQueuedCallbacks().ToString());
-            Assert.Equal(1, viewModel.ProgressMaximum);
-            Assert.Equal(0, viewModel.ProgressValue);
+            Assert.Equal(0, viewModel.ProgressMaximum);
+            Assert.Empty(Directory.GetFileSystemEntries(configurationService.TempPath));
         }
 
         /// <summary>

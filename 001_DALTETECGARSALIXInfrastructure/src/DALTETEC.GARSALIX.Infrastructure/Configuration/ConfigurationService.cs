@@ -32,7 +32,12 @@ namespace DALTETEC.GARSALIX.Infrastructure.Configuration
         /// <see cref="IConfigurationService"/>
         public string TempPath
         {
-            get { return TempFolderHelper.GetTempRootFolderPath(); }
+            get
+            {
+                var path = TempFolderHelper.GetTempRootFolderPath();
+                Directory.CreateDirectory(path);
+                return path;
+            }
         }
 
         /// <see cref="IConfigurationService"/>

@@ -6,6 +6,7 @@ namespace DALTETEC.GARSALIX.Outlook.Diagnostics.ViewModels
 {
 	public class ErrorReportWindowViewModel : ViewModel
 	{
+		private string errorReport;
 		public ErrorReportWindowViewModel(IConfigurationService configurationService)
 		{
 			this.ConfigurationService = configurationService;
@@ -24,8 +25,18 @@ namespace DALTETEC.GARSALIX.Outlook.Diagnostics.ViewModels
 		}
 		public string ErrorReport
 		{
-			get;
-			set;
+			get
+			{
+				return this.errorReport;
+			}
+			set
+			{
+				if (this.errorReport != value)
+				{
+					this.errorReport = value;
+					NotifyPropertyChanged("ErrorReport");
+				}
+			}
 		}
 		public Command SendErrorReportCommand
 		{

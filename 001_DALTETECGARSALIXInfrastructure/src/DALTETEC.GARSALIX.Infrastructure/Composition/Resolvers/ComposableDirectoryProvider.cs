@@ -7,13 +7,13 @@ using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
 namespace DALTETEC.GARSALIX.Infrastructure.Composition.Resolvers
 {
     /// <summary>
-    /// Gathers the composition providers of the assemblies in a directory.
+    /// Gathers the composition providers of the assemblies (libraries and programs) in a directory.
     /// </summary>
     public class ComposableDirectoryProvider
     {
         public ComposableDirectoryProvider(string directoryPath)
         {
-            Files = Directory.GetFiles(directoryPath, "*.dll").ToList();
+            Files = Directory.GetFiles(directoryPath, "*.dll").Concat(Directory.GetFiles(directoryPath, "*.exe")).ToList();
         }
 
         /// <summary> Gets the assembly files to compose; callers may remove some. </summary>

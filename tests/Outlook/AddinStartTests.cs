@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Threading;
+
+using DALTETEC.GARSALIX.Infrastructure.Composition;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Resolvers;
+using DALTETEC.GARSALIX.Infrastructure.Threading;
+using DALTETEC.GARSALIX.Outlook;
+using DALTETEC.GARSALIX.Outlook.Ribbon;
+using DALTETEC.GARSALIX.Outlook.Settings.Pages.Info.ViewModels;
+using DALTETEC.GARSALIX.Outlook.Settings.Pages.Privacy.ViewModels;
+using Extensibility;
+using OutlookHost;
+using Xunit;
+
+namespace DALTETEC.GARSALIX.Tests.Outlook
+{
+    /// <summary>
+    /// The add-in's start as Outlook drives it, and the settings pages its composition serves, up to the WPF-only steps.
+    /// </summary>
+    public class AddinStartTests
+    {
+        [Fact]
+        public void Outlook_builds_the_addin_through_its_com_class_and_the_ribbon_reaches_the_ribbon_service()
+        {
+            var outlook = new OutlookApplication("15.0.0.0");
+            var explorer = outlook.OpenExplorers.Open(null);
+            var connect = new Connect();
+            Array custom = new object[0];
+
+            // The dispatcher is set first; the WPF application that follows cannot be created under Mono.
+            var noWpf = Record.Exception(() => connect.OnConnection(outlook, ext_ConnectMode.ext_cm_Startup, null, ref custom));
+            Assert.Contains("PresentationFramework", noWpf.Message);
+            Assert.Same(Dispatcher.CurrentDispatcher, DispatcherHelper.CurrentDispatcher);
+            Assert.Null(connect.Addin);
+
+            connect.CTPFactoryAvailable(new OfficeTaskPaneFactory());
+            var addin = connect.Addin;
+            Assert.Equal(AddinConnectMode.Startup, addin.ConnectMode);
+            Assert.Same(outlook, addin.Application.OutlookApplication);
+            Assert.Same(Dispatcher.CurrentDispatcher, addin.CurrentDispatcher);
+            Assert.Same(addin.Application.Explorers.Single(), addin.Application.Explorers.GetExplorerFromContext(explorer));
+            Assert.Equal(15, addin.OfficeThemeManager.OfficeVersion.Major);
+
+            // Only the explorer has a ribbon; RibbonService reads its XML by pack URI, which needs WPF.
+            Assert.Null(connect.GetCustomUI("Microsoft.Outlook.Mail.Read"));
+            var ribbonXmlRead = Record.Exception(() => connect.GetCustomUI("Microsoft.Outlook.Explorer"));
+            Assert.Contains("RibbonService.GetRibbonXml", ribbonXmlRead.StackTrace);
+
+            var ribbon = new OfficeRibbon();
+            connect.OnLoad(ribbon);
+            Assert.Same(ribbon, ((RibbonService)addin.Application.RibbonService).Ribbon);
+            Assert.False(connect.GetEnabled(new OfficeRibbonControl("GARSALIXOptionsButton", explorer)));
+
+            // Disconnection reaches Addin.Shutdown, which shuts the WPF application down.
+            var shutdown = Record.Exception(() => connect.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom));
+            Assert.Contains("PresentationFramework", shutdown.Message);
+        }
+
+        [Fact]
+        public void Addin_folder_gives_the_composition_provider_of_every_part_the_cleaner_included()
+        {
+            var folder = Path.GetDirectoryName(new Uri(typeof(Addin).Assembly.CodeBase).LocalPath);
+
+            var providers = new ComposableDirectoryProvider(folder).GetComposableAssemblyProviders();
+
+            Assert.Equal(
+                new[] { "DALTETEC.GARSALIX.Cleaner", "DALTETEC.GARSALIX.Infrastructure", "DALTETEC.GARSALIX.Outlook", "DALTETEC.GARSALIX.SharePoint", "DALTETEC.GARSALIX.SharePointExplorer", "DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions" },
+                providers.Select(p => p.GetType().Namespace).OrderBy(n => n, StringComparer.Ordinal));
+        }
+
+        [Fact]
+        public void Privacy_page_shows_and_changes_the_cleaner_settings()
+        {
+            // The Cleaner's provider also registers its window, which Mono cannot load: its section is registered as it does.
+            var configurationService = TestComposition.StartConfiguration(typeof(DALTETEC.GARSALIX.Cleaner.ConfigurationProvider), typeof(PrivacyPageViewModel));
+            var settings = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Cleaner.ConfigurationProvider>();
+            settings.CleanAtStartup = true;
+            settings.CleanOnExit = false;
+
+            var page = ServiceLocator.Current.GetInstance<PrivacyPageViewModel>();
+            Assert.True(page.CleanTemporaryFilesAtStartup);
+            Assert.False(page.CleanTemporaryFilesOnExit);
+            page.CleanTemporaryFilesOnExit = true;
+
+            Assert.True(settings.CleanOnExit);
+            Assert.True(settings.IsDirty);
+        }
+
+        [Fact]
+        public void Info_page_shows_the_product_the_build_names()
+        {
+            TestComposition.StartConfiguration(typeof(DALTETEC.GARSALIX.Outlook.ConfigurationProvider), typeof(InfoPageViewModel));
+
+            var page = ServiceLocator.Current.GetInstance<InfoPageViewModel>();
+
+            Assert.Equal("GARSALIX", page.ProductName);
+            Assert.StartsWith(typeof(Addin).Assembly.GetName().Version.ToString(3), page.ProductVersion);
+            Assert.Equal("Copyright © DALTETEC", page.ProductCopyright);
+        }
+    }
+}
