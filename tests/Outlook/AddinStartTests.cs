@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Threading;
 
 using DALTETEC.GARSALIX.Infrastructure.Composition;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
+using DALTETEC.GARSALIX.Infrastructure.Office;
+using DALTETEC.GARSALIX.Infrastructure.Themes;
 using DALTETEC.GARSALIX.Infrastructure.Composition.Resolvers;
 using DALTETEC.GARSALIX.Infrastructure.Threading;
 using DALTETEC.GARSALIX.Outlook;
@@ -11,6 +15,7 @@ using DALTETEC.GARSALIX.Outlook.Ribbon;
 using DALTETEC.GARSALIX.Outlook.Settings.Pages.Info.ViewModels;
 using DALTETEC.GARSALIX.Outlook.Settings.Pages.Privacy.ViewModels;
 using Extensibility;
+using Microsoft.Win32;
 using OutlookHost;
 using Xunit;
 
@@ -98,6 +103,56 @@ namespace DALTETEC.GARSALIX.Tests.Outlook
             Assert.Equal("GARSALIX", page.ProductName);
             Assert.StartsWith(typeof(Addin).Assembly.GetName().Version.ToString(3), page.ProductVersion);
             Assert.Equal("Copyright © DALTETEC", page.ProductCopyright);
+        }
+
+        [Fact]
+        public void Task_pane_follows_the_office_theme_until_the_user_turns_it_off()
+        {
+            var configurationService = TestComposition.StartConfiguration(typeof(DALTETEC.GARSALIX.Outlook.ConfigurationProvider));
+            configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>().Theme = "Teal";
+            var themeService = new RecordingThemeService();
+            ((ICompositionContainer)ServiceLocator.Current.GetInstance<IServiceLocator>()).RegisterInstance(typeof(IThemeService), themeService);
+            using (var officeSettings = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Office\16.0\Common"))
+            {
+                officeSettings.SetValue("UI Theme", 4, RegistryValueKind.DWord);
+                var themeManager = new ThemeManager(new Version(16, 0));
+
+                themeManager.Suspend();
+                officeSettings.SetValue("UI Theme", 3, RegistryValueKind.DWord);
+                themeManager.Resume();
+                officeSettings.DeleteValue("UI Theme");
+            }
+
+            Assert.Equal(new[] { "Teal", "Minimal" }, themeService.Loaded);
+        }
+
+        /// <summary>
+        /// The theme service's choice of theme, recorded: loading a theme's dictionaries needs WPF.
+        /// </summary>
+        private sealed class RecordingThemeService : IThemeService
+        {
+            public RecordingThemeService()
+            {
+                this.Themes = new[] { "Fabric", "Teal", "Minimal", "Black", "Lite" }
+                    .Select(name => new Theme(new Uri("Themes/" + name + ".xaml", UriKind.Relative)))
+                    .ToList();
+                this.Loaded = new List<string>();
+            }
+
+            public Theme CurrentTheme { get; set; }
+
+            public List<Theme> Themes { get; private set; }
+
+            public List<string> Loaded { get; private set; }
+
+            public void Run()
+            {
+            }
+
+            public void LoadTheme(Theme theme)
+            {
+                this.Loaded.Add(theme.Name);
+            }
         }
     }
 }

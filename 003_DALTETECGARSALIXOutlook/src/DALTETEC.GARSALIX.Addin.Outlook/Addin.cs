@@ -448,6 +448,10 @@ namespace DALTETEC.GARSALIX.Outlook
                         {
                             OfficeThemeManager.Suspend();
                         }
+                        else
+                        {
+                            OfficeThemeManager.Resume();
+                        }
                     }
                     catch (System.Exception error)
                     {

@@ -1,11 +1,15 @@
 using System;
+using System.Linq;
+using DALTETEC.GARSALIX.Infrastructure.Composition;
+using DALTETEC.GARSALIX.Infrastructure.Configuration;
+using DALTETEC.GARSALIX.Infrastructure.Themes;
 using Microsoft.Win32;
 
 namespace DALTETEC.GARSALIX.Infrastructure.Office
 {
     /// <summary>
-    /// Follows the Office UI theme of the hosting Office version for the task pane; it can be suspended
-    /// while the user chooses not to use the Office theme.
+    /// Follows the Office UI theme of the hosting Office version for the task pane (through the theme service); it can be
+    /// suspended while the user chooses not to use the Office theme.
     /// </summary>
     public sealed class ThemeManager : IDisposable
     {
@@ -61,15 +65,16 @@ namespace DALTETEC.GARSALIX.Infrastructure.Office
         #region Methods
 
         /// <summary>
-        /// Stops following the Office theme.
+        /// Stops following the Office theme: the task pane shows the user's theme again.
         /// </summary>
         public void Suspend()
         {
             this.IsSuspended = true;
+            this.ApplyTheme();
         }
 
         /// <summary>
-        /// Follows the Office theme again, reading its current value.
+        /// Follows the Office theme again, reading its current value, and shows it in the task pane.
         /// </summary>
         public void Resume()
         {
@@ -77,6 +82,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Office
             {
                 this.OfficeTheme = ReadOfficeTheme(this.OfficeVersion);
                 this.IsSuspended = false;
+                this.ApplyTheme();
             }
         }
 
@@ -87,6 +93,47 @@ namespace DALTETEC.GARSALIX.Infrastructure.Office
         {
             this.IsSuspended = true;
             this.IsDisposed = true;
+        }
+
+        /// <summary>
+        /// Loads the theme of the task pane: the one matching the Office theme while following it, else the user's theme.
+        /// </summary>
+        private void ApplyTheme()
+        {
+            var themeService = ServiceLocator.Current.GetInstance<IThemeService>();
+            string themeName = this.IsSuspended
+                ? ServiceLocator.Current.GetInstance<IConfigurationService>().GetConfigurationProvider<ConfigurationProvider>().Theme
+                : GetOfficeThemeName(this.OfficeVersion, this.OfficeTheme);
+
+            Theme theme = themeService.Themes.FirstOrDefault(t => string.Equals(t.Name, themeName, StringComparison.OrdinalIgnoreCase));
+            if (theme != null)
+            {
+                themeService.LoadTheme(theme);
+            }
+        }
+
+        /// <summary>
+        /// Gets the theme closest to an Office theme: Office 2013 has White (0), Light Gray (1) and Dark Gray (2);
+        /// Office 2016 and later have Colorful (0, Outlook's blue), Dark Gray (3), Black (4) and White (5).
+        /// </summary>
+        private static string GetOfficeThemeName(Version officeVersion, int? officeTheme)
+        {
+            if (officeVersion.Major == 15)
+            {
+                return officeTheme == 2 ? "Minimal" : "Lite";
+            }
+
+            switch (officeTheme)
+            {
+                case 3:
+                    return "Minimal";
+                case 4:
+                    return "Black";
+                case 5:
+                    return "Lite";
+                default:
+                    return "Fabric";
+            }
         }
 
         private static int? ReadOfficeTheme(Version officeVersion)
