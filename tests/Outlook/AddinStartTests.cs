@@ -6,9 +6,9 @@ using System.Windows.Threading;
 
 using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Resolvers;
 using DALTETEC.GARSALIX.Infrastructure.Office;
 using DALTETEC.GARSALIX.Infrastructure.Themes;
-using DALTETEC.GARSALIX.Infrastructure.Composition.Resolvers;
 using DALTETEC.GARSALIX.Infrastructure.Threading;
 using DALTETEC.GARSALIX.Outlook;
 using DALTETEC.GARSALIX.Outlook.Ribbon;
