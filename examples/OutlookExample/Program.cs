@@ -28,35 +28,40 @@ namespace OutlookExample
             var connect = new Connect();
             Array custom = new object[0];
 
-            Step("OnConnection(Startup)", () => connect.OnConnection(outlook, ext_ConnectMode.ext_cm_Startup, null, ref custom));
-            Step("CTPFactoryAvailable", () => connect.CTPFactoryAvailable(taskPaneFactory));
+            Step("Outlook -> OnConnection(Startup)", () => connect.OnConnection(outlook, ext_ConnectMode.ext_cm_Startup, null, ref custom));
+            Step("Outlook -> CTPFactoryAvailable", () => connect.CTPFactoryAvailable(taskPaneFactory));
             Console.WriteLine("  add-in: {0}", connect.Addin == null ? "not built" : "built, " + connect.Addin.CurrentState);
-            Step("GetCustomUI(Microsoft.Outlook.Explorer)", () => Console.WriteLine(connect.GetCustomUI("Microsoft.Outlook.Explorer")));
-            Step("OnLoad(ribbon)", () => connect.OnLoad(ribbon));
-            Step("OnAddInsUpdate", () => connect.OnAddInsUpdate(ref custom));
-            Step("OnStartupComplete", () => connect.OnStartupComplete(ref custom));
-            Step("message loop until the add-in is loaded", () => RunMessageLoop(connect, TimeSpan.FromSeconds(15)));
+            Step("Outlook -> GetCustomUI(Microsoft.Outlook.Explorer)", () => Console.WriteLine(connect.GetCustomUI("Microsoft.Outlook.Explorer")));
+            Step("Outlook -> OnLoad(ribbon)", () => connect.OnLoad(ribbon));
+            Step("Outlook -> OnAddInsUpdate", () => connect.OnAddInsUpdate(ref custom));
+            Step("Outlook -> OnStartupComplete", () => connect.OnStartupComplete(ref custom));
+            Step("Outlook's message loop, until the add-in is loaded", () => RunMessageLoop(connect, TimeSpan.FromSeconds(15)));
             if (connect.Addin != null)
             {
                 Console.WriteLine("  add-in state: {0}", connect.Addin.CurrentState);
             }
 
             Console.WriteLine("  ribbon controls invalidated: {0}", string.Join(", ", ribbon.InvalidatedControls));
-            Step("GetLabel(navigation pane button)", () => Console.WriteLine("  label: {0}", connect.GetLabel(navigationPaneButton)));
-            Step("OnToggleButtonAction(navigation pane button, pressed)", () => connect.OnToggleButtonAction(navigationPaneButton, true));
+            Step("the add-in's settings, with the Cleaner's section", delegate
+            {
+                var cleanerSettings = connect.Addin.ConfigurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Cleaner.ConfigurationProvider>();
+                Console.WriteLine("  clean at start-up: {0}, on exit: {1}", cleanerSettings.CleanAtStartup, cleanerSettings.CleanOnExit);
+            });
+            Step("Outlook -> GetLabel(navigation pane button)", () => Console.WriteLine("  label: {0}", connect.GetLabel(navigationPaneButton)));
+            Step("Outlook -> OnToggleButtonAction(navigation pane button, pressed)", () => connect.OnToggleButtonAction(navigationPaneButton, true));
             foreach (var pane in taskPaneFactory.Panes)
             {
                 Console.WriteLine("  task pane \"{0}\" ({1}): visible {2}, {3}, width {4}, content {5}", pane.Title, pane.AxControlId, pane.Visible, pane.DockPosition, pane.Width, pane.ContentControl);
             }
 
-            Step("GetPressed(navigation pane button)", () => Console.WriteLine("  pressed: {0}", connect.GetPressed(navigationPaneButton)));
-            Step("OnBeginShutdown", () => connect.OnBeginShutdown(ref custom));
-            Step("OnDisconnection(HostShutdown)", () => connect.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom));
+            Step("Outlook -> GetPressed(navigation pane button)", () => Console.WriteLine("  pressed: {0}", connect.GetPressed(navigationPaneButton)));
+            Step("Outlook -> OnBeginShutdown", () => connect.OnBeginShutdown(ref custom));
+            Step("Outlook -> OnDisconnection(HostShutdown)", () => connect.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom));
         }
 
         private static void Step(string name, Action step)
         {
-            Console.WriteLine("Outlook -> {0}", name);
+            Console.WriteLine(name);
             try
             {
                 step();
