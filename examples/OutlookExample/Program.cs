@@ -1,3 +1,4 @@
+// Example host for the add-in: plays Outlook with the in-memory Outlook of stubs/OutlookHost (see the README).
 using System;
 using System.Threading;
 using System.Windows.Threading;
