@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -10,6 +11,7 @@ using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
 using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
+using DALTETEC.GARSALIX.Infrastructure.IO;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePoint.Client.Models;
 using DALTETEC.GARSALIX.SharePoint;
@@ -30,9 +32,12 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
         private const string Seed = @"<Site Title='Fabrikam' UserId='9' UserLogin='i:0#.w|fabrikam\bob' UserTitle='Bob Stone' UserAccount='fabrikam\bob'>
   <Followed Url='/team' Name='Team' />
   <Followed Url='/' Name='Fabrikam' />
+  <Icon Extension='docx' Image='icdocx.png' />
+  <Resource Url='/_layouts/15/images/icdocx.png' Content='docx icon' />
+  <Resource Url='/_layouts/15/images/checkoutoverlay.gif' Content='checked out' />
   <Web Url='/' Title='Fabrikam' Template='STS#0' QuickLaunch='false'>
     <List Title='Documents' Url='Shared Documents' Template='101' Id='{11111111-0000-0000-0000-000000000001}'>
-      <View DisplayName='All Documents' Url='/Shared Documents/Forms/AllItems.aspx' DefaultView='TRUE'><ViewFields><FieldRef Name='LinkFilename' /></ViewFields><RowLimit Paged='TRUE'>30</RowLimit></View>
+      <View DisplayName='All Documents' Url='/Shared Documents/Forms/AllItems.aspx' DefaultView='TRUE'><ViewFields><FieldRef Name='DocIcon' /><FieldRef Name='LinkFilename' /></ViewFields><RowLimit Paged='TRUE'>30</RowLimit></View>
       <View DisplayName='By Name' Url='/Shared Documents/Forms/ByName.aspx'><Query><OrderBy><FieldRef Name='FileLeafRef' Ascending='FALSE' /></OrderBy></Query><ViewFields><FieldRef Name='LinkFilename' /></ViewFields><RowLimit Paged='TRUE'>10</RowLimit></View>
       <ContentType ID='0x0101' Name='Document' DocumentTemplate='memo.dotx' />
       <ContentType ID='0x0120' Name='Folder' />
@@ -144,6 +149,33 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
             Assert.Equal(new[] { "Four", "Three" }, first.Select(i => (string)i["Title"]).ToArray());
             Assert.Equal(new[] { "One" }, second.Select(i => (string)i["Title"]).ToArray());
             Assert.Null(second.ListItemCollectionPositionNext);
+        }
+
+        [Fact]
+        public void View_items_get_the_icons_the_site_maps_to_their_extensions()
+        {
+            ISPList documents;
+            ISPView view;
+            ISPViewCollection views;
+            this.Lists.LoadList(this.ListNode("Documents"), null, true, false, out documents, out view, out views, CancellationToken.None);
+            var cache = TempFolderHelper.EnsureCacheFolder(new Uri(this.server.Url).Host);
+            // The host's icon cache; the product writes "folder\file" paths, which on Mono are files beside the folder.
+            foreach (var cached in Directory.GetFiles(Path.GetDirectoryName(cache), Path.GetFileName(cache) + "\\*"))
+            {
+                File.Delete(cached);
+            }
+
+            view.ResourceProvider = new SPResourceProvider(documents.NavigationModel.WebServiceContract, CancellationToken.None);
+            var options = new SPQueryOptions { Folder = documents.RootFolder + "/Plans" };
+            var items = this.Lists.LoadItems(documents, view, view.Query, options, view.Fields, "30", null, CancellationToken.None);
+
+            this.Lists.MapToIcons(documents, view, items, useLargeIcon: true, timeout: 0, cancellationToken: CancellationToken.None);
+
+            ISPItem alpha = items.Single(i => i.FileLeafRef == "a.docx");
+            ISPItem beta = items.Single(i => i.FileLeafRef == "b.docx");
+            Assert.NotNull(alpha.DocIconResource);
+            Assert.Null(alpha.DocIconOverlayResource);
+            Assert.NotNull(beta.DocIconOverlayResource);
         }
 
         [Fact]
