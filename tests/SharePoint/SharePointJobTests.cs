@@ -169,24 +169,28 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
             ISPView view;
             ISPViewCollection views;
             this.Lists.LoadList(this.ListNode("Documents"), null, true, false, out documents, out view, out views, CancellationToken.None);
-            var cache = TempFolderHelper.EnsureCacheFolder(new Uri(this.server.Url).Host);
-            // The host's icon cache; the product writes "folder\file" paths, which on Mono are files beside the folder.
-            foreach (var cached in Directory.GetFiles(Path.GetDirectoryName(cache), Path.GetFileName(cache) + "\\*"))
+
+            // The icon cache starts and ends empty: the icons come from the site, and the Cleaner's tests find no leftovers.
+            var cache = Path.GetDirectoryName(TempFolderHelper.EnsureCacheFolder(new Uri(this.server.Url).Host));
+            Directory.Delete(cache, true);
+            try
             {
-                File.Delete(cached);
+                view.ResourceProvider = new SPResourceProvider(documents.NavigationModel.WebServiceContract, CancellationToken.None);
+                var options = new SPQueryOptions { Folder = documents.RootFolder + "/Plans" };
+                var items = this.Lists.LoadItems(documents, view, view.Query, options, view.Fields, "30", null, CancellationToken.None);
+
+                this.Lists.MapToIcons(documents, view, items, useLargeIcon: true, timeout: 0, cancellationToken: CancellationToken.None);
+
+                ISPItem alpha = items.Single(i => i.FileLeafRef == "a.docx");
+                ISPItem beta = items.Single(i => i.FileLeafRef == "b.docx");
+                Assert.NotNull(alpha.DocIconResource);
+                Assert.Null(alpha.DocIconOverlayResource);
+                Assert.NotNull(beta.DocIconOverlayResource);
             }
-
-            view.ResourceProvider = new SPResourceProvider(documents.NavigationModel.WebServiceContract, CancellationToken.None);
-            var options = new SPQueryOptions { Folder = documents.RootFolder + "/Plans" };
-            var items = this.Lists.LoadItems(documents, view, view.Query, options, view.Fields, "30", null, CancellationToken.None);
-
-            this.Lists.MapToIcons(documents, view, items, useLargeIcon: true, timeout: 0, cancellationToken: CancellationToken.None);
-
-            ISPItem alpha = items.Single(i => i.FileLeafRef == "a.docx");
-            ISPItem beta = items.Single(i => i.FileLeafRef == "b.docx");
-            Assert.NotNull(alpha.DocIconResource);
-            Assert.Null(alpha.DocIconOverlayResource);
-            Assert.NotNull(beta.DocIconOverlayResource);
+            finally
+            {
+                Directory.Delete(cache, true);
+            }
         }
 
         [Fact]
