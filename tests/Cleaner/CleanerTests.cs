@@ -26,6 +26,7 @@ namespace DALTETEC.GARSALIX.Tests.Cleaner
         public void Clean_job_empties_the_temp_folder_and_keeps_it()
         {
             var configurationService = StartConfiguration();
+            DeleteTempFolder();
             var tempPath = configurationService.TempPath;
             Directory.CreateDirectory(Path.Combine(tempPath, "a", "b"));
             File.WriteAllText(Path.Combine(tempPath, "top.txt"), "x");
@@ -52,10 +53,7 @@ namespace DALTETEC.GARSALIX.Tests.Cleaner
         public void Missing_temp_folder_ends_as_an_empty_folder()
         {
             var configurationService = StartConfiguration();
-            if (Directory.Exists(TempFolderHelper.GetTempRootFolderPath()))
-            {
-                Directory.Delete(TempFolderHelper.GetTempRootFolderPath(), true);
-            }
+            DeleteTempFolder();
 
             var viewModel = ServiceLocator.Current.GetInstance<ShellViewModel>();
             viewModel.CleanCommand.Execute(null);
@@ -65,6 +63,15 @@ namespace DALTETEC.GARSALIX.Tests.Cleaner
             Assert.Contains("PresentationFramework", RunQueuedCallbacks().ToString());
             Assert.Equal(0, viewModel.ProgressMaximum);
             Assert.Empty(Directory.GetFileSystemEntries(configurationService.TempPath));
+        }
+
+        /// <summary>Other tests leave files in the product's temp folder: each clean starts from none.</summary>
+        private static void DeleteTempFolder()
+        {
+            if (Directory.Exists(TempFolderHelper.GetTempRootFolderPath()))
+            {
+                Directory.Delete(TempFolderHelper.GetTempRootFolderPath(), true);
+            }
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
 using DALTETEC.GARSALIX.Infrastructure.Composition.Resolvers;
+using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.Infrastructure.Office;
 using DALTETEC.GARSALIX.Infrastructure.Themes;
 using DALTETEC.GARSALIX.Infrastructure.Threading;
@@ -24,8 +25,14 @@ namespace DALTETEC.GARSALIX.Tests.Outlook
     /// <summary>
     /// The add-in's start as Outlook drives it, and the settings pages its composition serves, up to the WPF-only steps.
     /// </summary>
-    public class AddinStartTests
+    public class AddinStartTests : IDisposable
     {
+        /// <summary>Addin sets its logger as the process's logger: the tests after this one log without it.</summary>
+        public void Dispose()
+        {
+            Logger.SetLoggerProvider(null);
+        }
+
         [Fact]
         public void Outlook_builds_the_addin_through_its_com_class_and_the_ribbon_reaches_the_ribbon_service()
         {
