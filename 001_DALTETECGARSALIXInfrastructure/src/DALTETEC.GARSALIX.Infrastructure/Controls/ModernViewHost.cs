@@ -282,6 +282,9 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
                 viewElement.Visibility = Visibility.Collapsed;
             }
 
+            // Views that are not kept alive leave the host, so that a view shown again is loaded again
+            RemoveItemsFromContainer();
+
             // Start the entrance transition for the new view element
             StartEntranceTransition(pendingViewElement);
 

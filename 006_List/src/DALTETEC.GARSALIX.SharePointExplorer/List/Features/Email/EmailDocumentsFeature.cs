@@ -94,9 +94,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Email
                 if (selectedFiles.Count == 0)
                     return;
 
-                var listFeatureService = ServiceLocator.Current.GetInstance<IListFeatureService>();
-                var downloadFeature = listFeatureService.GetFeature("DownloadDocumentsFeature") as DownloadDocumentsFeature;
-                downloadFeature.Download(list, selectedFiles, TempFolderHelper.CreateUniqueTempFolder(), OnDownloadCompleted);                
+                this.EmailService.EmailDocuments(list, selectedFiles);                
             }
             catch (Exception ex)
             {
@@ -106,27 +104,5 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Email
         #endregion        
 
         #endregion IListFeature
-        #region Custom Methods
-
-        private void OnDownloadCompleted(IDownloadItemCollection downloadedItems)
-        {
-            try
-            {
-                var localPathCollection = new List<string>();
-                foreach (IDownloadItem item in downloadedItems)
-                {
-                    if (item.IsDownloaded)
-                        localPathCollection.Add(item.LocalPath);
-                }
-
-                var mapiUtility = MapiUtility.Current;
-                mapiUtility.CreateAndDisplayMail(null, null, localPathCollection, null);
-            }
-            catch (Exception ex)
-            {
-                Logger.Current.Log(ex.ToString(), Category.Exception, Priority.High);
-            }            
-        }
-        #endregion Custom Methods
     }    
 }

@@ -265,7 +265,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Download.ViewModels
         {
             this.CurrentIssue = null;
 
-            this.DownloadItemsCount++;
+            this.DownloadedItemsCount++;
 
             IDownloadItem nextDownloadItem = this.Items.GetNext(this.CurrentItem);
 

@@ -9,8 +9,8 @@ using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels;
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Delete.ViewModels
 {
     /// <summary>
-    /// The delete dialog: deletes the items selected in the list one after the other; an item that fails shows an
-    /// issue the user ignores or tries again. The list is reloaded when the dialog closes after deleting.
+    /// The delete dialog: once the user confirms, deletes the items selected in the list one after the other; an item
+    /// that fails shows an issue the user ignores or tries again. The list is reloaded when the dialog closes after deleting.
     /// </summary>
     public class DeleteDialogViewModel : ViewModel
     {
@@ -19,6 +19,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Delete.ViewModels
         private IDeleteItemIssue currentIssue;
         private int itemsCount;
         private int deletedItemsCount;
+        private bool isConfirmed;
 
         public DeleteDialogViewModel(IDeleteService deleteService)
         {
@@ -33,6 +34,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Delete.ViewModels
                 this.DeleteCommandOnCancel,
                 this.DeleteCommandOnError);
 
+            this.ConfirmCommand = new Command(this.ConfirmCommandExecute, this.ConfirmCommandCanExecute);
             this.IgnoreIssueCommand = new Command(this.IgnoreIssueCommandExecute);
             this.CloseIssueAndTryAgainCommand = new Command(this.CloseIssueAndTryAgainCommandExecute);
             this.CancelCommand = new Command(this.CancelCommandExecute, this.CancelCommandCanExecute);
@@ -113,6 +115,23 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Delete.ViewModels
             }
         }
 
+        /// <summary>
+        /// Gets whether the user confirmed the deletion.
+        /// </summary>
+        public bool IsConfirmed
+        {
+            get { return this.isConfirmed; }
+            private set
+            {
+                if (this.isConfirmed != value)
+                {
+                    this.isConfirmed = value;
+                    this.NotifyPropertyChanged("IsConfirmed");
+                }
+            }
+        }
+
+        public Command ConfirmCommand { get; private set; }
         public AsyncCommand DeleteCommand { get; private set; }
         public Command IgnoreIssueCommand { get; private set; }
         public Command CloseIssueAndTryAgainCommand { get; private set; }
@@ -128,7 +147,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Delete.ViewModels
         }
 
         /// <summary>
-        /// Takes the selected items of the list given as parameter and starts deleting them.
+        /// Takes the selected items of the list given as parameter; they are deleted once the user confirms.
         /// </summary>
         private void LoadCommandExecute(object param)
         {
@@ -143,15 +162,11 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Delete.ViewModels
                 this.CancellationTokenSource = new CancellationTokenSource();
                 this.Items = new DeleteItemCollection(this.List.SelectedView.GetSelectedSPItems());
                 this.DeletedItemsCount = 0;
+                this.IsConfirmed = false;
 
                 if (this.Items.Count > 0)
                 {
                     this.CurrentItem = this.Items[0];
-                }
-
-                if (this.DeleteCommand.CanExecute(null))
-                {
-                    this.DeleteCommand.Execute(null);
                 }
             }
             catch (Exception ex)
@@ -176,6 +191,20 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Delete.ViewModels
         #endregion Load / Unload
 
         #region Delete
+
+        private bool ConfirmCommandCanExecute(object param)
+        {
+            return !this.IsConfirmed && this.DeleteCommand.CanExecute(null);
+        }
+
+        /// <summary>
+        /// Starts deleting the items, as the user confirmed.
+        /// </summary>
+        private void ConfirmCommandExecute(object param)
+        {
+            this.IsConfirmed = true;
+            this.DeleteCommand.Execute(null);
+        }
 
         private bool DeleteCommandCanExecute(object param)
         {

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
+using DALTETEC.GARSALIX.Infrastructure.Composition;
 using DALTETEC.GARSALIX.Infrastructure.IO;
-using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.Outlook.Utilities;
 using DALTETEC.GARSALIX.SharePoint.Client;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Download;
-using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Download.Models;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Email.Services
 {
@@ -17,36 +15,26 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Email.Services
     {
         internal const string HtmlLinkFormat = "<br><a href='{0}'>{1}</a></br>";
 
-        public EmailService(IDownloadService downloadService)
-        {
-            this.DownloadService = downloadService;
-        }
-
-        public IDownloadService DownloadService { get; private set; }
-
         #region IEmailService Members
 
         /// <summary>
-        /// Downloads the documents into a new temp folder and opens a new mail with them attached.
+        /// Downloads the documents into a new temp folder through the download window, then opens a new mail with the
+        /// downloaded ones attached.
         /// </summary>
         public void EmailDocuments(ISPList spList, ISPItemCollection spItems)
         {
-            var items = new DownloadItemCollection(spItems, spList.NavigationModel.WebServiceContract, TempFolderHelper.CreateUniqueTempFolder());
-            var attachments = new List<string>();
+            var downloadFeature = ServiceLocator.Current.GetInstance<IListFeatureService>().GetFeature(BuiltInListFeatureId.DownloadDocuments) as DownloadDocumentsFeature;
+            downloadFeature.Download(spList, spItems, TempFolderHelper.CreateUniqueTempFolder(), this.OnDocumentsDownloaded);
+        }
 
-            foreach (IDownloadItem item in items)
+        private void OnDocumentsDownloaded(IDownloadItemCollection downloadedItems)
+        {
+            var attachments = new List<string>();
+            foreach (IDownloadItem item in downloadedItems)
             {
-                try
+                if (item.IsDownloaded)
                 {
-                    this.DownloadService.Download(item, CancellationToken.None);
-                    if (item.IsDownloaded)
-                    {
-                        attachments.Add(item.LocalPath);
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Logger.Current.Log(ex.ToString(), Category.Exception, Priority.Medium);
+                    attachments.Add(item.LocalPath);
                 }
             }
 
