@@ -93,6 +93,9 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
 
         public void Dispose()
         {
+            // Completions still queued run against this test's site, not the next test's.
+            var drained = DateTime.UtcNow.AddMilliseconds(300);
+            PumpUntil(() => DateTime.UtcNow > drained);
             this.server.Dispose();
             Directory.Delete(this.folder, true);
         }
@@ -161,9 +164,8 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
         }
 
         /// <summary>
-        /// Opens a list in a workspace as the navigation tree does and loads its default view and items as the list
-        /// workspace's views do (ViewViewModel's own item load ends in CommandManager, which is WPF: its service call
-        /// is made here as it makes it), then selects the named items as the user does.
+        /// Opens a list in a workspace as the navigation tree does, lets it load as the workspace's view starts it, then
+        /// selects the named items as the user does.
         /// </summary>
         private ListViewModel OpenList(string title, string id, string url, params string[] selected)
         {
@@ -180,31 +182,17 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             var workspace = new ListWorkspaceViewModel();
             workspace.NavigateCommand.Execute(navigation);
             var list = workspace.List;
+
+            // The list, its default view with its items, its views and content types load in turn; the items' completion
+            // ends in CommandManager (WPF), counted by the pump.
+            var steps = this.wpfSteps;
             list.LoadCommand.Execute(null);
-            PumpUntil(() => list.SelectedView != null || list.Error != null);
+            PumpUntil(() => list.Error != null || (this.wpfSteps > steps && list.SelectedView != null && !list.SelectedView.IsBusy
+                && list.SelectedView.Items.Count > 0 && list.Views != null && list.ContentTypes != null));
             Assert.Null(list.Error);
-
-            // The view's Loaded trigger: the view's fields and query are set and its items loaded; the completion that
-            // adds them to the view ends in CommandManager (PresentationCore), so they are added here as it adds them.
-            var view = list.SelectedView;
-            view.LoadCommand.Execute(null);
-            PumpUntil(() => this.wpfSteps > 0 || list.Error != null);
-            Assert.Null(list.Error);
-            var fields = new SPFieldCollection();
-            foreach (ISPField field in view.SPView.Fields)
+            foreach (var item in list.SelectedView.Items)
             {
-                fields.Add(field);
-            }
-
-            var options = new SPQueryOptions();
-            options.Folder = list.SPList.NavigationModel.Url;
-            var spQuery = view.Query.GetSPQuery(true, true, true, true, true);
-            var spItems = list.SPListService.LoadItems(list.SPList, view.SPView, spQuery, options, fields, view.SPView.RowLimit.ToString(), null, list.CancellationTokenSource.Token);
-            foreach (ISPItem spItem in spItems)
-            {
-                var item = new ItemViewModel(spItem, view);
-                view.Items.Add(item);
-                item.IsSelected = selected.Contains(Path.GetFileName(spItem.FileRef));
+                item.IsSelected = selected.Contains(Path.GetFileName(item.SPItem.FileRef));
             }
 
             return list;
