@@ -6,6 +6,7 @@ using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
 using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
 using DALTETEC.GARSALIX.Infrastructure.Threading;
+using DALTETEC.GARSALIX.SharePoint.Client.Services;
 
 namespace DALTETEC.GARSALIX.Tests
 {
@@ -33,6 +34,24 @@ namespace DALTETEC.GARSALIX.Tests
             var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
             configurationService.Run();
             return configurationService;
+        }
+
+        /// <summary>
+        /// The Infrastructure and SharePoint parts composed as Addin composes them (both providers run under Mono), with the
+        /// container as service locator; the caller registers what else its job needs, then runs the configuration.
+        /// </summary>
+        public static CompositionContainer ComposeSharePoint()
+        {
+            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
+            var container = new CompositionContainer();
+            ServiceLocator.SetLocatorProvider(() => container);
+            container.RegisterInstance(typeof(IServiceLocator), container);
+            container.SetCompositionProviders(new[]
+            {
+                new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider(),
+                new ComposableAssemblyProvider(typeof(SPListService).Assembly.Location).GetCompositionProvider(),
+            });
+            return container;
         }
     }
 }

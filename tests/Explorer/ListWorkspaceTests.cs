@@ -74,15 +74,7 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
 
         private static void Compose()
         {
-            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
-            var container = new CompositionContainer();
-            ServiceLocator.SetLocatorProvider(() => container);
-            container.RegisterInstance(typeof(IServiceLocator), container);
-            container.SetCompositionProviders(new[]
-            {
-                new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider(),
-                new ComposableAssemblyProvider(typeof(SPListService).Assembly.Location).GetCompositionProvider(),
-            });
+            var container = TestComposition.ComposeSharePoint();
 
             // As the explorer's CompositionProvider registers them (its list services are internal).
             Assembly explorer = typeof(ListViewModel).Assembly;

@@ -81,15 +81,7 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
 
         private static WorkspaceRecorder Compose()
         {
-            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
-            var container = new CompositionContainer();
-            ServiceLocator.SetLocatorProvider(() => container);
-            container.RegisterInstance(typeof(IServiceLocator), container);
-            container.SetCompositionProviders(new[]
-            {
-                new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider(),
-                new ComposableAssemblyProvider(typeof(SPListService).Assembly.Location).GetCompositionProvider(),
-            });
+            var container = TestComposition.ComposeSharePoint();
             container.RegisterType(typeof(IConfigurationProvider), typeof(ConfigurationProvider), CreationPolicy.Singleton);
             container.RegisterType(typeof(INavigationCacheService), typeof(NavigationCacheService), CreationPolicy.Singleton);
             container.RegisterType(typeof(INavigationChangeNotificationService), typeof(NavigationChangeNotificationService), CreationPolicy.Singleton);

@@ -74,14 +74,7 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
         public SharePointJobTests()
         {
             this.server = SharePointStandInHost.Start(Seed);
-            var container = new CompositionContainer();
-            ServiceLocator.SetLocatorProvider(() => container);
-            container.RegisterInstance(typeof(IServiceLocator), container);
-            container.SetCompositionProviders(new[]
-            {
-                new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider(),
-                new ComposableAssemblyProvider(typeof(SPListService).Assembly.Location).GetCompositionProvider(),
-            });
+            var container = TestComposition.ComposeSharePoint();
             container.GetInstance<IConfigurationService>().Run();
             this.Navigation = container.GetInstance<ISPNavigationService>();
             this.Lists = container.GetInstance<ISPListService>();

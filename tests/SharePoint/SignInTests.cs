@@ -44,14 +44,7 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
 
         private static IConfigurationService Compose(params Type[] configurationProviderTypes)
         {
-            var container = new CompositionContainer();
-            ServiceLocator.SetLocatorProvider(() => container);
-            container.RegisterInstance(typeof(IServiceLocator), container);
-            container.SetCompositionProviders(new[]
-            {
-                new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider(),
-                new ComposableAssemblyProvider(typeof(IWebServiceLocator).Assembly.Location).GetCompositionProvider(),
-            });
+            var container = TestComposition.ComposeSharePoint();
             foreach (var configurationProviderType in configurationProviderTypes)
             {
                 container.RegisterType(typeof(IConfigurationProvider), configurationProviderType, CreationPolicy.Singleton);
