@@ -36,6 +36,10 @@ using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.ViewModels.Issue
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.Models;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.Services;
+using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewModels;
+using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewModels.CommentsEditor;
+using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewModels.Confirmation;
+using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewModels.Progress;
 using DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation;
 using DALTETEC.GARSALIX.SharePointExplorer.Navigation.Services;
@@ -45,6 +49,7 @@ using OutlookHost;
 using SharePointStandIn;
 using Xunit;
 using ConfigurationProvider = DALTETEC.GARSALIX.SharePointExplorer.ConfigurationProvider;
+using ViewNames = DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewNames;
 
 namespace DALTETEC.GARSALIX.Tests.Explorer
 {
@@ -131,6 +136,11 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             container.RegisterType(typeof(IListFeature), typeof(CheckOutDocumentsFeature), CreationPolicy.Singleton);
             container.RegisterType(typeof(IListFeature), typeof(DiscardCheckOutDocumentsFeature), CreationPolicy.Singleton);
             container.RegisterType(typeof(IVersioningService), typeof(VersioningService), CreationPolicy.Singleton);
+            container.RegisterType(typeof(VersioningDialogViewModel));
+            container.RegisterType(typeof(VersioningSessionViewModel));
+            container.RegisterType(typeof(CommentsEditorViewModel));
+            container.RegisterType(typeof(ConfirmationViewModel));
+            container.RegisterType(typeof(ProgressViewModel));
             container.RegisterType(typeof(IListFeatureService), explorer.GetType("DALTETEC.GARSALIX.SharePointExplorer.List.Services.ListFeatureService"), CreationPolicy.Singleton);
             container.RegisterType(explorer.GetType("DALTETEC.GARSALIX.SharePointExplorer.List.IListFieldProviderService"), explorer.GetType("DALTETEC.GARSALIX.SharePointExplorer.List.Services.ListFieldProviderService"), CreationPolicy.Singleton);
             container.RegisterType(typeof(INavigationChangeNotificationService), typeof(NavigationChangeNotificationService), CreationPolicy.Singleton);
@@ -242,7 +252,11 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             var list = this.OpenDocs("Budget.xlsx", "Plan.docx");
             Assert.True(list.RunFeatureCommand.CanExecute(BuiltInListFeatureId.Delete));
 
-            // The feature shows the DeleteDialog (WPF) by its type name; the dialog's Loaded trigger hands it the list.
+            // DeleteFeature (first commit) names the DeleteDialog by typeof(DeleteDialog).FullName, which loads the WPF view:
+            // under Mono the call stops there. The dialog's Loaded trigger hands its view model the list (the dialog host's
+            // DataContext).
+            var error = Assert.ThrowsAny<FileNotFoundException>(() => list.RunFeatureCommand.Execute(BuiltInListFeatureId.Delete));
+            Assert.Contains("PresentationFramework", error.Message);
             var dialog = ServiceLocator.Current.GetInstance<DeleteDialogViewModel>();
             dialog.LoadCommand.Execute(list);
             Assert.Equal(2, dialog.ItemsCount);
@@ -329,41 +343,55 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             Assert.Equal("Report", this.Document("Reports/Q1.txt")["Category"]);
         }
 
+        /// <summary>
+        /// Runs a versioning feature as the item menu raises it and follows the VersioningDialog as its views bind it: the
+        /// dialog's Loaded trigger hands its view model the list (the dialog host's DataContext), each step's view hands its
+        /// view model the dialog's session; a confirmation is accepted.
+        /// </summary>
+        private VersioningSessionViewModel RunVersioning(ListViewModel list, string featureId)
+        {
+            list.RunFeatureCommand.Execute(featureId);
+            Assert.Equal("DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.Views.VersioningDialog", list.DialogName);
+            var dialog = ServiceLocator.Current.GetInstance<VersioningDialogViewModel>();
+            dialog.LoadCommand.Execute(list);
+            if (ViewNames.ConfirmationView.Equals(dialog.CurrentViewName))
+            {
+                var confirmation = ServiceLocator.Current.GetInstance<ConfirmationViewModel>();
+                confirmation.LoadCommand.Execute(dialog.Session);
+                confirmation.ConfirmVersioningCommand.Execute(null);
+            }
+
+            Assert.Equal(ViewNames.ProgressView, dialog.CurrentViewName);
+            ServiceLocator.Current.GetInstance<ProgressViewModel>().LoadCommand.Execute(dialog.Session);
+            return dialog.Session;
+        }
+
         [Fact]
         public void Check_out_check_in_with_a_comment_and_discard_reach_the_documents()
         {
             var list = this.OpenDocs("Budget.xlsx", "Plan.docx");
-            Assert.True(list.RunFeatureCommand.CanExecute(BuiltInListFeatureId.CheckOutDocuments));
             Assert.False(list.RunFeatureCommand.CanExecute(BuiltInListFeatureId.CheckInDocuments));
-
-            // The features open the VersioningDialog (WPF); its progress view calls the versioning service per item with
-            // the context the feature builds (CheckOutDocumentsFeature: the selected files not checked out).
-            var service = ServiceLocator.Current.GetInstance<IVersioningService>();
-            var checkOut = new VersioningContext { Mode = VersioningMode.CheckOut, SPList = list.SPList, SPItems = list.SelectedView.GetSelectedSPFiles() };
-            foreach (var item in service.LoadItems(checkOut, CancellationToken.None))
-            {
-                Assert.True(service.CheckOut(checkOut, item, CancellationToken.None));
-            }
-
+            this.RunVersioning(list, BuiltInListFeatureId.CheckOutDocuments);
+            PumpUntil(() => list.DialogName == null);
             Assert.Equal("7;#Alice Smith", this.Document("Budget.xlsx")["CheckoutUser"]);
             Assert.Equal("7;#Alice Smith", this.Document("Plan.docx")["CheckoutUser"]);
 
-            list = this.OpenDocs("Budget.xlsx", "Plan.docx");
-            Assert.True(list.RunFeatureCommand.CanExecute(BuiltInListFeatureId.CheckInDocuments));
+            // Check in: the progress view asks the comments editor for the comment, then goes on.
+            list = this.OpenDocs("Budget.xlsx");
             Assert.False(list.RunFeatureCommand.CanExecute(BuiltInListFeatureId.CheckOutDocuments));
-
-            // Check in: the comments editor gives the source item (comment, major version, not kept checked out).
-            var checkIn = new VersioningContext { Mode = VersioningMode.CheckIn, SPList = list.SPList, SPItems = list.SelectedView.GetSelectedSPFiles() };
-            var source = new VersioningItem(new SPItem { CheckedOut = false }, "1.0", "reviewed");
-            var checkInItems = service.LoadItems(checkIn, CancellationToken.None).ToList();
-            Assert.True(service.CheckIn(checkIn, checkInItems[0], source, CancellationToken.None));
+            var session = this.RunVersioning(list, BuiltInListFeatureId.CheckInDocuments);
+            PumpUntil(() => ViewNames.CommentsEditorView.Equals(session.Dialog.CurrentViewName));
+            var comments = ServiceLocator.Current.GetInstance<CommentsEditorViewModel>();
+            comments.LoadCommand.Execute(session);
+            comments.Comment = "reviewed";
+            comments.CheckInCommand.Execute(null);
+            ServiceLocator.Current.GetInstance<ProgressViewModel>().LoadCommand.Execute(session);
+            PumpUntil(() => list.DialogName == null);
             Assert.Null(this.Document("Budget.xlsx")["CheckoutUser"]);
             Assert.Equal("reviewed", this.Document("Budget.xlsx")["_CheckinComment"]);
 
-            // Discard the other check-out.
-            var discard = new VersioningContext { Mode = VersioningMode.DiscardCheckOut, SPList = list.SPList, SPItems = new SPItemCollection { checkInItems[1].SPItem } };
-            Assert.True(service.DiscardCheckOut(discard, checkInItems[1], CancellationToken.None));
-            Assert.Null(this.Document("Plan.docx")["CheckoutUser"]);
+            this.RunVersioning(this.OpenDocs("Plan.docx"), BuiltInListFeatureId.DiscardCheckOutDocuments);
+            PumpUntil(() => this.Document("Plan.docx")["CheckoutUser"] == null);
         }
 
         [Fact]
@@ -373,16 +401,13 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             var list = this.OpenDocs("Locked.docx");
             Assert.False(list.RunFeatureCommand.CanExecute(BuiltInListFeatureId.CheckOutDocuments));
 
-            // Checked out by someone else after the list loaded: SharePoint answers false, which the progress view turns
-            // into the issue resolver (ignore or try again).
+            // Checked out by someone else after the list loaded: SharePoint answers false and the progress view shows the
+            // issue resolver (ignore or try again).
             list = this.OpenDocs("Notes.txt");
-            Assert.True(list.RunFeatureCommand.CanExecute(BuiltInListFeatureId.CheckOutDocuments));
             this.Document("Notes.txt")["CheckoutUser"] = "9;#Bob Jones";
-            var service = ServiceLocator.Current.GetInstance<IVersioningService>();
-            var checkOut = new VersioningContext { Mode = VersioningMode.CheckOut, SPList = list.SPList, SPItems = list.SelectedView.GetSelectedSPFiles() };
-            var item = service.LoadItems(checkOut, CancellationToken.None).Single();
-
-            Assert.False(service.CheckOut(checkOut, item, CancellationToken.None));
+            var session = this.RunVersioning(list, BuiltInListFeatureId.CheckOutDocuments);
+            PumpUntil(() => session.HasError);
+            Assert.Equal(ViewNames.IssueResolverView, session.Dialog.CurrentViewName);
             Assert.Equal("9;#Bob Jones", this.Document("Notes.txt")["CheckoutUser"]);
         }
 
