@@ -279,7 +279,8 @@ namespace SharePointStandIn
             {
                 string cmd = (string)method.Attribute("Cmd");
                 XElement result = new XElement("Result", new XAttribute("ID", (string)method.Attribute("ID") + "," + cmd));
-                Dictionary<string, string> fields = method.Elements("Field").ToDictionary(f => (string)f.Attribute("Name"), f => f.Value, StringComparer.OrdinalIgnoreCase);
+                // A field sent twice counts with its last value, as SharePoint takes it.
+                Dictionary<string, string> fields = method.Elements("Field").GroupBy(f => (string)f.Attribute("Name"), StringComparer.OrdinalIgnoreCase).ToDictionary(g => g.Key, g => g.Last().Value, StringComparer.OrdinalIgnoreCase);
                 ItemModel[] touched = new ItemModel[1];
                 string error = RunMethod(server, list, cmd, fields, string.IsNullOrEmpty(rootFolder) ? list.RootFolder : rootFolder, touched);
                 ItemModel item = touched[0];

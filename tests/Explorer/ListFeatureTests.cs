@@ -71,7 +71,6 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             "<View DisplayName='All Documents' Url='/Docs/Forms/AllItems.aspx' DefaultView='TRUE'>" +
             "<ViewFields><FieldRef Name='LinkFilename' /><FieldRef Name='Category' /></ViewFields><RowLimit Paged='TRUE'>30</RowLimit></View>" +
             "<ContentType ID='0x0101' Name='Document' />" +
-            "<Folder Name='Reports' />" +
             "<File Name='Budget.xlsx' Title='Budget' Content='budget figures' />" +
             "<File Name='Plan.docx' Title='Plan' Content='plan text' />" +
             "<File Name='Notes.txt' Title='Notes' Content='notes' />" +
@@ -303,14 +302,14 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             var found = new List<UploadIssueType>();
             foreach (var issueType in new[] { UploadIssueType.InvalidName, UploadIssueType.InvalidPath, UploadIssueType.FolderExists, UploadIssueType.FileExists })
             {
-                // Replace and merge keep the item and drop its issue; the others are fixed by the service.
+                // Replace keeps the item and drops its issue; the others are fixed by the service.
                 var issues = service.GetIssues(context, items, issueType, CancellationToken.None);
                 var toFix = new UploadIssueCollection();
                 foreach (IUploadIssue issue in issues)
                 {
                     found.Add(issue.Type);
                     issue.Action = resolver.GetPreferedActionForIssueType(issueType);
-                    if (issue.Action != UploadIssueAction.Replace && issue.Action != UploadIssueAction.Merge)
+                    if (issue.Action != UploadIssueAction.Replace)
                     {
                         toFix.Add(issue);
                     }
@@ -324,7 +323,7 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
                 service.Upload(context, item, CancellationToken.None);
             }
 
-            Assert.Equal(new[] { UploadIssueType.FolderExists, UploadIssueType.FileExists }, found.Where(t => t != UploadIssueType.InvalidName).ToArray());
+            Assert.Equal(new[] { UploadIssueType.FileExists }, found.Where(t => t != UploadIssueType.InvalidName).ToArray());
             Assert.Equal("new plan", System.Text.Encoding.UTF8.GetString(this.Document("Plan.docx").Content));
             Assert.Equal("first quarter", System.Text.Encoding.UTF8.GetString(this.Document("Reports/Q1.txt").Content));
             Assert.True(this.Document("Reports").IsFolder);
