@@ -106,15 +106,7 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
 
         private static void Compose()
         {
-            DispatcherHelper.CurrentDispatcher = Dispatcher.CurrentDispatcher;
-            var container = new CompositionContainer();
-            ServiceLocator.SetLocatorProvider(() => container);
-            container.RegisterInstance(typeof(IServiceLocator), container);
-            container.SetCompositionProviders(new[]
-            {
-                new ComposableAssemblyProvider(typeof(IConfigurationService).Assembly.Location).GetCompositionProvider(),
-                new ComposableAssemblyProvider(typeof(SPListService).Assembly.Location).GetCompositionProvider(),
-            });
+            var container = TestComposition.ComposeSharePoint();
 
             var explorer = typeof(IListFeatureService).Assembly;
             container.RegisterType(typeof(IConfigurationProvider), typeof(ConfigurationProvider), CreationPolicy.Singleton);
