@@ -1,19 +1,19 @@
+using System;
+using System.IO;
+using System.IO.MemoryMappedFiles;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+
+using DALTETEC.GARSALIX.Infrastructure.Composition;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
+using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
+using DALTETEC.GARSALIX.Infrastructure.Configuration;
+using DALTETEC.GARSALIX.SharePoint.Client.Controls;
+using DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Browser;
+using DALTETEC.GARSALIX.SharePoint.Web.Utilities;
+
 namespace DALTETEC.GARSALIX.Browser
 {
-    using System;
-    using System.IO;
-    using System.IO.MemoryMappedFiles;
-    using System.Runtime.Serialization.Formatters.Binary;
-    using System.Windows.Forms;
-
-    using DALTETEC.GARSALIX.Infrastructure.Composition;
-    using DALTETEC.GARSALIX.Infrastructure.Composition.Containers;
-    using DALTETEC.GARSALIX.Infrastructure.Composition.Providers;
-    using DALTETEC.GARSALIX.Infrastructure.Configuration;
-    using DALTETEC.GARSALIX.SharePoint.Client.Controls;
-    using DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Browser;
-    using DALTETEC.GARSALIX.SharePoint.Web.Utilities;
-
     /// <summary>
     /// The browser sign-in program started by <c>BrowserAuthenticationProvider.LoginUsingBrowser</c>: reads the
     /// <see cref="BrowserAuthenticationRequest"/> from the named memory-mapped file given as its argument, shows the login
