@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Threading;
 
 using DALTETEC.GARSALIX.Outlook;
+using DALTETEC.GARSALIX.Outlook.Ribbon;
 using Extensibility;
 using OutlookHost;
 
@@ -13,12 +14,14 @@ namespace OutlookExample
     /// Does Outlook's part and no more: creates the in-memory Outlook, calls the add-in's COM class in the order Outlook
     /// calls it (connect, task-pane factory, ribbon XML, start-up complete, a ribbon button, disconnect) and prints what
     /// the add-in did. A step that fails is printed and the next one is made, so that the example goes as far as it can.
+    /// With <c>--ribbon-first</c> Outlook asks for the ribbon (XML, onLoad, callbacks) before it hands the factory.
     /// </summary>
     internal static class Program
     {
         [STAThread]
-        private static void Main()
+        private static void Main(string[] args)
         {
+            var ribbonFirst = args.Length > 0 && args[0] == "--ribbon-first";
             var outlook = new OutlookApplication("16.0.0.0");
             var inbox = outlook.Namespace.AddStore("Mailbox - ann@example.com").AddFolder("Inbox");
             var explorer = outlook.OpenExplorers.Open(inbox);
@@ -30,10 +33,27 @@ namespace OutlookExample
             Array custom = new object[0];
 
             Step("Outlook -> OnConnection(Startup)", () => connect.OnConnection(outlook, ext_ConnectMode.ext_cm_Startup, null, ref custom));
-            Step("Outlook -> CTPFactoryAvailable", () => connect.CTPFactoryAvailable(taskPaneFactory));
-            Console.WriteLine("  add-in: {0}", connect.Addin == null ? "not built" : "built, " + connect.Addin.CurrentState);
+            Action handFactory = delegate
+            {
+                Step("Outlook -> CTPFactoryAvailable", () => connect.CTPFactoryAvailable(taskPaneFactory));
+                Console.WriteLine("  add-in: {0}", connect.Addin == null ? "not built" : "built, " + connect.Addin.CurrentState);
+            };
+            if (!ribbonFirst)
+            {
+                handFactory();
+            }
+
             Step("Outlook -> GetCustomUI(Microsoft.Outlook.Explorer)", () => Console.WriteLine(connect.GetCustomUI("Microsoft.Outlook.Explorer")));
             Step("Outlook -> OnLoad(ribbon)", () => connect.OnLoad(ribbon));
+            if (ribbonFirst)
+            {
+                Step("Outlook -> GetEnabled, GetVisible, GetLabel, GetPressed (navigation pane button)", () => Console.WriteLine(
+                    "  enabled: {0}, visible: {1}, label: {2}, pressed: {3}", connect.GetEnabled(navigationPaneButton),
+                    connect.GetVisible(navigationPaneButton), connect.GetLabel(navigationPaneButton) ?? "none", connect.GetPressed(navigationPaneButton)));
+                handFactory();
+                Step("the ribbon handed before the factory", () => Console.WriteLine("  reached the ribbon service: {0}", ((RibbonService)connect.Addin.Application.RibbonService).Ribbon == ribbon));
+            }
+
             Step("Outlook -> OnAddInsUpdate", () => connect.OnAddInsUpdate(ref custom));
             Step("Outlook -> OnStartupComplete", () => connect.OnStartupComplete(ref custom));
             Step("Outlook's message loop, until the add-in is loaded", () => RunMessageLoop(connect, TimeSpan.FromSeconds(15)));

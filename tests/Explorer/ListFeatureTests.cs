@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Threading;
 
@@ -412,10 +413,12 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
 
             list.RunFeatureCommand.Execute(BuiltInListFeatureId.EmailHyperlinks);
 
+            // The links stand inside the new mail's body.
             var mail = outlook.Mails.Single();
+            var body = Regex.Match(mail.HTMLBody, "<BODY>(.*)</BODY>", RegexOptions.Singleline).Groups[1].Value;
             var root = this.server.Url.TrimEnd('/');
-            Assert.Contains(root + "/Docs/Budget.xlsx", mail.HTMLBody);
-            Assert.Contains(root + "/Docs/Plan.docx", mail.HTMLBody);
+            Assert.Contains(root + "/Docs/Budget.xlsx", body);
+            Assert.Contains(root + "/Docs/Plan.docx", body);
             Assert.True(mail.Inspector.IsDisplayed);
         }
 

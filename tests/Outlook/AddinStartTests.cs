@@ -71,6 +71,32 @@ namespace DALTETEC.GARSALIX.Tests.Outlook
         }
 
         [Fact]
+        public void Ribbon_asked_for_before_the_task_pane_factory_reaches_the_ribbon_service_once_the_addin_is_built()
+        {
+            var outlook = new OutlookApplication("16.0.0.0");
+            var explorer = outlook.OpenExplorers.Open(null);
+            var connect = new Connect();
+            Array custom = new object[0];
+            Record.Exception(() => connect.OnConnection(outlook, ext_ConnectMode.ext_cm_Startup, null, ref custom));
+
+            // Before the factory: the explorer's XML is read by RibbonService's loading code, by pack URI (WPF).
+            var ribbonXmlRead = Record.Exception(() => connect.GetCustomUI("Microsoft.Outlook.Explorer"));
+            Assert.Contains("PresentationFramework", ribbonXmlRead.Message);
+            var ribbon = new OfficeRibbon();
+            connect.OnLoad(ribbon);
+            var control = new OfficeRibbonControl("GARSALIXNavigationPaneToggleButton", explorer);
+            Assert.False(connect.GetEnabled(control) || connect.GetVisible(control) || connect.GetPressed(control));
+            Assert.Null(connect.GetLabel(control) ?? connect.GetSupertip(control));
+            connect.OnAction(control);
+            connect.OnToggleButtonAction(control, true);
+            Assert.Null(connect.Addin);
+
+            connect.CTPFactoryAvailable(new OfficeTaskPaneFactory());
+            Assert.Same(ribbon, ((RibbonService)connect.Addin.Application.RibbonService).Ribbon);
+            Record.Exception(() => connect.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom));
+        }
+
+        [Fact]
         public void Addin_folder_gives_the_composition_provider_of_every_part_the_cleaner_included()
         {
             var folder = Path.GetDirectoryName(new Uri(typeof(Addin).Assembly.CodeBase).LocalPath);

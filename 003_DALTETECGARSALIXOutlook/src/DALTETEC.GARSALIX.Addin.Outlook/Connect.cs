@@ -14,6 +14,8 @@ namespace DALTETEC.GARSALIX.Outlook
     /// <summary>
     /// The COM add-in class Outlook loads: it builds <see cref="Addin" /> once it has Outlook's application and the
     /// task-pane factory, serves the ribbon XML and hands the ribbon's callbacks to the <see cref="RibbonService" />.
+    /// Outlook may ask for the ribbon before it hands the factory: the XML and the ribbon are kept for the
+    /// <see cref="RibbonService" />, and until then the callbacks answer as it does before it starts.
     /// </summary>
     /// <remarks>Registered under HKCU\Software\Microsoft\Office\Outlook\Addins\DALTETEC.GARSALIX.Outlook.Connect.</remarks>
     [ComVisible(true)]
@@ -27,6 +29,8 @@ namespace DALTETEC.GARSALIX.Outlook
         private Microsoft.Office.Interop.Outlook.Application outlookApplication;
         private ICTPFactory outlookCustomTaskPaneFactory;
         private AddinConnectMode connectMode;
+        private string ribbonXml;
+        private IRibbonUI ribbon;
 
         #endregion
 
@@ -101,47 +105,71 @@ namespace DALTETEC.GARSALIX.Outlook
         /// <see cref="IRibbonExtensibility"/>
         public string GetCustomUI(string RibbonID)
         {
-            return this.Addin != null ? this.RibbonService.GetRibbonXml(RibbonID) : null;
+            if (this.Addin != null)
+            {
+                return this.RibbonService.GetRibbonXml(RibbonID);
+            }
+
+            if (RibbonID.Equals("Microsoft.Outlook.Explorer", StringComparison.OrdinalIgnoreCase))
+            {
+                this.ribbonXml = RibbonService.LoadRibbonXml(new Version(this.outlookApplication.Version).Major);
+                return this.ribbonXml;
+            }
+
+            return null;
         }
 
         public void OnLoad(IRibbonUI ribbon)
         {
-            this.RibbonService.OnLoad(ribbon);
+            if (this.Addin != null)
+            {
+                this.RibbonService.OnLoad(ribbon);
+            }
+            else
+            {
+                this.ribbon = ribbon;
+            }
         }
 
         public bool GetEnabled(IRibbonControl control)
         {
-            return this.RibbonService.GetEnabled(control);
+            return this.Addin != null && this.RibbonService.GetEnabled(control);
         }
 
         public bool GetVisible(IRibbonControl control)
         {
-            return this.RibbonService.GetVisible(control);
+            return this.Addin != null && this.RibbonService.GetVisible(control);
         }
 
         public string GetLabel(IRibbonControl control)
         {
-            return this.RibbonService.GetLabel(control);
+            return this.Addin != null ? this.RibbonService.GetLabel(control) : null;
         }
 
         public string GetSupertip(IRibbonControl control)
         {
-            return this.RibbonService.GetSupertip(control);
+            return this.Addin != null ? this.RibbonService.GetSupertip(control) : null;
         }
 
         public bool GetPressed(IRibbonControl control)
         {
-            return this.RibbonService.GetPressed(control);
+            return this.Addin != null && this.RibbonService.GetPressed(control);
         }
 
         public void OnAction(IRibbonControl control)
         {
-            this.RibbonService.OnAction(control);
+            if (this.Addin != null)
+            {
+                this.RibbonService.OnAction(control);
+            }
         }
 
         public void OnToggleButtonAction(IRibbonControl control, bool pressed)
         {
-            this.RibbonService.OnToggleButtonAction(control, pressed);
+            if (this.Addin != null)
+            {
+                this.RibbonService.OnToggleButtonAction(control, pressed);
+            }
         }
 
         #endregion
@@ -153,6 +181,17 @@ namespace DALTETEC.GARSALIX.Outlook
             if (this.Addin == null && this.outlookApplication != null && this.outlookCustomTaskPaneFactory != null)
             {
                 this.Addin = new Addin(this.connectMode, this.outlookApplication, this.outlookCustomTaskPaneFactory);
+
+                // The ribbon XML and the ribbon Outlook handed before the factory, if it asked first.
+                if (this.ribbonXml != null)
+                {
+                    this.RibbonService.UpdateRibbonXml(this.ribbonXml);
+                }
+
+                if (this.ribbon != null)
+                {
+                    this.RibbonService.OnLoad(this.ribbon);
+                }
             }
         }
 

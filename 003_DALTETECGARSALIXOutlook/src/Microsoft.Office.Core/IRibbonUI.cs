@@ -11,6 +11,7 @@ namespace Microsoft.Office.Core
 
     [ComImport]
     [Guid("000C03A7-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IRibbonUI
     {
         [DispId(2)]

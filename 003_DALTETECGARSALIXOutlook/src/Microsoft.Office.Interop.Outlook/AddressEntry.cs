@@ -10,6 +10,7 @@ namespace Microsoft.Office.Interop.Outlook
     using AxInterop = System.Runtime.InteropServices;
 
     [ComImport, Guid("0006304B-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface AddressEntry
     {
         string Address { [DispId(12291)] [return: MarshalAs(UnmanagedType.BStr)] get; [DispId(12291)] [param: In, MarshalAs(UnmanagedType.BStr)] set; }

@@ -13,6 +13,7 @@ namespace Microsoft.Office.Interop.Outlook
     using System.Collections.Generic;
 
     [ComImport, Guid("00063007-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Attachment
     {
         string FileName { [DispId(14084)] [return: MarshalAs(UnmanagedType.BStr)] get; }
@@ -23,6 +24,7 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     [ComImport, Guid("0006303C-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Attachments : IEnumerable
     {
         int Count { [DispId(80)] get; }

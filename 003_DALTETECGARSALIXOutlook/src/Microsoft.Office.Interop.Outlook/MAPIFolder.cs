@@ -10,6 +10,7 @@ namespace Microsoft.Office.Interop.Outlook
     using AxInterop = System.Runtime.InteropServices;
 
     [ComImport, Guid("00063006-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface MAPIFolder
     {
         string EntryID { [DispId(0xf01e)] [return: MarshalAs(UnmanagedType.BStr)] get; }

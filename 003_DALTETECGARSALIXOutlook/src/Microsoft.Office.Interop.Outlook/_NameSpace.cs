@@ -4,6 +4,7 @@ namespace Microsoft.Office.Interop.Outlook
 {
     [ComImport]
     [Guid("00063002-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _NameSpace
     {
         [DispId(8451)]

@@ -132,7 +132,7 @@ namespace DALTETEC.GARSALIX.Outlook.Ribbon
 			{
 				if (String.IsNullOrWhiteSpace(ribbonXml))
 				{
-					ribbonXml = LoadRibbonXml();
+					ribbonXml = LoadRibbonXml(this.Application.OutlookVersion.Major);
 					UpdateRibbonXml(ribbonXml);
 				}
 				return ribbonXml;
@@ -324,12 +324,11 @@ namespace DALTETEC.GARSALIX.Outlook.Ribbon
 				this.Ribbon = null;
 			}
 		}
-		private string LoadRibbonXml()
+		internal static string LoadRibbonXml(int majorVersion)
 		{
 			string ribbonXml = string.Empty;
 			try
 			{
-				int majorVersion = this.Application.OutlookVersion.Major;
 				string resourceUri = string.Empty;
 				switch (majorVersion)
 				{

@@ -14,6 +14,7 @@ using System.Security.Permissions;
 namespace Microsoft.Office.Interop.Outlook
 {
     [ComImport, Guid("00063037-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _TaskRequestUpdateItem
     {
         Attachments Attachments { [return: MarshalAs(UnmanagedType.Interface)][DispId(0xf815)] get; }

@@ -182,7 +182,7 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
                                 Logger.Current.Log("CreateAndDisplayMail() -> Inspector is displayed.", Category.Debug, Priority.Medium);
                                 isInspectorDisplayed = true;
 
-                                string bodyWithHtmlPayload = html.Insert(html.IndexOf("<BODY>") + 7, htmlBody);
+                                string bodyWithHtmlPayload = html.Insert(html.IndexOf("<BODY>") + 6, htmlBody);
                                 mailItem.HTMLBody = bodyWithHtmlPayload;
                             }
 

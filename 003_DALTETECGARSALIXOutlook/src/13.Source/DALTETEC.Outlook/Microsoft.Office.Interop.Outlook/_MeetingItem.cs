@@ -5,6 +5,7 @@ namespace Microsoft.Office.Interop.Outlook
 {
     [ComImport]
     [Guid("00063062-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _MeetingItem
     {
         [DispId(63509)]
