@@ -110,7 +110,7 @@ namespace DALTETEC.GARSALIX.Outlook
                 return this.RibbonService.GetRibbonXml(RibbonID);
             }
 
-            if (RibbonID.Equals("Microsoft.Outlook.Explorer", StringComparison.OrdinalIgnoreCase))
+            if (RibbonID.Equals(RibbonService.ExplorerRibbonId, StringComparison.OrdinalIgnoreCase))
             {
                 this.ribbonXml = RibbonService.LoadRibbonXml(new Version(this.outlookApplication.Version).Major);
                 return this.ribbonXml;

@@ -17,6 +17,7 @@ namespace DALTETEC.GARSALIX.Outlook.Ribbon
 {
 	public sealed class RibbonService : DALTETEC.GARSALIX.Infrastructure.Office.IRibbonService, IDisposable
 	{
+		internal const string ExplorerRibbonId = "Microsoft.Outlook.Explorer";
 		private const string ControlIdPrefix = "GARSALIX";
 		private const string ButtonIdSuffix = "Button";
 		private const string ToggleButtonIdSuffix = "ToggleButton";
@@ -128,7 +129,7 @@ namespace DALTETEC.GARSALIX.Outlook.Ribbon
 		}
 		public string GetRibbonXml(string ribbonId)
 		{
-			if (ribbonId.Equals("Microsoft.Outlook.Explorer", StringComparison.OrdinalIgnoreCase))
+			if (ribbonId.Equals(ExplorerRibbonId, StringComparison.OrdinalIgnoreCase))
 			{
 				if (String.IsNullOrWhiteSpace(ribbonXml))
 				{
