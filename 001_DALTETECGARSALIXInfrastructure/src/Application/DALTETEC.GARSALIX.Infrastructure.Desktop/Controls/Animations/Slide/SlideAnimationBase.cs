@@ -83,7 +83,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls.Animations.Slide
 
         private void CreateAnimations()
         {
-            AnimationHelper.FindOrCreateTranslateTransform(TargetElement, AnimationTransformType.Render);
+            AnimationHelper.FindOrCreateTranslateTransform(TargetElement, this.TransformType == AnimationTransformType.Layout ? AnimationTransformType.Layout : AnimationTransformType.Render);
 
             var duration = GetDuration();
 
