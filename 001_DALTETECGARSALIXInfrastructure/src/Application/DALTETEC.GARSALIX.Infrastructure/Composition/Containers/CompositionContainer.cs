@@ -95,7 +95,10 @@ namespace DALTETEC.GARSALIX.Infrastructure.Composition.Containers
 
             typeMapings[fromType].Add(toType);
 
-            RegisterType(toType, creationPolicy);
+            if (!typeRegistrations.ContainsKey(toType))
+            {
+                RegisterType(toType, creationPolicy);
+            }
         }
 
         public void RegisterInstance(Type type, object instance)
