@@ -29,12 +29,12 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
 
         // Using a DependencyProperty as the backing store for NextPageEntranceTransition.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty NextPageViewEntranceTransitionProperty =
-            DependencyProperty.Register("NextPageEntranceTransition", typeof(AnimationType), typeof(ModernPageViewHost),
+            DependencyProperty.Register("NextPageViewEntranceTransition", typeof(AnimationType), typeof(ModernPageViewHost),
             new UIPropertyMetadata(AnimationType.None));
 
         // Using a DependencyProperty as the backing store for NextPageExitTransition.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty NextPageViewExitTransitionProperty =
-            DependencyProperty.Register("NextPageExitTransition", typeof(AnimationType), typeof(ModernPageViewHost),
+            DependencyProperty.Register("NextPageViewExitTransition", typeof(AnimationType), typeof(ModernPageViewHost),
             new UIPropertyMetadata(AnimationType.None));
 
         public static readonly DependencyProperty PreviousPageViewEntranceTransitionProperty =
