@@ -18,7 +18,15 @@ namespace DALTETEC.GARSALIX.Infrastructure.Composition.Providers
         /// <summary> Gets the composition provider of the assembly, or null when it has none. </summary>
         public ICompositionProvider GetCompositionProvider()
         {
-            var assembly = Assembly.LoadFrom(AssemblyPath);
+            Assembly assembly;
+            try
+            {
+                assembly = Assembly.LoadFrom(AssemblyPath);
+            }
+            catch (BadImageFormatException)
+            {
+                return null;
+            }
             var providerType = assembly.GetType(assembly.GetName().Name + ".CompositionProvider");
 
             return providerType == null ? null : (ICompositionProvider)Activator.CreateInstance(providerType);
