@@ -33,6 +33,8 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
 
         private FrameworkElement pendingViewElement;
 
+        private int pendingExitTransitionCount;
+
         /// <summary>
         /// Initializes the <see cref="ModernViewHost"/> class.
         /// </summary>
@@ -199,6 +201,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
             // Keep a reference to the new view element so we can use it later
             // once the transition is finished.
             this.pendingViewElement = newView;
+            this.pendingExitTransitionCount++;
 
             // Hide or remove the old view element
             StartExitTransition(oldView);
@@ -280,6 +283,13 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
             {
                 // Hide the old view element
                 viewElement.Visibility = Visibility.Collapsed;
+            }
+
+            // Wait until the last exit transition has completed before showing the pending view
+            this.pendingExitTransitionCount--;
+            if (this.pendingExitTransitionCount > 0)
+            {
+                return;
             }
 
             // Views that are not kept alive leave the host, so that a view shown again is loaded again
