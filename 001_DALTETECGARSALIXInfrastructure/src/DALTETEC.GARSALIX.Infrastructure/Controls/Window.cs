@@ -847,7 +847,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
             // here we ask which UI element that is rendered at the specified location, and
             // if it implements INcHitTestableVisual, we consult it to ask for its NcHitTest result.
 
-            Point point = new Point(TEMPNativeHelpers.GetXLParam(lParam.ToInt32()), TEMPNativeHelpers.GetYLParam(lParam.ToInt32()));
+            Point point = new Point(TEMPNativeHelpers.GetXLParam(unchecked((int)lParam.ToInt64())), TEMPNativeHelpers.GetYLParam(unchecked((int)lParam.ToInt64())));
             Point clientPoint = this.PointFromScreen(point);
             DependencyObject visualHit = null;
             HitTestHelper.HitTestVisibleElements(this, delegate(HitTestResult target) { visualHit = target.VisualHit; return HitTestResultBehavior.Stop; }, new PointHitTestParameters(clientPoint));
@@ -911,8 +911,8 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         {
             N.WinDef.POINT point = new N.WinDef.POINT()
             {
-                x = TEMPNativeHelpers.GetXLParam(lParam.ToInt32()),
-                y = TEMPNativeHelpers.GetYLParam(lParam.ToInt32()),
+                x = TEMPNativeHelpers.GetXLParam(unchecked((int)lParam.ToInt64())),
+                y = TEMPNativeHelpers.GetYLParam(unchecked((int)lParam.ToInt64())),
             };
 
             User32.ScreenToClient(hWnd, ref point);
@@ -932,8 +932,8 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         {
             N.WinDef.POINT point = new N.WinDef.POINT()
             {
-                x = TEMPNativeHelpers.GetXLParam(lParam.ToInt32()),
-                y = TEMPNativeHelpers.GetYLParam(lParam.ToInt32()),
+                x = TEMPNativeHelpers.GetXLParam(unchecked((int)lParam.ToInt64())),
+                y = TEMPNativeHelpers.GetYLParam(unchecked((int)lParam.ToInt64())),
             };
 
             User32.ScreenToClient(hWnd, ref point);
@@ -953,8 +953,8 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         {
             N.WinDef.POINT point = new N.WinDef.POINT()
             {
-                x = TEMPNativeHelpers.GetXLParam(lParam.ToInt32()),
-                y = TEMPNativeHelpers.GetYLParam(lParam.ToInt32()),
+                x = TEMPNativeHelpers.GetXLParam(unchecked((int)lParam.ToInt64())),
+                y = TEMPNativeHelpers.GetYLParam(unchecked((int)lParam.ToInt64())),
             };
 
             User32.ScreenToClient(hWnd, ref point);
