@@ -396,16 +396,26 @@ namespace DALTETEC.GARSALIX.Infrastructure.DragDrop
 
             public void CopyTo(ComIStream pstm, long cb, IntPtr pcbRead, IntPtr pcbWritten)
             {
-                var buffer = new byte[cb];
-                int read = this.stream.Read(buffer, 0, (int)cb);
-                pstm.Write(buffer, read, IntPtr.Zero);
+                ulong requested = unchecked((ulong)cb);
+                var buffer = new byte[(int)Math.Min(requested, 81920UL)];
+                ulong total = 0;
+                while (total < requested)
+                {
+                    int read = this.stream.Read(buffer, 0, (int)Math.Min(requested - total, (ulong)buffer.Length));
+                    if (read <= 0)
+                    {
+                        break;
+                    }
+                    pstm.Write(buffer, read, IntPtr.Zero);
+                    total += (ulong)read;
+                }
                 if (pcbRead != IntPtr.Zero)
                 {
-                    Marshal.WriteInt64(pcbRead, read);
+                    Marshal.WriteInt64(pcbRead, unchecked((long)total));
                 }
                 if (pcbWritten != IntPtr.Zero)
                 {
-                    Marshal.WriteInt64(pcbWritten, read);
+                    Marshal.WriteInt64(pcbWritten, unchecked((long)total));
                 }
             }
 
