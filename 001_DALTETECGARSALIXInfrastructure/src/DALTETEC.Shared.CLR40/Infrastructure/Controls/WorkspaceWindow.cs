@@ -345,8 +345,6 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
 
         private void PART_TitleBar_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (ResizeMode != ResizeMode.CanResize)
-                return;
    
             Point mousePosition = e.GetPosition(this);
             if (e.ChangedButton == MouseButton.Left)
