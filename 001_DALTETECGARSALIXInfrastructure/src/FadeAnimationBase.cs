@@ -69,6 +69,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls.Animations.Fade
             storyboard.Children.Add(opacityAnimation);
             Storyboard.SetDesiredFrameRate(storyboard, GetDesiredFramerate());
 
+            storyboard.Completed -= OnStoryboardCompleted;
             storyboard.Completed += OnStoryboardCompleted;
             storyboard.Begin(TargetElement, HandoffBehavior.Compose, true);
         }
