@@ -125,7 +125,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
             {
                 if (this.IsDocumentLibrary)
                 {
-                    return this.FormsUrl + "/NewForm.aspx?" + this.ParentWebUrl + "&Source=" + this.ImageUrl;
+                    return this.FormsUrl + "/NewForm.aspx?RootFolder=" + this.NavigationModel.Url + "&Source=" + this.ImageUrl;
                 }
                 else
                 {
