@@ -295,7 +295,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
 
                         if (!String.IsNullOrWhiteSpace(xmlRowCollectionPostion))
                         {
-                            break;
+                            continue;
                         }
                         else
                         {
