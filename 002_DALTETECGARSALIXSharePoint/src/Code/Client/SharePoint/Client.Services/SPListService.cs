@@ -335,7 +335,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
                         views = new SPViewCollection();
                         foreach (SxView sxView in sxList.Views)
                         {
-                            if (sxView.Name == sxList.DefaultView.Name)
+                            if (defaultView != null && sxView.Name == sxList.DefaultView.Name)
                             {
                                 views.Add(defaultView);
                             }
@@ -872,8 +872,8 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
                     ISPItemCollection idItems = LoadItems(list, null, query, queryOptions, ids, "1", null, cancellationToken);
                     cancellationToken.ThrowIfCancellationRequested();
 
-                    ISPItem idItem = idItems[0];
-                    if (idItem.Id == itemId)
+                    ISPItem idItem = idItems.Count > 0 ? idItems[0] : null;
+                    if (idItem != null && idItem.Id == itemId)
                     {
                         item = LoadItem(list, idItem.FileRef, fieldsToLoad, cancellationToken);
                     }
@@ -955,8 +955,8 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
                 ISPItemCollection items = LoadItems(list, null, query, queryOptions, fields, "1", null, cancellationToken);
                 cancellationToken.ThrowIfCancellationRequested();
 
-                ISPItem idItem = items[0];
-                if (idItem.Id == itemId)
+                ISPItem idItem = items.Count > 0 ? items[0] : null;
+                if (idItem != null && idItem.Id == itemId)
                 {
                     ISPItem item = LoadItem(list, idItem.FileRef, fields, cancellationToken);
                     if (item != null && item.Id == itemId)
