@@ -57,7 +57,8 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
             }
 
             XmlElement statusElement = (XmlElement)root["Status"];
-            if (statusElement != null)
+            if (statusElement != null &&
+                string.Equals(statusElement.InnerText.Trim(), SPSearchStatus.Success.ToString(), StringComparison.OrdinalIgnoreCase))
             {
                 this.Status = SPSearchStatus.Success;
             }
