@@ -421,7 +421,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
             int endOfTag = temp.IndexOf(' ');
             if (endOfTag == -1)
             {
-                endOfTag = temp.IndexOf('>');
+                endOfTag = temp.IndexOf('>') == -1 ? temp.Length : temp.IndexOf('>');
             }
 
             // Get just the tag name, being '<' '>' or '/>' and the data we found
