@@ -228,6 +228,11 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
 				{
 					foreach (ISPNavigationElement fld in parentCollection)
 					{
+						if (fld.Type != SPNavigationElementType.Folder || fld.Children == null)
+						{
+							continue;
+						}
+
 						this.LoadFolderNavigationReqursive(fld, fld.Children, listId, reqursive, clientContext, cancellationToken);
 					}
 				}
