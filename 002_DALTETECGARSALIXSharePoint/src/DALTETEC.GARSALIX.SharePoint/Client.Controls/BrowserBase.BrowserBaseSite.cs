@@ -247,7 +247,10 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Controls
                     IntPtr punk = ppvObject;
                     var queryResult = GetInterface(ref riid, out punk);
                     if (queryResult == CustomQueryInterfaceResult.Handled)
-                        return unchecked((int)0x80004003);
+                    {
+                        ppvObject = punk;
+                        return HRESULT.S_OK;
+                    }
                 }
 
                 return unchecked((int)0x80004002);
