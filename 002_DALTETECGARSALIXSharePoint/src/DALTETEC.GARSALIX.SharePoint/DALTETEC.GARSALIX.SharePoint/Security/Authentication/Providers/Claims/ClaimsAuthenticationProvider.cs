@@ -159,7 +159,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Cla
                 if (DispatcherHelper.CurrentDispatcher.CheckAccess())
                 {
                     loginWindow = new LoginWindow(claimsAuthenticationInfo, webServiceContract);
-                    loginWindow.Show();
+                    loginWindow.ShowDialog();
                 }
                 else
                 {
