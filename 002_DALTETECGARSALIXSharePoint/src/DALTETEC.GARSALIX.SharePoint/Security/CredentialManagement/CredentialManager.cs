@@ -107,8 +107,8 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.CredentialManagement
             {
                 string surname = credential.UserName;
 
-                StringBuilder userName = new StringBuilder();
-                StringBuilder userPassword = new StringBuilder();
+                StringBuilder userName = new StringBuilder(515);
+                StringBuilder userPassword = new StringBuilder(256);
                 CREDUI_ERRORS ER = CREDUI_ERRORS.ERROR_NOT_FOUND;
                 try
                 {
@@ -245,9 +245,9 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.CredentialManagement
             uint userNameSize = 515;
             uint userPasswordSize = 256;
             uint domainSize = 256;
-            IntPtr userName = Marshal.AllocCoTaskMem((int)userNameSize);
-            IntPtr userPassword = Marshal.AllocCoTaskMem((int)userPasswordSize);
-            IntPtr domain = Marshal.AllocCoTaskMem((int)domainSize);
+            IntPtr userName = Marshal.AllocCoTaskMem((int)userNameSize * sizeof(char));
+            IntPtr userPassword = Marshal.AllocCoTaskMem((int)userPasswordSize * sizeof(char));
+            IntPtr domain = Marshal.AllocCoTaskMem((int)domainSize * sizeof(char));
 
             if ((result.Error == CREDUI_ERRORS.NO_ERROR) && NativeMethods.CredUnPackAuthenticationBuffer(0, outbuffer, outbufferSize, userName, ref userNameSize, domain, ref domainSize, userPassword, ref userPasswordSize))
             {
