@@ -700,6 +700,11 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx
             {
                 foreach (XmlNode xmlCurrentNode in xmlNavigationNode.ChildNodes)
                 {
+                    if (xmlCurrentNode.NodeType != XmlNodeType.Element)
+                    {
+                        continue;
+                    }
+
                     bool visible = true;
 
                     string nodeType = null;
