@@ -108,7 +108,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
 
         private void RemoveExpiredFormDigestsFromCache()
         {
-            DateTime expireDate = DateTime.UtcNow.AddSeconds(-180);
+            DateTime expireDate = DateTime.UtcNow.AddSeconds(180);
             //refactored to use RemoveAt instead of Remove which is hideously slow
             //Going backwards is also faster as it means fewer entries in the list need to be moved up.
             for (int i = formDigestCache.Count - 1; i > -1; i--)
