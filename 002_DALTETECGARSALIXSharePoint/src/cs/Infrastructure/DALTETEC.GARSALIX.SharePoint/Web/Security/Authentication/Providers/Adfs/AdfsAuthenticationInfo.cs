@@ -49,7 +49,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Adf
                 if (!string.IsNullOrWhiteSpace(sharePointSiteUrl))
                 {
                     var uri = new Uri(sharePointSiteUrl, UriKind.RelativeOrAbsolute);
-                    return string.Format("{0}://{1}/", uri.Scheme, uri.Host);
+                    return string.Format("{0}://{1}/", uri.Scheme, uri.Authority);
                 }
                 else return null;
             }
