@@ -182,7 +182,8 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
                                 Logger.Current.Log("CreateAndDisplayMail() -> Inspector is displayed.", Category.Debug, Priority.Medium);
                                 isInspectorDisplayed = true;
 
-                                string bodyWithHtmlPayload = html.Insert(html.IndexOf("<BODY>") + 6, htmlBody);
+                                int bodyTagStart = html.IndexOf("<body", StringComparison.OrdinalIgnoreCase);
+                                string bodyWithHtmlPayload = html.Insert(html.IndexOf('>', bodyTagStart) + 1, htmlBody);
                                 mailItem.HTMLBody = bodyWithHtmlPayload;
                             }
 
