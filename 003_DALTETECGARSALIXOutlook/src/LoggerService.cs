@@ -153,7 +153,7 @@ namespace DALTETEC.GARSALIX.Outlook.Diagnostics.Services
                 {
                 }
             }
-            else
+            else if (DispatcherHelper.CurrentDispatcher != null)
             {
                 DispatcherHelper.CurrentDispatcher.Invoke(new Action(() =>
                     {
