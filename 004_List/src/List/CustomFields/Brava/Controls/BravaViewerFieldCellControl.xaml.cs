@@ -54,7 +54,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
 
     private void BravaViewerFieldCellControl_Unloaded(object sender, RoutedEventArgs e)
     {
-      Loaded -= BravaViewerFieldCellControl_Loaded;
       Unloaded -= BravaViewerFieldCellControl_Unloaded;
       MouseEnter -= BravaViewerFieldCellControl_MouseEnter;
     }
