@@ -84,9 +84,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
 
     private void VizitDocIconCellControl_Unloaded(object sender, RoutedEventArgs e)
     {
-      Loaded -= VizitDocIconCellControl_Loaded;
       Unloaded -= VizitDocIconCellControl_Unloaded;
-      DataContextChanged -= VizitDocIconCellControl_DataContextChanged;
       MouseEnter -= VizitDocIconCellControl_MouseEnter;
     }
 
