@@ -34,11 +34,11 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
             XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlField.OwnerDocument.NameTable);
             nsmgr.AddNamespace("ns", xmlField.NamespaceURI);
 
-            var customization = xmlField.SelectSingleNode(@"//ns:Customization", nsmgr);
+            var customization = xmlField.SelectSingleNode(@".//ns:Customization", nsmgr);
 
             if (customization != null) {
 
-                var property = customization.SelectSingleNode(@"//ns:ArrayOfProperty", nsmgr);
+                var property = customization.SelectSingleNode(@".//ns:ArrayOfProperty", nsmgr);
 
                 if (property != null) {
 
