@@ -871,7 +871,9 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
                 {
                     using (WebServiceClient webServiceClient = this.WebServiceLocator.GetServiceClient(uploadContext.SPList.NavigationModel.WebServiceContract, cancellationToken, true, true))
                     {
+                        Boolean isCompleted = false;
                         webServiceClient.UploadFileCompleted += this.webServiceClient_UploadFileCompleted;
+                        webServiceClient.UploadFileCompleted += (s, e) => { lock (syncLock) { isCompleted = true; Monitor.Pulse(syncLock); } };
 
                         try
                         {
@@ -882,7 +884,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
                             throw new Exception(ex.ToString());
                         }
 
-                        while (webServiceClient.IsBusy)
+                        while (webServiceClient.IsBusy || !isCompleted)
                         {
                             Monitor.Wait(syncLock, syncTimeout);
 
@@ -1083,8 +1085,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
                     }
                     else
                     {
+                        this.SaveMailSubjectToNewItemTitle(uploadContext, outlookItemInfo, cancellationToken);
                         this.UploadFileToItemAttachments(uploadContext, uploadItem, cancellationToken);
-                        this.SaveMailPropertiesToSharePointItem(uploadContext, uploadItem, outlookItemInfo, cancellationToken);
                     }
 
                     if (this.ConfigurationProvider.UploadMailSavePropertiesToSharePoint &&
