@@ -705,6 +705,10 @@ namespace DALTETEC.GARSALIX.SharePointExplorer
         {
             ConfigurationXmlHelper.SetRawValue(PT_APP_ACTIVATION_CODE, AppActivationCode, xmlUserConfiguration);
             ConfigurationXmlHelper.SetRawValue(PT_APP_USE_BROWSER_AUTHENTICATION_WHENEVER_IS_POSSIBLE, AppUseBrowserAuthenticationWheneverIsPossible.ToString(), xmlUserConfiguration);
+            ConfigurationXmlHelper.SetRawValue(PT_NAVIGATION_RESOLVE_SHARXX_NAVIGATION, NavigationResolveSharxXNavigation.ToString(), xmlUserConfiguration);
+            ConfigurationXmlHelper.SetRawValue(PT_NAVIGATION_RESOLVE_QUICKLAUNCH_NAVIGATION, NavigationResolveQuickLaunchNavigation.ToString(), xmlUserConfiguration);
+            ConfigurationXmlHelper.SetRawValue(PT_NAVIGATION_RESOLVE_LISTS_WHEN_QUICKLAUNCH_IS_EMPTY_OR_DISABLED, NavigationResolveListsWhenQuickLaunchIsEmptyOrDisabled.ToString(), xmlUserConfiguration);
+            ConfigurationXmlHelper.SetRawValue(PT_NAVIGATION_RESOLVE_SUBWEBS_WHEN_QUICKLAUNCH_IS_EMPTY_OR_DISABLED, NavigationResolveSubwebsWhenQuickLaucnhIsEmptyOrDisabled.ToString(), xmlUserConfiguration);
             ConfigurationXmlHelper.SetRawValue(PT_NAVIGATION_FAVORITES_SHOW_EXPANDED, NavigationFavoritesShowExpanded.ToString(), xmlUserConfiguration);
             ConfigurationXmlHelper.SetRawValue(PT_LIST_VIEW_LINE_BREAK, ListViewLineBreak.ToString(), xmlUserConfiguration);
             ConfigurationXmlHelper.SetRawValue(PT_LIST_VIEW_OVERRIDE_MAXIMUM_COLUMN_WIDTHS, ListViewOverrideMaximumColumnWidths.ToString(), xmlUserConfiguration);
@@ -728,6 +732,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer
             ConfigurationXmlHelper.SetRawValue(PT_UPLOAD_MAIL_ACTION_CATEGORIZE_CATEGORIES, UploadMailActionCategorizeCategories, xmlUserConfiguration);
             ConfigurationXmlHelper.SetRawValue(PT_UPLOAD_MAIL_ACTION_MOVE, UploadMailActionMove.ToString(), xmlUserConfiguration);
             ConfigurationXmlHelper.SetRawValue(PT_UPLOAD_MAIL_ACTION_MOVE_DESTINATION, UploadMailActionMoveDestination, xmlUserConfiguration);
+            ConfigurationXmlHelper.SetRawValue(PT_UPLOAD_MAIL_SAVE_PROPERTIES_TO_SHAREPOINT, UploadMailSavePropertiesToSharePoint.ToString(), xmlUserConfiguration);
 
             return xmlUserConfiguration;
         }
