@@ -42,6 +42,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Clipboard.Models
                 }
                 catch (Exception)
                 {
+                    SetCursor(false);
+                    throw;
                 }
 
                 SetCursor(false);
