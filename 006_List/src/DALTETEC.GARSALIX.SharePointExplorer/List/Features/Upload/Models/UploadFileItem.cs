@@ -29,6 +29,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Models
             this.DefaultNameBody = defaultNameBody;
             this.LocalPath = localPath;
             this.RootFolderUrl = rootFolderUrl;
+            this.Parent = parent;
             
             if (parent != null)
                 parent.Children.Add(this);
