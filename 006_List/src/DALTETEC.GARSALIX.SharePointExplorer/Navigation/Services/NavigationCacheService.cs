@@ -282,6 +282,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Services
             {
                 Logger.Current.Log(error);
             }
+            IsBusy = false;
         }
         private bool LoadNavigationFromCacheCommandCanExecute(object param)
         { 
