@@ -256,7 +256,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
         {
             try
             {
-                var spOldNavigationElement = ObservableSPNavigationElements[oldIndex];
+                var spOldNavigationElement = ObservableSPNavigationElements[(newIndex > oldIndex) ? (newIndex - 1) : (newIndex + 1)];
                 var oOldItem = SubItems[oldIndex];
                 oOldItem = GetSubItem(spOldNavigationElement);
                 var oOldSubItems = GetItemAndAllVisibleSubItems(oOldItem);
@@ -264,6 +264,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
                 var spNewNavigationElement = ObservableSPNavigationElements[newIndex];
                 var oNewItem = SubItems[newIndex];
                 oNewItem = GetSubItem(spNewNavigationElement);
+                SubItems.Remove(oNewItem);
+                SubItems.Insert(newIndex, oNewItem);
                 var oNewSubItems = GetItemAndAllVisibleSubItems(oNewItem);
                 var iNewitemIndex = Navigation.ViewItems.IndexOf(oNewItem);
 
