@@ -244,7 +244,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Settings.ViewModels
                     ConfigurationProvider.UploadMailActionCategorizeCategories = categories;
                     ConfigurationProvider.UploadMailActionCategorize = true;
                 }
-                else
+                else if (!UploadMailActionCategorize)
                 {
                     ConfigurationProvider.UploadMailActionCategorize = false;
                     ConfigurationProvider.UploadMailActionCategorizeCategories = categories;
@@ -269,7 +269,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Settings.ViewModels
                     ConfigurationProvider.UploadMailActionMoveDestination = mailFolder;
                     ConfigurationProvider.UploadMailActionMove = true;
                 }
-                else
+                else if (!UploadMailActionMove)
                 {
                     ConfigurationProvider.UploadMailActionMove = false;
                     ConfigurationProvider.UploadMailActionMoveDestination = mailFolder;
