@@ -101,6 +101,11 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Views
 
         private void EmailPreviewPane_Loaded(object sender, RoutedEventArgs e)
         {
+            this.DataContextChanged -= EmailPreviewPane_DataContextChanged;
+            this.DataContextChanged += EmailPreviewPane_DataContextChanged;
+            this.Unloaded -= EmailPreviewPane_Unloaded;
+            this.Unloaded += EmailPreviewPane_Unloaded;
+
             this.SetParentView(this.DataContext as ViewViewModel);
         }
 
@@ -109,7 +114,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Views
             this.SetParentView(null);
 
             this.DataContextChanged -= EmailPreviewPane_DataContextChanged;
-            this.Loaded -= EmailPreviewPane_Loaded;
             this.Unloaded -= EmailPreviewPane_Unloaded;
         }
 
