@@ -231,9 +231,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Views
         private void EmailPreviewPane_Unloaded(object sender, RoutedEventArgs e)
         {
             SetParentView(null);
-            this.DataContextChanged -= new DependencyPropertyChangedEventHandler(EmailPreviewPane_DataContextChanged);
-            this.Loaded -= new RoutedEventHandler(EmailPreviewPane_Loaded);
-            this.Unloaded -= new RoutedEventHandler(EmailPreviewPane_Unloaded);
             this.PART_HOST.PageClosed -= new RoutedEventHandler(PART_HOST_PageClosed);
         }
 
