@@ -290,7 +290,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.ViewModels.I
 
     private void GetIssuesAsyncCommandOnError(Exception error)
     {
-
+      Logger.Current.Log(error.ToString(), Category.Exception, Priority.Low);
+      IsBusy = false;
     }
 
     public Command FixIssuesCommand { get; private set; }
@@ -424,7 +425,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.ViewModels.I
 
     private void FixIssuesAsyncCommandOnError(Exception error)
     {
-
+      Logger.Current.Log(error.ToString(), Category.Exception, Priority.Low);
+      IsBusy = false;
     }
 
     public Command ShowDecisionsCommand { get; private set; }
