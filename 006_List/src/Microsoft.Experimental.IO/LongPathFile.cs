@@ -68,7 +68,10 @@ namespace Microsoft.Experimental.IO
       var normalizedPath = LongPathCommon.NormalizeLongPath(path);
 
       var handle = GetFileHandle(normalizedPath, mode, access, share, options);
-      return new FileStream(handle, access, bufferSize, (options & FileOptions.Asynchronous) == FileOptions.Asynchronous);
+      var stream = new FileStream(handle, access, bufferSize, (options & FileOptions.Asynchronous) == FileOptions.Asynchronous);
+      if (mode == FileMode.Append)
+        stream.Seek(0, SeekOrigin.End);
+      return stream;
     }
 
     [SecurityCritical]
@@ -77,7 +80,7 @@ namespace Microsoft.Experimental.IO
       NativeMethods.EFileAccess underlyingAccess = GetUnderlyingAccess(access);
       SafeFileHandle handle = NativeMethods.CreateFile(
           normalizedPath, underlyingAccess, (uint) share,
-          IntPtr.Zero, (uint) mode, (uint) options, IntPtr.Zero);
+          IntPtr.Zero, (uint) (mode == FileMode.Append ? FileMode.OpenOrCreate : mode), (uint) options, IntPtr.Zero);
       if (handle.IsInvalid)
         throw LongPathCommon.GetExceptionFromLastWin32Error();
       return handle;
