@@ -80,7 +80,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Behaviors
             ListWorkspace workspaceWindow = DropTarget.GetParent<ListWorkspace>();
             if (workspaceWindow != null)
             {
-                if (workspaceWindow.ViewModel.List.DialogName != null)
+                if (workspaceWindow.ViewModel.List == null || workspaceWindow.ViewModel.List.DialogName != null)
                 {
                     // Dialog is open, don't handle drop event.
                     dropEnabled = false;
@@ -114,7 +114,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Behaviors
             ListWorkspace workspaceWindow = DropTarget.GetParent<ListWorkspace>();
             if (workspaceWindow != null)
             {
-                if (workspaceWindow.ViewModel.List.DialogName != null)
+                if (workspaceWindow.ViewModel.List == null || workspaceWindow.ViewModel.List.DialogName != null)
                 {
                     // Dialog is open, don't handle drop event.
                     dropEnabled = false;
@@ -137,7 +137,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Behaviors
                     {
                         DropTarget.Visibility = Visibility.Collapsed;
 
-                        if (workspaceWindow != null)
+                        if (workspaceWindow != null && workspaceWindow.ViewModel.List != null)
                         {
                             workspaceWindow.ViewModel.List.DialogData = ListDragDropService.ConvertDataObject(e.Data as DataObject);
                             workspaceWindow.ViewModel.List.ShowDialogCommand.Execute(ViewNames.UploadDialog);
