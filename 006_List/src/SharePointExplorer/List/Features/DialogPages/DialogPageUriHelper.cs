@@ -26,9 +26,9 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.DialogPages
 
         public static bool IsNullOrEmpty(Uri uri)
         {
-            // Return true if uri has string.
+            // Return true if uri has no string.
             var url = ConvertToString(uri);
-            return !string.IsNullOrWhiteSpace(url);
+            return string.IsNullOrWhiteSpace(url);
         }
 
         public static bool IsWeb(Uri uri)
