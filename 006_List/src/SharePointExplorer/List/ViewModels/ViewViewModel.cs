@@ -478,8 +478,10 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         }
                     }
                 }
-                catch
-                { }
+                catch (Exception error)
+                {
+                    this.List.Error = error;
+                }
 
                 this.UpdateColumnAutoSizing();
 
