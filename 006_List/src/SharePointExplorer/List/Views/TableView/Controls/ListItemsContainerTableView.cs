@@ -58,6 +58,10 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
             {
                 if (e.NewValue != null)
                 {
+                    if (e.OldValue != null)
+                    {
+                        view.ClearColumns();
+                    }
                     view.CreateColumns();
                 }
                 else
