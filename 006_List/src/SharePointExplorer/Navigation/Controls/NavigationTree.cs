@@ -100,13 +100,17 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Controls
 
     private void NavigationTree_Unloaded(object sender, RoutedEventArgs e)
     {
-      this.Loaded -= NavigationTree_Loaded;
       this.Unloaded -= NavigationTree_Unloaded;
       this.ContextMenuOpening -= NavigationTree_ContextMenuOpening;
       this.ContextMenuClosing -= NavigationTree_ContextMenuClosing;
       this.DragEnter -= NavigationTree_DragEnter;
       this.DragOver -= NavigationTree_DragOver;
       this.Drop -= NavigationTree_Drop;
+      this.PreviewDragOver -= NavigationTree_PreviewDragOver;
+      this.PreviewDragLeave -= NavigationTree_PreviewDragLeave;
+      this.PreviewDrop -= NavigationTree_PreviewDrop;
+      this.PreviewMouseDown -= NavigationTree_PreviewMouseDown;
+      this.PreviewMouseDoubleClick -= NavigationTree_PreviewMouseDoubleClick;
 
       if (this.contextMenu != null)
       {
@@ -518,7 +522,10 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Controls
       DependencyObject originalSource = (DependencyObject)e.OriginalSource;
       if (LogicalTreeHelper.GetParent(originalSource) == this.contextMenu)
       {
-        _frame.Continue = false;
+        if (_frame != null)
+        {
+          _frame.Continue = false;
+        }
       }
     }
   }
