@@ -460,6 +460,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.ViewModels.P
 
       private void CopyToNextItemAsyncCommandOnError(Exception error)
       {
+         Logger.Current.Log(Convert.ToString(error), Category.Exception, Priority.Medium);
+         HasError = true;
       }
 
 
@@ -521,6 +523,12 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.ViewModels.P
 
       private void ApplyToAllItemsAsyncCommandOnError(object param)
       {
+         Logger.Current.Log(Convert.ToString(param), Category.Exception, Priority.Medium);
+         HasError = true;
+         if (ShowReportCommand.CanExecute(null))
+         {
+            ShowReportCommand.Execute(null);
+         }
       }
 
       #endregion ApplyToAllItemsAsyncCommand
@@ -690,6 +698,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.ViewModels.P
 
       private void VerifySourceItemAsyncCommandOnError(Exception error)
       {
+         Logger.Current.Log(Convert.ToString(error), Category.Exception, Priority.Medium);
+         HasError = true;
       }
 
       #endregion VerifySourceItem
