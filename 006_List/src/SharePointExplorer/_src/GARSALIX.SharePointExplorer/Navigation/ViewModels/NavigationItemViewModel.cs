@@ -423,7 +423,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
 
                 // Sites and Groups for Following content are always shown as root or without children so we have
                 // hardcoded them in OnLoadedNavigationRootGroupViewModel -> Final Build
-                if (parentGroupItem != null && this.SPNavigationElement.Type == SPNavigationElementType.Webs && this.SPNavigationElement.Type == SPNavigationElementType.Web)
+                if (parentGroupItem != null && (this.SPNavigationElement.Type == SPNavigationElementType.Webs || this.SPNavigationElement.Type == SPNavigationElementType.Web))
                 {
                     if (this.SPNavigationElement.Type == SPNavigationElementType.Follows || this.SPNavigationElement.ClientType == ClientTypes.Followed)
                     {
@@ -680,6 +680,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
                         }
 
                         // Run next in queue
+                        NavigationItemViewModel.activeRequests.Add(nextTask);
                         nextTask.Execute(null);
                     }
                 }
@@ -764,7 +765,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
 
                 foreach (NavigationAsyncRequest request in requests)
                 {
-                    if (now > request.ProgressShowTime)
+                    if (request.ProgressShowTime != DateTime.MinValue && now > request.ProgressShowTime)
                     {
                         request.ShowProgressInternal();
                     }
