@@ -528,7 +528,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.DialogPages
 
                     if (splitting.Length > 1)
                     {
-                        string adjustedRequestUrl = new Uri(new Uri(splitting[0]), splitting[1]).ToString();
+                        string adjustedRequestUrl = new Uri(new Uri(splitting[0] + "/"), splitting[1]).ToString();
                         string adjustedRequestUri = DialogPageUriHelper.BuildUrl(adjustedRequestUrl, requestUriParameters);
 
                         browserControl.Navigate(adjustedRequestUri);
