@@ -34,7 +34,10 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Contro
 
                 try
                 {
-                    Process.Start(e.Url.ToString());
+                    if (e.Url.Scheme == Uri.UriSchemeHttp || e.Url.Scheme == Uri.UriSchemeHttps || e.Url.Scheme == Uri.UriSchemeMailto)
+                    {
+                        Process.Start(e.Url.ToString());
+                    }
                 }
                 catch (Exception ex)
                 {
