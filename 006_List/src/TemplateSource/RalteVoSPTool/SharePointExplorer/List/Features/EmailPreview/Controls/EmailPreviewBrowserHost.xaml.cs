@@ -15,6 +15,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Contro
     public partial class EmailPreviewBrowserHost : UserControl
     {
         private EmailPreviewBrowser browser;
+        private EmailPreviewItemViewModel pendingItem;
         public EmailPreviewBrowserHost()
         {
             InitializeComponent();
@@ -26,12 +27,19 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Contro
 
         public void Navigate(EmailPreviewItemViewModel item)
         {
+            if (pendingItem != null)
+            {
+                pendingItem.PropertyChanged -= new PropertyChangedEventHandler(item_PropertyChanged);
+                pendingItem = null;
+            }
+
             if (item != null)
             {
                 if (String.IsNullOrWhiteSpace(item.PreviewUrl))
                 {
                     this.EnsureBrowserAndShowPreview("about:blank");
                     item.PropertyChanged += new PropertyChangedEventHandler(item_PropertyChanged);
+                    pendingItem = item;
                     if (item.DownloadAsyncCommand.CanExecute(null))
                     {
                         // 실제 미리보기용 파일이 다운로드 되지 않았으면, 우선 다운로드 하도록 함
@@ -55,6 +63,11 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Contro
             if (e.PropertyName == "PreviewUrl")
             {
                 ((EmailPreviewItemViewModel)sender).PropertyChanged -= new PropertyChangedEventHandler(item_PropertyChanged);
+                if (sender != pendingItem)
+                {
+                    return;
+                }
+                pendingItem = null;
                 this.EnsureBrowserAndShowPreview(((EmailPreviewItemViewModel)sender).PreviewUrl);
             }
         }
