@@ -118,7 +118,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.Services
             cancellationToken.ThrowIfCancellationRequested();
             if (sourceItem.SPItem.CheckedOut)
             {
-                isSuccess = CheckOut(versioningContext, versioningItem, cancellationToken);
+                isSuccess = CheckOut(versioningContext, versioningItem, cancellationToken) && isSuccess;
             }
 
             cancellationToken.ThrowIfCancellationRequested();
