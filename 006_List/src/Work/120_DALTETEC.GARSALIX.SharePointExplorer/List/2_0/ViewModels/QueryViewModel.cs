@@ -210,7 +210,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                 }
                 else
                 {
-                    if (whereField.SPQueryWhereField.Value == null)
+                    if (String.IsNullOrEmpty(whereField.SPQueryWhereField.Value))
                     {
                         result = true;
                         break;
@@ -250,7 +250,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                     }
                     else
                     {
-                        if (whereField.SPQueryWhereField.Value == null)
+                        if (String.IsNullOrEmpty(whereField.SPQueryWhereField.Value))
                         {
                             this.UserWhereFields.RemoveAt(index);
                             break;
