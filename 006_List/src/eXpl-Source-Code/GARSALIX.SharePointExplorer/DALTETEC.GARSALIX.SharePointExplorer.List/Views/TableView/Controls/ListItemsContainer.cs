@@ -173,9 +173,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
 
         private void ListItemsContainer_Unloaded(object sender, RoutedEventArgs e)
         {
-            this.Loaded -= new RoutedEventHandler(ListItemsContainer_Loaded);
-            this.Unloaded -= new RoutedEventHandler(ListItemsContainer_Unloaded);
-
             this.ItemContainerGenerator.StatusChanged -= new EventHandler(ItemContainerGenerator_StatusChanged);
             this.ContextMenuOpening -= new ContextMenuEventHandler(ListItemsContainer_ContextMenuOpening);
             this.ContextMenuClosing -= new ContextMenuEventHandler(ListItemsContainer_ContextMenuClosing);
