@@ -54,6 +54,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls.Animations.Slide
             EnsureStoryboard();
             CreateAnimations();
 
+            storyboard.Completed -= storyboard_Completed;
             storyboard.Completed += new EventHandler(storyboard_Completed);
             storyboard.Begin(this.TargetElement, HandoffBehavior.Compose, true);
         }
