@@ -59,6 +59,8 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
 
         private FrameworkElement pendingViewElement;
 
+        private int pendingExitTransitionCount;
+
         #endregion 
 
         #region Constructors
@@ -241,6 +243,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         private void SwitchView(FrameworkElement oldView, FrameworkElement newView)
         {
             pendingViewElement = newView;
+            pendingExitTransitionCount++;
             StartExitTransition(oldView);
         }
 
@@ -299,6 +302,13 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
                 {
                     RemoveViewElementFromContainer(viewElement);
                 }
+            }
+
+            // Wait until the last exit transition has completed before showing the pending view
+            pendingExitTransitionCount--;
+            if (pendingExitTransitionCount > 0)
+            {
+                return;
             }
 
             StartEntranceTransition(pendingViewElement);
