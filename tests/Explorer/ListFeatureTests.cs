@@ -401,6 +401,19 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             PumpUntil(() => session.HasError);
             Assert.Equal(ViewNames.IssueResolverView, session.Dialog.CurrentViewName);
             Assert.Equal("9;#Bob Jones", this.Document("Notes.txt")["CheckoutUser"]);
+
+            // Checked in together after they were deleted on the server: loading them fails and the progress view shows
+            // the issue resolver.
+            list = this.OpenDocs("Budget.xlsx", "Plan.docx");
+            this.RunVersioning(list, BuiltInListFeatureId.CheckOutDocuments);
+            PumpUntil(() => list.DialogName == null);
+            list = this.OpenDocs("Budget.xlsx", "Plan.docx");
+            ListModel library;
+            this.server.Site.FindItem("/Docs/Budget.xlsx", out library);
+            library.Items.RemoveAll(item => item.FileRef == "/Docs/Budget.xlsx" || item.FileRef == "/Docs/Plan.docx");
+            session = this.RunVersioning(list, BuiltInListFeatureId.CheckInDocuments);
+            PumpUntil(() => session.HasError);
+            Assert.Equal(ViewNames.IssueResolverView, session.Dialog.CurrentViewName);
         }
 
         [Fact]
@@ -420,6 +433,15 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
             Assert.Contains(root + "/Docs/Budget.xlsx", body);
             Assert.Contains(root + "/Docs/Plan.docx", body);
             Assert.True(mail.Inspector.IsDisplayed);
+
+            // Outlook's own new mail: a lower-case body tag with attributes.
+            outlook.NewMailHtmlBody = "<html><head></head><body lang=EN-US link=\"#0563C1\"><div class=WordSection1></div></body></html>";
+            list.RunFeatureCommand.Execute(BuiltInListFeatureId.EmailHyperlinks);
+            mail = outlook.Mails.Last();
+            Assert.StartsWith("<html><head></head><body lang=EN-US link=\"#0563C1\">", mail.HTMLBody);
+            body = Regex.Match(mail.HTMLBody, "<body[^>]*>(.*)</body>", RegexOptions.Singleline).Groups[1].Value;
+            Assert.Contains(root + "/Docs/Budget.xlsx", body);
+            Assert.Contains(root + "/Docs/Plan.docx", body);
         }
 
         /// <summary>
@@ -429,9 +451,15 @@ namespace DALTETEC.GARSALIX.Tests.Explorer
         {
             public List<OutlookMailItem> Mails = new List<OutlookMailItem>();
 
+            public string NewMailHtmlBody;
+
             public new object CreateItem(Microsoft.Office.Interop.Outlook.OlItemType itemType)
             {
                 var mail = (OutlookMailItem)base.CreateItem(itemType);
+                if (this.NewMailHtmlBody != null)
+                {
+                    mail.HTMLBody = this.NewMailHtmlBody;
+                }
                 this.Mails.Add(mail);
                 return mail;
             }

@@ -75,6 +75,17 @@ namespace DALTETEC.GARSALIX.Tests.Extensions
 
             // A value without a configured icon shows nothing.
             Assert.Null(field.GetDisplayValue(list, view, null, "Unknown"));
+
+            // A 2013 field of a list's schema takes its own icons, not those of the field before it.
+            XmlNode fields = SharePointXml.Load("<Fields xmlns='http://schemas.microsoft.com/sharepoint/soap/'>" + Icon2013Field("A", "a.png") + Icon2013Field("B", "b.png") + "</Fields>");
+            Assert.Equal(new List<string> { "/_layouts/images/b.png" }, new DisplayValueAsIcon2013Field(list, fields.ChildNodes[1]).IconUrlList);
+        }
+
+        private static string Icon2013Field(string name, string icon)
+        {
+            string values = "<Values><IconUrlList><string>/_layouts/images/" + icon + "</string></IconUrlList></Values>";
+            return "<Field ID='{a1b2c3d4-0000-4000-8000-0000000000" + name + name + "}' DisplayName='" + name + "' Type='DisplayValueAsIcon2013' Name='" + name + "'>" +
+                   "<Customization><ArrayOfProperty><Property><Name>Values</Name><Value>" + SecurityElementEscape(values) + "</Value></Property></ArrayOfProperty></Customization></Field>";
         }
 
         [Fact]

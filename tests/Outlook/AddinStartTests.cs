@@ -106,6 +106,18 @@ namespace DALTETEC.GARSALIX.Tests.Outlook
             Assert.Equal(
                 new[] { "DALTETEC.GARSALIX.Cleaner", "DALTETEC.GARSALIX.Infrastructure", "DALTETEC.GARSALIX.Outlook", "DALTETEC.GARSALIX.SharePoint", "DALTETEC.GARSALIX.SharePointExplorer", "DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions" },
                 providers.Select(p => p.GetType().Namespace).OrderBy(n => n, StringComparer.Ordinal));
+
+            // A native DLL beside them is passed over.
+            var nativeFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllBytes(Path.Combine(nativeFolder, "Native.dll"), new byte[] { 0x4D, 0x5A, 0, 0 });
+            try
+            {
+                Assert.Empty(new ComposableDirectoryProvider(nativeFolder).GetComposableAssemblyProviders());
+            }
+            finally
+            {
+                Directory.Delete(nativeFolder, true);
+            }
         }
 
         [Fact]

@@ -35,7 +35,7 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
   <Icon Extension='docx' Image='icdocx.png' />
   <Resource Url='/_layouts/15/images/icdocx.png' Content='docx icon' />
   <Resource Url='/_layouts/15/images/checkoutoverlay.gif' Content='checked out' />
-  <Resource Url='/team/_catalogs/masterpage/SharxXNavigation.xml'><Navigation><Vertical><List RootFolder='Team Documents' /><Link Name='Intranet' TargetUrl='http://intranet.example/' /><Link Name='Old' TargetUrl='http://old.example/' Visible='False' /></Vertical></Navigation></Resource>
+  <Resource Url='/team/_catalogs/masterpage/SharxXNavigation.xml'><Navigation><Vertical><!-- quick links --><List RootFolder='Team Documents' /><Link Name='Intranet' TargetUrl='http://intranet.example/' /><Link Name='Old' TargetUrl='http://old.example/' Visible='False' /></Vertical></Navigation></Resource>
   <Web Url='/' Title='Fabrikam' Template='STS#0' QuickLaunch='false'>
     <List Title='Documents' Url='Shared Documents' Template='101' Id='{11111111-0000-0000-0000-000000000001}'>
       <View DisplayName='All Documents' Url='/Shared Documents/Forms/AllItems.aspx' DefaultView='TRUE'><ViewFields><FieldRef Name='DocIcon' /><FieldRef Name='LinkFilename' /></ViewFields><RowLimit Paged='TRUE'>30</RowLimit></View>

@@ -211,6 +211,7 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
 
             Assert.Equal("a < b & \"c\"\nd", SPUtility.ConvertSimpleHtmlToText("<div>a &lt; b &amp; &quot;c&quot;<br /><style>x{}</style>d</div>", -1));
             Assert.Equal("abc", SPUtility.ConvertSimpleHtmlToText("<b>abcdef</b>", 3));
+            Assert.Equal("price ", SPUtility.ConvertSimpleHtmlToText("price <5", -1));
         }
 
         [Fact]
