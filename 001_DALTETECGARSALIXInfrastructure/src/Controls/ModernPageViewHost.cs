@@ -29,12 +29,12 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
 
         // Using a DependencyProperty as the backing store for NextPageEntranceTransition.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty NextPageViewEntranceTransitionProperty =
-            DependencyProperty.Register("NextPageEntranceTransition", typeof(AnimationType), typeof(ModernPageViewHost),
+            DependencyProperty.Register("NextPageViewEntranceTransition", typeof(AnimationType), typeof(ModernPageViewHost),
             new UIPropertyMetadata(AnimationType.None));
 
         // Using a DependencyProperty as the backing store for NextPageExitTransition.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty NextPageViewExitTransitionProperty =
-            DependencyProperty.Register("NextPageExitTransition", typeof(AnimationType), typeof(ModernPageViewHost),
+            DependencyProperty.Register("NextPageViewExitTransition", typeof(AnimationType), typeof(ModernPageViewHost),
             new UIPropertyMetadata(AnimationType.None));
 
         public static readonly DependencyProperty PreviousPageViewEntranceTransitionProperty =
@@ -58,6 +58,8 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         private AnimationType currentExitTransition;
 
         private FrameworkElement pendingViewElement;
+
+        private int pendingExitTransitionCount;
 
         #endregion 
 
@@ -241,6 +243,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         private void SwitchView(FrameworkElement oldView, FrameworkElement newView)
         {
             pendingViewElement = newView;
+            pendingExitTransitionCount++;
             StartExitTransition(oldView);
         }
 
@@ -299,6 +302,13 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
                 {
                     RemoveViewElementFromContainer(viewElement);
                 }
+            }
+
+            // Wait until the last exit transition has completed before showing the pending view
+            pendingExitTransitionCount--;
+            if (pendingExitTransitionCount > 0)
+            {
+                return;
             }
 
             StartEntranceTransition(pendingViewElement);

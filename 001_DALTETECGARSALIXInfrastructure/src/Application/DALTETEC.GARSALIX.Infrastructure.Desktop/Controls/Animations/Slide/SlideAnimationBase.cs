@@ -54,6 +54,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls.Animations.Slide
             EnsureStoryboard();
             CreateAnimations();
 
+            storyboard.Completed -= storyboard_Completed;
             storyboard.Completed += new EventHandler(storyboard_Completed);
             storyboard.Begin(this.TargetElement, HandoffBehavior.Compose, true);
         }
@@ -83,7 +84,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls.Animations.Slide
 
         private void CreateAnimations()
         {
-            AnimationHelper.FindOrCreateTranslateTransform(TargetElement, AnimationTransformType.Render);
+            AnimationHelper.FindOrCreateTranslateTransform(TargetElement, this.TransformType == AnimationTransformType.Layout ? AnimationTransformType.Layout : AnimationTransformType.Render);
 
             var duration = GetDuration();
 
