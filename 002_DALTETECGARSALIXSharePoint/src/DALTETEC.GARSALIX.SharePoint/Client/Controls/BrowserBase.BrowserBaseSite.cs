@@ -81,7 +81,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Controls
                 info.dwDoubleClick = DOCHOSTUIDBLCLK.DEFAULT;
                 info.dwFlags = DOCHOSTUIFLAG.DISABLE_HELP_MENU | DOCHOSTUIFLAG.DISABLE_SCRIPT_INACTIVE | DOCHOSTUIFLAG.ENABLE_INPLACE_NAVIGATION | DOCHOSTUIFLAG.IME_ENABLE_RECONVERSION | DOCHOSTUIFLAG.THEME | DOCHOSTUIFLAG.NO3DOUTERBORDER | DOCHOSTUIFLAG.LOCAL_MACHINE_ACCESS_CHECK | DOCHOSTUIFLAG.DISABLE_UNTRUSTEDPROTOCOL | DOCHOSTUIFLAG.ENABLE_REDIRECT_NOTIFICATION;
 
-                //fix for high dpi, Issue 12855, enable IE dpi, target UI design
+                //fix for high dpi, enable IE dpi, target UI design
                 if (DALTETEC.GARSALIX.Infrastructure.Windows.Interop.User32.Standard.IsProcessDPIAware())
                     info.dwFlags |= DOCHOSTUIFLAG.DPI_AWARE;
 
