@@ -139,9 +139,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Composition
 
             if (context.Shell != null)
             {
-                DateTime current = DateTime.Now;
                 ActivateView(context.Shell);
-                TimeSpan timespan = (DateTime.Now - current);
             }
         }
 

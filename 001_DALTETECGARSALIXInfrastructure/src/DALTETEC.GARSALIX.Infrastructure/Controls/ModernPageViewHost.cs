@@ -373,15 +373,15 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
 
         #region Event Handlers
 
-        void ModernViewHost_Loaded(object sender, RoutedEventArgs e)
+        void ModernPageViewHost_Loaded(object sender, RoutedEventArgs e)
         {
-            Loaded -= new RoutedEventHandler(ModernViewHost_Loaded);
-            Unloaded += new RoutedEventHandler(ModernViewHost_Unloaded);
+            Loaded -= new RoutedEventHandler(ModernPageViewHost_Loaded);
+            Unloaded += new RoutedEventHandler(ModernPageViewHost_Unloaded);
         }
 
-        void ModernViewHost_Unloaded(object sender, RoutedEventArgs e)
+        void ModernPageViewHost_Unloaded(object sender, RoutedEventArgs e)
         {
-            Unloaded -= new RoutedEventHandler(ModernViewHost_Unloaded);
+            Unloaded -= new RoutedEventHandler(ModernPageViewHost_Unloaded);
         }
 
         #endregion

@@ -43,11 +43,11 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         {
             double offsetY = 0;
             double offsetX = ElementPadding.Left;
-            double oldx = 0;
+            double maxLeftMargin = 0;
             for (int i = 0; i < Children.Count; i++)
                 if (Children[i] is FrameworkElement)
-                    oldx = System.Math.Max(oldx, ((FrameworkElement)Children[i]).Margin.Left);
-            offsetX = oldx;
+                    maxLeftMargin = System.Math.Max(maxLeftMargin, ((FrameworkElement)Children[i]).Margin.Left);
+            offsetX = maxLeftMargin;
             for (int i = 0; i < Children.Count; i++)
             {
                 offsetY += ElementPadding.Top;
@@ -69,7 +69,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
                     child.Arrange(new Rect(offsetX, offsetY, size.Width, size.Height));
                 }
                 offsetY += ElementPadding.Bottom + size.Height;
-                offsetX = oldx;
+                offsetX = maxLeftMargin;
             }
             return _panelSize;
         }

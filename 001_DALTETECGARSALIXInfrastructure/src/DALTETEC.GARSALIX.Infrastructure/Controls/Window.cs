@@ -442,7 +442,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
                 // resetting the value has side effects (from the 'native' window's perspective
                 // as well as odd behavior seen in the RenderTargetBitmap walker).
                 // GW_HWNDPREV (3) maintains consistent window z-order with WPF owned windows.
-                if (User32.GetWindow(hwndOwner, 3) != lastOwnedWindow)
+                if (User32.GetWindow(hwndOwner, DwFlag.GW_HWNDPREV) != lastOwnedWindow)
                 {
                     // window manager hasn't set the window order correctly to match the WPF
                     // owned window required order, so boost the owner one spot
@@ -450,9 +450,9 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
                     User32.Standard.SetWindowPos(hwndOwner,
                         lastOwnedWindow,
                         0, 0, 0, 0,
-                        0x0002
-                        | 0x0001
-                        | 0x0010);
+                        SetWindowPosFlags.SWP_NOMOVE
+                        | SetWindowPosFlags.SWP_NOSIZE
+                        | SetWindowPosFlags.SWP_NOACTIVATE);
                 }
             }
         }
@@ -628,7 +628,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         internal static bool ToggleVisiblyStyleOn(IntPtr hWnd, bool suspendVisibleStyleFlag)
         {
             return
-                ((suspendVisibleStyleFlag) && (ModifyStyle(hWnd, 0, N2.WS_VISIBLE))) ? true : false;
+                suspendVisibleStyleFlag && ModifyStyle(hWnd, 0, N2.WS_VISIBLE);
         }
 
         internal static bool ToggleVisibleStyleOff(IntPtr hWnd)
@@ -656,7 +656,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
 
             bool visibleStyleSuspended = ToggleVisibleStyleOff(hWnd);
             bool isNormal = (placement.showCmd == 1);
-            bool isMaximized = (placement.showCmd == 3);
+            bool isMaximized = (placement.showCmd == N2.SW_MAXIMIZE);
 
             User32.EnableMenuItem(hMenu, N2.SC_RESTORE, (isNormal) ? MF_GRAYED : User32.MF_ENABLED);
             User32.EnableMenuItem(hMenu, N2.SC_MOVE, (isNormal) ? User32.MF_ENABLED : MF_GRAYED);
@@ -668,9 +668,9 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
             ToggleVisiblyStyleOn(hWnd, visibleStyleSuspended);
 
             // 40 == SM_MENUDROPALIGNMENT
-            int se_tpm_leftbuttonup = User32.GetSystemMetrics(40);
+            int menuDropAlignment = User32.GetSystemMetrics(40);
             // TPM_RETURNCMD | TPM_NONOTIFY | TPM_RIGHTBUTTON
-            int flags = se_tpm_leftbuttonup | 0x0100 | 0x0080 | 0x0002;
+            int flags = menuDropAlignment | 0x0100 | 0x0080 | 0x0002;
             int cmd = User32.TrackPopupMenuEx(hMenu,
                 flags,
                 (int)screenPoint.X, (int)screenPoint.Y,
@@ -775,7 +775,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
             return IntPtr.Zero;
         }
 
-        protected virtual IntPtr WmExistSizeMove(IntPtr hWnd, IntPtr wParam, IntPtr lParam, ref bool handled)
+        protected virtual IntPtr WmExitSizeMove(IntPtr hWnd, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
             RememberCurrentWindowPlacement();
             handled = false;
@@ -1098,11 +1098,11 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
             N.WinUser.WINDOWPOS pos = (N.WinUser.WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(N.WinUser.WINDOWPOS));
 
             // 0x0002 == SWP_NOMOVE, 0x0001 == SWP_NOSIZE
-            bool isMove = (FlagsUtility.IsSet(pos.flags, 0x0002));
-            bool isResize = (FlagsUtility.IsSet(pos.flags, 0x0001));
-            bool isMoveOrResize = !(isMove || isResize);
+            bool noMove = (FlagsUtility.IsSet(pos.flags, 0x0002));
+            bool noSize = (FlagsUtility.IsSet(pos.flags, 0x0001));
+            bool isMoveAndResize = !(noMove || noSize);
 
-            if (isMoveOrResize)
+            if (isMoveAndResize)
             {
                 // Sometimes WPF doesn't get the maximized size on the first maximize. It's basically a workaround
                 // for that (preconditions: we aren't already aero snapped)
@@ -1189,7 +1189,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
                     returnValue = WmSetIcon(hWnd, wParam, lParam, ref handled);
                     break;
                 case 0x0232: // WM_EXITSIZEMOVE
-                    returnValue = WmExistSizeMove(hWnd, wParam, lParam, ref handled);
+                    returnValue = WmExitSizeMove(hWnd, wParam, lParam, ref handled);
                     break;
                 case N2.WM_SYSCOMMAND:
                     returnValue = WmSysCommand(hWnd, wParam, lParam, ref handled);

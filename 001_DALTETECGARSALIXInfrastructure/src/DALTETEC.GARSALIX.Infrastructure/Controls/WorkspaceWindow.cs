@@ -79,14 +79,14 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
 		}
         private static void OnTitleBarTextPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
-		    WorkspaceWindow starter = sender as WorkspaceWindow;
+		    WorkspaceWindow window = sender as WorkspaceWindow;
 
-		    if (starter != null)
+		    if (window != null)
 		    {
-                if (!String.IsNullOrWhiteSpace(starter.TitleBarDescription))
-                    starter.Title = String.Format("{0} - {1}", starter.TitleBarText, starter.TitleBarDescription);
+                if (!String.IsNullOrWhiteSpace(window.TitleBarDescription))
+                    window.Title = String.Format("{0} - {1}", window.TitleBarText, window.TitleBarDescription);
                 else
-		            starter.Title = starter.TitleBarText;
+		            window.Title = window.TitleBarText;
 		    }
 		}
 
@@ -97,14 +97,14 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls
         }
         private static void OnTitleBarDescriptionPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            WorkspaceWindow starter = sender as WorkspaceWindow;
+            WorkspaceWindow window = sender as WorkspaceWindow;
         
-            if (starter != null)
+            if (window != null)
             {
-                if (!String.IsNullOrWhiteSpace(starter.TitleBarDescription))
-                    starter.Title = String.Format("{0} - {1}", starter.TitleBarText, starter.TitleBarDescription);
+                if (!String.IsNullOrWhiteSpace(window.TitleBarDescription))
+                    window.Title = String.Format("{0} - {1}", window.TitleBarText, window.TitleBarDescription);
                 else
-                    starter.Title = starter.TitleBarText;
+                    window.Title = window.TitleBarText;
             }
          }
 

@@ -44,7 +44,6 @@ namespace DALTETEC.GARSALIX.Infrastructure.Diagnostics
         {
             if (Monitor == null)
                 return;
-            var elapsedms = Monitor.ElapsedMilliseconds;
         }
 
         #endregion

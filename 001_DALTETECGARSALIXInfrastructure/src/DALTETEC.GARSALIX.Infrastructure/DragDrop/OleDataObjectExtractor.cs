@@ -71,16 +71,13 @@ namespace DALTETEC.GARSALIX.Infrastructure.DragDrop
                     fileGroupDescriptorPointer = Marshal.AllocHGlobal(contents.Length);
                     Marshal.Copy(contents, 0, fileGroupDescriptorPointer, contents.Length);
 
-                    object fileGroupDescriptorObject = Marshal.PtrToStructure(fileGroupDescriptorPointer, typeof(Native.FILEGROUPDESCRIPTOR));
+                    Native.FILEGROUPDESCRIPTOR fileGroupDescriptor = (Native.FILEGROUPDESCRIPTOR)Marshal.PtrToStructure(fileGroupDescriptorPointer, typeof(Native.FILEGROUPDESCRIPTOR));
 
-                    Native.FILEGROUPDESCRIPTOR fileGroupDescriptor = (Native.FILEGROUPDESCRIPTOR)fileGroupDescriptorObject;
+                    files = new string[fileGroupDescriptor.cItems];
 
-                    files = new string[(long)fileGroupDescriptor.cItems];
+                    IntPtr fileDescriptorPointer = fileGroupDescriptorPointer + Marshal.SizeOf(fileGroupDescriptor.cItems);
 
-                    IntPtr fileDescriptorPointer = IntPtr.Zero;
-                    fileDescriptorPointer = fileGroupDescriptorPointer + Marshal.SizeOf(fileGroupDescriptor.cItems);
-
-                    for (int index = 0; (long)index < (long)fileGroupDescriptor.cItems; index++)
+                    for (int index = 0; index < fileGroupDescriptor.cItems; index++)
                     {
                         Native.FILEDESCRIPTOR fileDescriptor = (Native.FILEDESCRIPTOR)Marshal.PtrToStructure(fileDescriptorPointer, typeof(Native.FILEDESCRIPTOR));
 

@@ -19,15 +19,11 @@ namespace DALTETEC.GARSALIX.Infrastructure.IO
             try
             {
                 // The uFlags to receive a shell-sized icon.
-                uint flags = 0x100 | 0x10;
+                uint flags = Shell32.SHGFI_ICON | Shell32.SHGFI_USEFILEATTRIBUTES;
 
                 if (IconSize.SmallIcon == iconSize)
                 {
                     flags++;
-                }
-                else
-                {
-                    flags = flags;
                 }
                 // Create an instance of the SHFILEINFO structure.
                 Shell32.SHFILEINFO shfi = new Shell32.SHFILEINFO();
@@ -70,15 +66,11 @@ namespace DALTETEC.GARSALIX.Infrastructure.IO
             try
             {
                 // The uFlags to receive a shell-sized icon.
-                uint flags = 0x100 | 0x10;
+                uint flags = Shell32.SHGFI_ICON | Shell32.SHGFI_USEFILEATTRIBUTES;
 
                 if (IconSize.SmallIcon == iconSize)
                 {
                     flags++;
-                }
-                else
-                {
-                    flags = flags;
                 }
                 // Create an instance of the SHFILEINFO structure.
                 Shell32.SHFILEINFO shfi = new Shell32.SHFILEINFO();

@@ -123,7 +123,7 @@ namespace DALTETEC.GARSALIX.Cleaner.ViewModels
             //
             // Retrieves the clean async command.
             //
-            var loadCommand = this.CleanCommand;
+            var cleanCommand = this.CleanCommand;
 
             //
             // Retrieves the cancellation token
@@ -146,7 +146,7 @@ namespace DALTETEC.GARSALIX.Cleaner.ViewModels
             var directoryInfo = new DirectoryInfo(tempPath);
             var tempFileSystemInfos = directoryInfo.GetFileSystemInfos("*", SearchOption.AllDirectories);
 
-            loadCommand.OnProgressChanged(() =>
+            cleanCommand.OnProgressChanged(() =>
             {
                 this.ProgressMaximum = tempFileSystemInfos.Length;
             });
@@ -169,7 +169,7 @@ namespace DALTETEC.GARSALIX.Cleaner.ViewModels
                 }
                 finally
                 {
-                    loadCommand.OnProgressChanged(() =>
+                    cleanCommand.OnProgressChanged(() =>
                     {
                         this.ProgressValue += 1;
                     });
@@ -184,7 +184,7 @@ namespace DALTETEC.GARSALIX.Cleaner.ViewModels
             //
             // Notify the command is completed.
             //
-            loadCommand.OnCompleted(CleanCommandOnExecuted);
+            cleanCommand.OnCompleted(CleanCommandOnExecuted);
         }
 
         private void CleanCommandOnExecuted()

@@ -28,10 +28,10 @@ namespace DALTETEC.GARSALIX.Infrastructure.Themes.Services
       LoadDefaultTheme();
       LoadTheme(CurrentTheme);
 
-      var baseUri = ConfigurationProvider.Theme;
-      if (baseUri != null)
+      var themeName = ConfigurationProvider.Theme;
+      if (themeName != null)
       {
-        var uri = string.Format(@"pack://application:,,,/DALTETEC.GARSALIX.Infrastructure;component/Themes/{0}.xaml", baseUri);
+        var uri = string.Format(@"pack://application:,,,/DALTETEC.GARSALIX.Infrastructure;component/Themes/{0}.xaml", themeName);
         foreach (var theme in Themes)
         {
           if (theme.Location.OriginalString.Equals(uri, StringComparison.InvariantCultureIgnoreCase))

@@ -84,7 +84,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls.Animations.Slide
 
         private void CreateAnimations()
         {
-            AnimationHelper.FindOrCreateTranslateTransform(TargetElement, this.TransformType == AnimationTransformType.Layout ? AnimationTransformType.Layout : AnimationTransformType.Render);
+            AnimationHelper.FindOrCreateTranslateTransform(TargetElement, this.TransformType);
 
             var duration = GetDuration();
 
@@ -126,8 +126,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Controls.Animations.Slide
             Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath(UIElement.OpacityProperty));
             storyboard.Children.Add(opacityAnimation);
 
-            var desiredFrameRate = GetDesiredFramerate();
-            Storyboard.SetDesiredFrameRate(storyboard, desiredFrameRate);
+            Storyboard.SetDesiredFrameRate(storyboard, GetDesiredFramerate());
         }
 
         private PropertyPath CreateTranslateXPropertyPath()
