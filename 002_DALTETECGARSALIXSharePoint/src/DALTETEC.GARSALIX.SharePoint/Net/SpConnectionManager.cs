@@ -87,7 +87,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
 
                 if (authToken.Credentials != null)
                 {
-                    context.Credentials = (ICredentials)authToken.Credentials;
+                    context.Credentials = authToken.Credentials;
                 }
                 else if (!authToken.HasAuthenticationCookie)
                 {
@@ -144,7 +144,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
 
                 if (authToken.Credentials != null)
                 {
-                    client.Credentials = (ICredentials)authToken.Credentials;
+                    client.Credentials = authToken.Credentials;
                 }
                 else if (!authToken.HasAuthenticationCookie)
                 {
@@ -208,7 +208,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
 
                 if (authToken.Credentials != null)
                 {
-                    request.Credentials = (ICredentials)authToken.Credentials;
+                    request.Credentials = authToken.Credentials;
                 }
                 else if (!authToken.HasAuthenticationCookie)
                 {

@@ -321,10 +321,10 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx
         /// </summary>
         /// <param name="clientContext">The connection's client context</param>
         /// <param name="spListCollection">The lists</param>
-        /// <param name="withViews">true to also load what needs more than read permission on each list (its fields)</param>
-        private void LoadSxListInfoCollectionPropertiesToContext(ClientContext clientContext, ListCollection spListCollection, bool withViews)
+        /// <param name="withFields">true to also load what needs more than read permission on each list (its fields)</param>
+        private void LoadSxListInfoCollectionPropertiesToContext(ClientContext clientContext, ListCollection spListCollection, bool withFields)
         {
-            if (withViews)
+            if (withFields)
             {
                 clientContext.Load(
                     spListCollection,

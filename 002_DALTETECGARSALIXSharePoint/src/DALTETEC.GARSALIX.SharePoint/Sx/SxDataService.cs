@@ -1234,7 +1234,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx
             }
             catch
             {
-                // Try without views property, because the current user has not enough permissions on the list (AccessDenied).
+                // Try without fields property, because the current user has not enough permissions on the list (AccessDenied).
                 this.LoadSxListInfoCollectionPropertiesToContext(clientContext, spListCollection, false);
 
                 clientContext.ExecuteQuery();
@@ -1915,7 +1915,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx
             }
             catch
             {
-                // Try without views property, because the current user has not enough permissions on the list (AccessDenied).
+                // Try without fields property, because the current user has not enough permissions on the list (AccessDenied).
                 this.LoadSxListInfoCollectionPropertiesToContext(clientContext, spListCollection, false);
                 clientContext.ExecuteQuery();
             }

@@ -41,7 +41,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx {
             }
 
             return new SxNavigationNode() {
-                Type = "Web",
+                Type = SxNavigationNodeTypeNames.Web,
                 Title = title,
                 Icon = null,
                 Url = webUrl,
@@ -53,7 +53,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx {
 
         public static SxNavigationNode CreateLinkNode(string title, string linkUrl, string webUrl) {
             return new SxNavigationNode() {
-                Type = "Link",
+                Type = SxNavigationNodeTypeNames.Link,
                 Title = title,
                 Icon = null,
                 Url = linkUrl,
@@ -70,7 +70,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx {
                     rootFolderUrl).AbsoluteUri;
 
             return new SxNavigationNode() {
-                Type = "List",
+                Type = SxNavigationNodeTypeNames.List,
                 Title = title,
                 Icon = null,
                 Url = listUrl,

@@ -70,12 +70,12 @@ namespace DALTETEC.GARSALIX.SharePoint.Sx
 
         public IEnumerator<SxView> GetEnumerator()
         {
-            return (IEnumerator<SxView>)items.GetEnumerator();
+            return items.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)items.GetEnumerator();
+            return items.GetEnumerator();
         }
         #endregion
     }

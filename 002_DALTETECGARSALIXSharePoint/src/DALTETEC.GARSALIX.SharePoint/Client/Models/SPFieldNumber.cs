@@ -16,8 +16,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
         public SPFieldNumber(ISPList spList, XmlNode xmlField)
             : base(spList, xmlField)
         {
-            SPFieldType fieldType = SPFieldType.Number;
-            this.Type = fieldType;
+            this.Type = SPFieldType.Number;
 
             XmlAttributeCollection attrs = xmlField.Attributes;
             if (attrs["Decimals"] != null && !string.IsNullOrEmpty(attrs["Decimals"].Value))

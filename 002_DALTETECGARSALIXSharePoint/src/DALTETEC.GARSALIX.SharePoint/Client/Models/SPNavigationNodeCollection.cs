@@ -50,11 +50,11 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
       get
       {
         var navigationNode = default(ISPNavigationNode);
-        foreach (var keyValuePair in this.items)
+        foreach (var node in this.items)
         {
-          if (keyValuePair.Url == url)
+          if (node.Url == url)
           {
-            navigationNode = keyValuePair;
+            navigationNode = node;
             break;
           }
         }

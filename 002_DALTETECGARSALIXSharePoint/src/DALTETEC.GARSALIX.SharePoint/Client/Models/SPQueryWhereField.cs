@@ -83,8 +83,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
             {
                 return string.Empty;
             }
-            string painInTheAssPercent = CreateValidXML(value);
-            return painInTheAssPercent;
+            return CreateValidXML(value);
         }
 
         private string CreateValidXML(string strXML)

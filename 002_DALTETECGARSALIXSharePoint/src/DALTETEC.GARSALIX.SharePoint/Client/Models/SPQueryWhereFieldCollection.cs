@@ -140,7 +140,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
                                     valueType = nodeFieldValueType.Value;
 
                                     if (string.IsNullOrWhiteSpace(valueType))
-                                        valueType = "EMPTY_VALUE_TYPE";
+                                        valueType = SPQueryWhereField.EMPTY_VALUE_TYPE;
                                 }
 
                                 if (nodeFieldValue.ChildNodes != null && nodeFieldValue.ChildNodes.Count > 0)
@@ -227,8 +227,8 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
 
             var filtersByField = GroupFilters(nonFrozenFilters);
 
-            var defaultFonCamlString = new StringBuilder();
-            defaultFonCamlString.Append(GetGroupXML(defaultFilters));
+            var defaultFiltersCamlString = new StringBuilder();
+            defaultFiltersCamlString.Append(GetGroupXML(defaultFilters));
 
             var frozenFilterCamlString = new StringBuilder();
             frozenFilterCamlString.Append(GetGroupXML(frozenFilters));
@@ -250,7 +250,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
                 fieldIndex++;
             }
 
-            var defaultFilterCaml = defaultFonCamlString.ToString();
+            var defaultFilterCaml = defaultFiltersCamlString.ToString();
             var frozenFilterCaml = frozenFilterCamlString.ToString();
             var nonFrozenFilterCaml = nonFrozenFiltersCamlString.ToString();
             var sb = new StringBuilder();
@@ -294,38 +294,38 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
             return sb.ToString();
         }
 
-        private bool ContainsFrozenFilters()
+        private bool ContainsDefaultFilters()
         {
-            var cotainsFilters = false;
+            var containsFilters = false;
             if (whereFields != null && whereFields.Count > 0)
             {
                 foreach (var filter in whereFields)
                 {
                     if (filter.IsDefault)
                     {
-                        cotainsFilters = true;
+                        containsFilters = true;
                         break;
                     }
                 }
             }
-            return cotainsFilters;
+            return containsFilters;
         }
 
-        private bool ContainsNonFrozenFilters()
+        private bool ContainsNonDefaultFilters()
         {
-            var cotainsFilters = false;
+            var containsFilters = false;
             if (whereFields != null && whereFields.Count > 0)
             {
                 foreach (var filter in whereFields)
                 {
                     if (!filter.IsDefault)
                     {
-                        cotainsFilters = true;
+                        containsFilters = true;
                         break;
                     }
                 }
             }
-            return cotainsFilters;
+            return containsFilters;
         }
 
         private Dictionary<ISPField, List<SPQueryWhereField>> GroupFilters(List<SPQueryWhereField> filters)

@@ -49,14 +49,14 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
         /// <param name="xmlSearchResultCollection">Search Results.</param>
         private void SetProperties(XmlNode xmlSearchResultCollection)
         {
-            XmlElement root = (XmlElement)xmlSearchResultCollection["Response"];
+            XmlElement root = xmlSearchResultCollection["Response"];
 
             if (root == null)
             {
                 throw new ArgumentException("xmlSearchResultCollection");
             }
 
-            XmlElement statusElement = (XmlElement)root["Status"];
+            XmlElement statusElement = root["Status"];
             if (statusElement != null &&
                 string.Equals(statusElement.InnerText.Trim(), SPSearchStatus.Success.ToString(), StringComparison.OrdinalIgnoreCase))
             {
@@ -65,10 +65,10 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
 
             if (Status == SPSearchStatus.Success)
             {
-                XmlElement rangeElement = (XmlElement)root["Range"];
+                XmlElement rangeElement = root["Range"];
                 if (rangeElement != null)
                 {
-                    XmlElement resultsElement = (XmlElement)rangeElement["Results"];
+                    XmlElement resultsElement = rangeElement["Results"];
                     if (resultsElement != null)
                     {
                         foreach (XmlNode contentNode in resultsElement.ChildNodes)
@@ -130,12 +130,12 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Models
 
         public IEnumerator<ISPSearchResult> GetEnumerator()
         {
-            return (IEnumerator<ISPSearchResult>)items.GetEnumerator();
+            return items.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)items.GetEnumerator();
+            return items.GetEnumerator();
         }
 
         #endregion

@@ -246,12 +246,12 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
         /// </summary>
         /// <param name="spList">An <see cref="ISPList"/> object.</param>
         /// <param name="spItems">An <see cref="ISPItemCollection"/> object.</param>
-        public void MapToIcons(ISPList spList, ISPView spView, ISPItemCollection spItems, bool mapSharePointIcons, int iconSize,
+        public void MapToIcons(ISPList spList, ISPView spView, ISPItemCollection spItems, bool useLargeIcon, int timeout,
             CancellationToken cancellationToken)
         {
             if (spItems != null && spItems.Count > 0)
             {
-                MapToIconsInternalUsingSx(spList, spView, spItems, mapSharePointIcons, iconSize, cancellationToken);
+                MapToIconsInternalUsingSx(spList, spView, spItems, useLargeIcon, timeout, cancellationToken);
             }
         }
 
@@ -1716,7 +1716,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
         /// </summary>
         /// <param name="spList">An <see cref="ISPList"/> object.</param>
         /// <param name="spItems">An <see cref="ISPItemCollection"/> object.</param>
-        private void MapToIconsInternalUsingSx(ISPList spList, ISPView spView, ISPItemCollection spItems, bool mapSharePointIcons, int iconSize, CancellationToken cancellationToken)
+        private void MapToIconsInternalUsingSx(ISPList spList, ISPView spView, ISPItemCollection spItems, bool useLargeIcon, int timeout, CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();
                 if (spItems == null || spItems.Count == 0)

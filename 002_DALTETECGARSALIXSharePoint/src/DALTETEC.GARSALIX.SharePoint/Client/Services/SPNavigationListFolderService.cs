@@ -53,7 +53,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
                     queryOptionsNode.AppendChild(folderNode);
 
                     XmlNode queryResultXmlNode = listWs.GetListItems(listNavigation.InternalName, "", queryNode, viewFieldsNode, "1", queryOptionsNode, null);
-                    XmlElement rsData = (XmlElement)queryResultXmlNode["rs:data"];
+                    XmlElement rsData = queryResultXmlNode["rs:data"];
                     if (rsData != null && rsData.Attributes != null)
                     {
                         int itemCount = 0;

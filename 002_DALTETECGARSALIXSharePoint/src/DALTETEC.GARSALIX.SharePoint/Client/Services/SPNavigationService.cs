@@ -394,11 +394,9 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Services
                     LoadSubwebs = true
                 };
 
-                DateTime start = DateTime.Now;
                 SxWeb sxWeb = this.DataService.GetWeb(spWebNavigationElement.Url, navigationOptions, requestOptions);
 
                 ISPNavigationElementCollection nav = this.ParseSxNavigation(sxWeb);
-                TimeSpan passed = DateTime.Now - start;
 
                 return nav;
             }

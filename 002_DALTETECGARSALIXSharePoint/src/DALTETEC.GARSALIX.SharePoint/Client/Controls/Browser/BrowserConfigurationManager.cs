@@ -412,7 +412,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Controls.Browser
       {
         using (new RegistryRedirectionScope())
         {
-          browser.Navigate("about:blank");
+          browser.Navigate(BrowserBase.BlankPageAddress);
           SpinWait.SpinUntil(
             () =>
             {
@@ -434,9 +434,8 @@ namespace DALTETEC.GARSALIX.SharePoint.Client.Controls.Browser
       if (!BrowserConfigurationManager.IsSplnuEnabled.HasValue)
       {
         var configurationService = ServiceLocator.Current.GetInstance<IConfigurationService>();
-        var webUtilities = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.SharePoint.ConfigurationProvider>(); //ensure registration
-        var webUtilitiesUseSplnu = webUtilities.WebUtilitiesUseSplnu;
-        BrowserConfigurationManager.IsSplnuEnabled = webUtilitiesUseSplnu;
+        var configurationProvider = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.SharePoint.ConfigurationProvider>(); //ensure registration
+        BrowserConfigurationManager.IsSplnuEnabled = configurationProvider.WebUtilitiesUseSplnu;
       }
     }
 

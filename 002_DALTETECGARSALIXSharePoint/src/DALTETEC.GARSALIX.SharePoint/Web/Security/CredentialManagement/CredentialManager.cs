@@ -105,30 +105,30 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.CredentialManagement
 
             try
             {
-                string surname = credential.UserName;
+                string qualifiedUserName = credential.UserName;
 
-                StringBuilder userName = new StringBuilder(515);
-                StringBuilder userPassword = new StringBuilder(256);
-                CREDUI_ERRORS ER = CREDUI_ERRORS.ERROR_NOT_FOUND;
+                StringBuilder userName = new StringBuilder(NativeMethods.CREDUI_MAX_USERNAME_LENGTH);
+                StringBuilder domain = new StringBuilder(NativeMethods.CREDUI_MAX_DOMAIN_LENGTH);
+                CREDUI_ERRORS parseResult = CREDUI_ERRORS.ERROR_NOT_FOUND;
                 try
                 {
-                    if (surname.Contains("\\"))
+                    if (qualifiedUserName.Contains("\\"))
                     {
-                        ER = NativeMethods.CredUIParseUserName(surname, userName, 515, userPassword, 256);
+                        parseResult = NativeMethods.CredUIParseUserName(qualifiedUserName, userName, NativeMethods.CREDUI_MAX_USERNAME_LENGTH, domain, NativeMethods.CREDUI_MAX_DOMAIN_LENGTH);
                     }
                 }
                 catch (System.Exception)
                 {
                 }
 
-                if (ER == CREDUI_ERRORS.NO_ERROR)
+                if (parseResult == CREDUI_ERRORS.NO_ERROR)
                 {
-                    networkCredential = new NetworkCredential(userName.ToString(), credential.CredentialBlob, userPassword.ToString());
+                    networkCredential = new NetworkCredential(userName.ToString(), credential.CredentialBlob, domain.ToString());
                 }
-                else if (surname.Contains("\\"))
+                else if (qualifiedUserName.Contains("\\"))
                 {
                     string splitpattern = @"\";
-                    string[] userData = surname.Split(splitpattern.ToCharArray());
+                    string[] userData = qualifiedUserName.Split(splitpattern.ToCharArray());
                     networkCredential = new NetworkCredential(userData[1], credential.CredentialBlob, userData[0]);
                 }
                 else
@@ -207,9 +207,9 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.CredentialManagement
 
             CREDUI_INFO cui = new CREDUI_INFO();
             cui.pszMessageText = string.Format("Connecting to {0}", host);
-            if (cui.pszMessageText.Length > 32767)
+            if (cui.pszMessageText.Length > NativeMethods.CREDUI_MAX_MESSAGE_LENGTH)
             {
-                cui.pszMessageText = cui.pszMessageText.Substring(0, 32767);
+                cui.pszMessageText = cui.pszMessageText.Substring(0, NativeMethods.CREDUI_MAX_MESSAGE_LENGTH);
             }
             cui.cbSize = Marshal.SizeOf(cui);
 
@@ -242,9 +242,9 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.CredentialManagement
             result.Error = NativeMethods.CredUIPromptForWindowsCredentials(ref cui, 0, ref authPackage, inCredBuffer, (uint)inCredBufferSize, out outbuffer, out outbufferSize, ref useSaveBox, CREDUIWIN_FLAGS.GENERIC | CREDUIWIN_FLAGS.CHECKBOX);
             result.Save = useSaveBox;
 
-            uint userNameSize = 515;
-            uint userPasswordSize = 256;
-            uint domainSize = 256;
+            uint userNameSize = NativeMethods.CREDUI_MAX_USERNAME_LENGTH;
+            uint userPasswordSize = NativeMethods.CREDUI_MAX_PASSWORD_LENGTH;
+            uint domainSize = NativeMethods.CREDUI_MAX_DOMAIN_LENGTH;
             IntPtr userName = Marshal.AllocCoTaskMem((int)userNameSize * sizeof(char));
             IntPtr userPassword = Marshal.AllocCoTaskMem((int)userPasswordSize * sizeof(char));
             IntPtr domain = Marshal.AllocCoTaskMem((int)domainSize * sizeof(char));
@@ -268,19 +268,19 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.CredentialManagement
 
             CREDUI_INFO cui = new CREDUI_INFO();
             cui.cbSize = Marshal.SizeOf(cui);
-            StringBuilder userName = new StringBuilder(string.Empty, 515);
-            StringBuilder userPassword = new StringBuilder(string.Empty, 256);
+            StringBuilder userName = new StringBuilder(string.Empty, NativeMethods.CREDUI_MAX_USERNAME_LENGTH);
+            StringBuilder userPassword = new StringBuilder(string.Empty, NativeMethods.CREDUI_MAX_PASSWORD_LENGTH);
             cui.hbmBanner = IntPtr.Zero;
             cui.pszCaptionText = "Office 2 SharePoint - Login";
-            if (cui.pszCaptionText.Length > 128)
+            if (cui.pszCaptionText.Length > NativeMethods.CREDUI_MAX_CAPTION_LENGTH)
             {
-                cui.pszCaptionText = cui.pszCaptionText.Substring(0, 128);
+                cui.pszCaptionText = cui.pszCaptionText.Substring(0, NativeMethods.CREDUI_MAX_CAPTION_LENGTH);
             }
 
             cui.pszMessageText = string.Format("Connecting to {0}", host);
-            if (cui.pszMessageText.Length > 32767)
+            if (cui.pszMessageText.Length > NativeMethods.CREDUI_MAX_MESSAGE_LENGTH)
             {
-                cui.pszMessageText = cui.pszMessageText.Substring(0, 32767);
+                cui.pszMessageText = cui.pszMessageText.Substring(0, NativeMethods.CREDUI_MAX_MESSAGE_LENGTH);
             }
             if (!string.IsNullOrWhiteSpace(failedLogin))
             {
@@ -288,7 +288,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.CredentialManagement
             }
 
             int saveBox = 0;
-            CREDUI_ERRORS credResult = NativeMethods.CredUIPromptForCredentials(ref cui, targetName, IntPtr.Zero, 0, userName, 515, userPassword, 256, ref saveBox, CREDUI_FLAGS.SHOW_SAVE_CHECK_BOX | CREDUI_FLAGS.EXPECT_CONFIRMATION | CREDUI_FLAGS.GENERIC_CREDENTIALS);
+            CREDUI_ERRORS credResult = NativeMethods.CredUIPromptForCredentials(ref cui, targetName, IntPtr.Zero, 0, userName, NativeMethods.CREDUI_MAX_USERNAME_LENGTH, userPassword, NativeMethods.CREDUI_MAX_PASSWORD_LENGTH, ref saveBox, CREDUI_FLAGS.SHOW_SAVE_CHECK_BOX | CREDUI_FLAGS.EXPECT_CONFIRMATION | CREDUI_FLAGS.GENERIC_CREDENTIALS);
             
             result = new PromptForCredentialsResult()
             {

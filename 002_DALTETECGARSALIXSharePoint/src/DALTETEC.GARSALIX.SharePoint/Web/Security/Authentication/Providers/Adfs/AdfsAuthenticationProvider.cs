@@ -18,6 +18,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Adf
     using SharePoint.Net;
     using Tokens;
     using Helpers;
+    using DALTETEC.GARSALIX.SharePoint.Web.Utilities;
 
     /// <summary>
     /// Implements a <see cref="IAuthenticationProvider"/>
@@ -182,7 +183,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Adf
                         // Check if cookies are available
                         if ((response.Cookies != null) && (response.Cookies.Count > 0)) {
                             // Get FedAuth cookie
-                            foreach (Cookie cookie in response.Cookies.Cast<Cookie>().Where(cookie => cookie.Name == "FedAuth")) {
+                            foreach (Cookie cookie in response.Cookies.Cast<Cookie>().Where(cookie => cookie.Name == CookieHelper.FedAuthCookieName)) {
                                 return cookie.Value;
                             }
                         }
@@ -288,7 +289,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Adf
                 // Check if we got a SAML token
                 if (!string.IsNullOrWhiteSpace(cookieValue)) {
                     // Create FedAuth cookie
-                    var fedAuthCookie = new Cookie("FedAuth", cookieValue) {
+                    var fedAuthCookie = new Cookie(CookieHelper.FedAuthCookieName, cookieValue) {
                         Expires = expirationTime,
                         Path = "/",
                         Secure = true,

@@ -13,7 +13,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Web.Security.Authentication.Providers.Sha
 
         public string Name
         {
-            get { return "SahrePointOnlineAuthenticationInfo"; }
+            get { return "SharePointOnlineAuthenticationInfo"; }
         }
     }
 }
