@@ -317,11 +317,11 @@ namespace DALTETEC.GARSALIX.Outlook
         {
             CurrentState = AddinState.Loading;
 
-            var result = new Thread(LoadAsyncExecute);
-            result.SetApartmentState(ApartmentState.STA);
-            result.IsBackground = true;
+            var thread = new Thread(LoadAsyncExecute);
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
 
-            result.Start();
+            thread.Start();
         }
 
         private void LoadAsyncExecute()
@@ -330,12 +330,12 @@ namespace DALTETEC.GARSALIX.Outlook
             {
                 string directoryName = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
-                #region 导入
-                #region 目录导入
+                #region Composition
+                #region Directory provider
                 var resolver = new ComposableDirectoryProvider(directoryName);
                 #endregion
 
-                #region MEF Plugin 优化
+                #region Skip System, Microsoft and AddinShim files
                 for (int i = resolver.Files.Count - 1; i > -1; i--)
                 {
                     var file = resolver.Files[i];
@@ -360,7 +360,7 @@ namespace DALTETEC.GARSALIX.Outlook
                 }
                 #endregion
 
-                #region 把加选好的providers 传给容器
+                #region Hand the providers to the container
                 var compositionProviders = resolver.GetComposableAssemblyProviders();
 
                 Container.SetCompositionProviders(compositionProviders);
@@ -439,12 +439,12 @@ namespace DALTETEC.GARSALIX.Outlook
                     KeyboardInputService = ServiceLocator.Current.GetInstance<IKeyboardInputService>();
                     KeyboardInputService.Run();
 
-                    #region  Офисная Тема
+                    #region Office theme
                     try
                     {
-                        var authenticationProvider = ConfigurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>();
+                        var configurationProvider = ConfigurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>();
 
-                        if (!authenticationProvider.TaskPaneUseOfficeTheme)
+                        if (!configurationProvider.TaskPaneUseOfficeTheme)
                         {
                             OfficeThemeManager.Suspend();
                         }

@@ -245,13 +245,13 @@ namespace DALTETEC.GARSALIX.Outlook
                 if (folder != null)
                 {
                     // Go to the outlookFolder
-                    for (int folderCount = 1; folderCount <= folders.GetUpperBound(0); folderCount++)
+                    for (int folderIndex = 1; folderIndex <= folders.GetUpperBound(0); folderIndex++)
                     {
                         Folders subFolders = folder.Folders;
 
                         try
                         {
-                            folder = subFolders[folders[folderCount]] as Folder;
+                            folder = subFolders[folders[folderIndex]] as Folder;
 
                             if (folder == null)
                                 break;

@@ -72,7 +72,7 @@ namespace DALTETEC.GARSALIX.Outlook
 
         public IEnumerator<OutlookFolderInfo> GetEnumerator()
         {
-            return (IEnumerator<OutlookFolderInfo>)this.items.GetEnumerator();
+            return this.items.GetEnumerator();
         }
 
         #endregion
@@ -81,7 +81,7 @@ namespace DALTETEC.GARSALIX.Outlook
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)this.items.GetEnumerator();
+            return this.items.GetEnumerator();
         }
 
         #endregion

@@ -59,9 +59,9 @@ namespace DALTETEC.GARSALIX.Outlook
 
 			OutlookItemInfoCollection result = new OutlookItemInfoCollection();
 
-			for (int i = outlookSelection.Count, l = 1; l <= i; l++)
+			for (int count = outlookSelection.Count, i = 1; i <= count; i++)
 			{
-				object currentItem = outlookSelection[l];
+				object currentItem = outlookSelection[i];
 				try
 				{
 					OutlookItemInfo outlookItemInfo = OutlookItemInfo.FromOutlookItem(currentItem);

@@ -1,16 +1,16 @@
-using Oq = Microsoft.Office.Interop.Outlook;
-
 namespace DALTETEC.GARSALIX.Outlook
 {
+    using Outlook = Microsoft.Office.Interop.Outlook;
+
     // Outlook OM wrapper classes
     public class RemoteItem : OutlookItem
     {
-        public RemoteItem(Oq.RemoteItem outlookItem)
+        public RemoteItem(Outlook.RemoteItem outlookItem)
         {
             this.OutlookItem = outlookItem;
         }
 
-        public Oq.RemoteItem OutlookItem { get; private set; }
+        public Outlook.RemoteItem OutlookItem { get; private set; }
 
         public override Microsoft.Office.Interop.Outlook.Inspector GetInspector()
         {
@@ -119,12 +119,12 @@ namespace DALTETEC.GARSALIX.Outlook
 
     public class JournalItem : OutlookItem
     {
-        public JournalItem(Oq.JournalItem outlookItem)
+        public JournalItem(Outlook.JournalItem outlookItem)
         {
             this.OutlookItem = outlookItem;
         }
 
-        public Oq.JournalItem OutlookItem { get; private set; }
+        public Outlook.JournalItem OutlookItem { get; private set; }
 
         public override Microsoft.Office.Interop.Outlook.Inspector GetInspector()
         {
@@ -235,12 +235,12 @@ namespace DALTETEC.GARSALIX.Outlook
 
     public class DocumentItem : OutlookItem
     {
-        public DocumentItem(Oq.DocumentItem outlookItem)
+        public DocumentItem(Outlook.DocumentItem outlookItem)
         {
             this.OutlookItem = outlookItem;
         }
 
-        public Oq.DocumentItem OutlookItem { get; private set; }
+        public Outlook.DocumentItem OutlookItem { get; private set; }
 
         public override Microsoft.Office.Interop.Outlook.Inspector GetInspector()
         {

@@ -58,7 +58,6 @@ namespace DALTETEC.GARSALIX.Outlook.Core
         #region Methods
         public void ShowTaskPane()
         {
-            CustomTaskPane taskPane = TaskPane;
             if (TaskPane != null && !TaskPane.Visible)
             {
                 TaskPane.Visible = true;                
@@ -112,7 +111,7 @@ namespace DALTETEC.GARSALIX.Outlook.Core
 
                 if (OutlookExplorer.Caption != null)
                 {
-                    wnd = SafeNativeMethods.FindWindowEx(new IntPtr(0), new IntPtr(0), "rctrl_renwnd32", OutlookExplorer.Caption);
+                    wnd = SafeNativeMethods.FindWindowEx(IntPtr.Zero, IntPtr.Zero, "rctrl_renwnd32", OutlookExplorer.Caption);
                 }
 
                 if (wnd != System.IntPtr.Zero)

@@ -320,7 +320,7 @@ namespace DALTETEC.GARSALIX.Outlook.Ribbon
 			{
 				if (Marshal.IsComObject(this.Ribbon))
 				{
-					Marshal.ReleaseComObject((object)this.Ribbon);
+					Marshal.ReleaseComObject(this.Ribbon);
 				}
 				this.Ribbon = null;
 			}

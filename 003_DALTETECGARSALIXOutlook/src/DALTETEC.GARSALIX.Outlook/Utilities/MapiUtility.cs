@@ -268,7 +268,7 @@ namespace DALTETEC.GARSALIX.Outlook.Utilities
                 recipient.Resolve();
                 if (recipient.Resolved)
                 {
-                    Microsoft.Office.Interop.Outlook.ContactItem contactItem = (Microsoft.Office.Interop.Outlook.ContactItem) recipient.AddressEntry.GetContact();
+                    Microsoft.Office.Interop.Outlook.ContactItem contactItem = recipient.AddressEntry.GetContact();
                     AddressEntry addressEntry = recipient.AddressEntry;
                     addressEntry.GetFreeBusy(DateTime.Now, 1, true);
                     ContactCard contactCard = CurrentSession.CreateContactCard(addressEntry);

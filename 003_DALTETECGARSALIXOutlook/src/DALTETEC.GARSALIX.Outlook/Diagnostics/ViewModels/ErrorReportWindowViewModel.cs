@@ -1,7 +1,6 @@
 using DALTETEC.GARSALIX.Infrastructure.Configuration;
 using DALTETEC.GARSALIX.Infrastructure.MVVM;
 using DALTETEC.GARSALIX.Outlook.Utilities;
-using System.Collections.Generic;
 namespace DALTETEC.GARSALIX.Outlook.Diagnostics.ViewModels
 {
 	public class ErrorReportWindowViewModel : ViewModel
@@ -60,7 +59,7 @@ namespace DALTETEC.GARSALIX.Outlook.Diagnostics.ViewModels
 				{
 					CloseCommand.Execute(null);
 				}
-				MapiUtility.Current.CreateAndDisplayMail(ErrorReport, (string)null, (List<string>)null, ConfigurationProvider.SupportEmailAddress, "Office 2 SharePoint - Error Report");
+				MapiUtility.Current.CreateAndDisplayMail(ErrorReport, null, null, ConfigurationProvider.SupportEmailAddress, "Office 2 SharePoint - Error Report");
 			}
 			catch { }
 		}

@@ -27,7 +27,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
 
         private void ParseXmlFieldProperties(XmlNode xmlField) {
 
-            XmlNode customizationNode = null;
+            XmlNode valuesNode = null;
 
 
             // Retrieve the namespace manager for the document
@@ -45,22 +45,22 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
                     foreach (XmlNode item in property.ChildNodes) {
                         // the second child node should be a value node
                         if (item.ChildNodes.Count > 1 && item.ChildNodes[0].InnerText.Equals("Values", StringComparison.InvariantCultureIgnoreCase)) {
-                            customizationNode = item.ChildNodes[1];
+                            valuesNode = item.ChildNodes[1];
                         }
                     }
                 }
             }
 
-            if (customizationNode != null) {
+            if (valuesNode != null) {
 
-                var node = new XmlDocument();
-                node.XmlResolver = null;
-                node.LoadXml(customizationNode.InnerText);
+                var valuesDocument = new XmlDocument();
+                valuesDocument.XmlResolver = null;
+                valuesDocument.LoadXml(valuesNode.InnerText);
 
-                IconUrlList = ConvertXmlNodeToList(node.SelectSingleNode(@"//IconUrlList"));
-                OperatorList = ConvertXmlNodeToList(node.SelectSingleNode(@"//OperatorsList"));
-                ValuesList = ConvertXmlNodeToList(node.SelectSingleNode(@"//ValuesList"));
-                TooltipList = ConvertXmlNodeToList(node.SelectSingleNode(@"//TooltipList"));
+                IconUrlList = ConvertXmlNodeToList(valuesDocument.SelectSingleNode(@"//IconUrlList"));
+                OperatorList = ConvertXmlNodeToList(valuesDocument.SelectSingleNode(@"//OperatorsList"));
+                ValuesList = ConvertXmlNodeToList(valuesDocument.SelectSingleNode(@"//ValuesList"));
+                TooltipList = ConvertXmlNodeToList(valuesDocument.SelectSingleNode(@"//TooltipList"));
             }
         }
 

@@ -179,15 +179,15 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
 
                     var gfxUrl = new Uri(new Uri(spList.NavigationModel.WebServiceContract.ServiceUrl), gfxPathToShow).ToString();
 
-                    var cache = spView.ResourceProvider;
+                    var resourceProvider = spView.ResourceProvider;
 
-                    var res = cache.Cache.Get(gfxUrl) as ISPResource;
+                    var res = resourceProvider.Cache.Get(gfxUrl) as ISPResource;
                     
                     if (res == null)
                     {
-                        res = cache.DownloadData(gfxUrl);
+                        res = resourceProvider.DownloadData(gfxUrl);
                             
-                        cache.Cache.Add(gfxUrl, res, null);
+                        resourceProvider.Cache.Add(gfxUrl, res, null);
                     }
 
                     if (res != null)

@@ -23,8 +23,8 @@ namespace DALTETEC.GARSALIX.Outlook.Settings.Pages.Appearance.ViewModels
             this.Themes = this.ThemeService.Themes;
             this.DefaultTheme = this.ThemeService.CurrentTheme;
 
-            DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider ConfigurationProvider = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>();
-            this.taskPaneUseOfficeTheme = ConfigurationProvider.TaskPaneUseOfficeTheme;
+            DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider configurationProvider = configurationService.GetConfigurationProvider<DALTETEC.GARSALIX.Infrastructure.ConfigurationProvider>();
+            this.taskPaneUseOfficeTheme = configurationProvider.TaskPaneUseOfficeTheme;
 
             this.Locales = new ObservableCollection<LocaleViewModel>();
             foreach (Locale locale in this.LocalizationService.Locales)

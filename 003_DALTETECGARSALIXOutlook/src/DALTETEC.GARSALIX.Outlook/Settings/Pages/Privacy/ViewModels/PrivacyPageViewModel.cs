@@ -90,7 +90,7 @@ namespace DALTETEC.GARSALIX.Outlook.Settings.Pages.Privacy.ViewModels
                 {
                     this.showProgressDialogWhileCleaning = value;
                     NotifyPropertyChanged("ShowProgressDialogWhileCleaning");
-                    OnShowProgressBarWhileCleaningChanged(value);
+                    OnShowProgressDialogWhileCleaningChanged(value);
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace DALTETEC.GARSALIX.Outlook.Settings.Pages.Privacy.ViewModels
             }
         }
 
-        private void OnShowProgressBarWhileCleaningChanged(bool newValue)
+        private void OnShowProgressDialogWhileCleaningChanged(bool newValue)
         {
             if (this.CleanerConfigurationProvider != null)
             {

@@ -84,7 +84,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
           }
         }
 
-        TimedAction.ExecuteWithDelay(() => CloseFlyout(), TimeSpan.FromMilliseconds(300));
+        TimedAction.ExecuteWithDelay(() => CloseFlyout(), TimeSpan.FromMilliseconds(MOUSE_LEAVE_DELAY));
       }
     }
 

@@ -51,18 +51,18 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
 
         private void jsDeserializeFromString(string jsString) {
 
-            string HtmlDecodedString = HttpUtility.UrlDecode(jsString);
+            string urlDecodedString = HttpUtility.UrlDecode(jsString);
 
 
             var js = new JavaScriptSerializer();
 
-            if (HtmlDecodedString.StartsWith("[{\"IdPlugin\"")) {
+            if (urlDecodedString.StartsWith("[{\"IdPlugin\"")) {
 
-                this.Status.RowStatusPlugins = js.Deserialize<List<PluginRowStatus>>(HtmlDecodedString);
+                this.Status.RowStatusPlugins = js.Deserialize<List<PluginRowStatus>>(urlDecodedString);
                 return;
             }
 
-            this.Status = js.Deserialize<FileManagerItemStatus>(HtmlDecodedString);
+            this.Status = js.Deserialize<FileManagerItemStatus>(urlDecodedString);
 
 
 

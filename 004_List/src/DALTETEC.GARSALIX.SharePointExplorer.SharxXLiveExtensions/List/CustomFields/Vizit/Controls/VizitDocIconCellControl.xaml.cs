@@ -172,7 +172,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
         PART_Flyout.StaysOpen = true;
         PART_Flyout.IsOpen = true;
 
-        TimedAction.ExecuteWithDelay(() => CloseFlyout(), TimeSpan.FromMilliseconds(MOUSE_ENTER_DELAY));
+        TimedAction.ExecuteWithDelay(() => CloseFlyout(), TimeSpan.FromMilliseconds(MOUSE_LEAVE_DELAY));
       }
     }
 
