@@ -81,7 +81,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Fields
 
         private Int32 GetDecimals(decimal d, Int32 i = 0)
         {
-            decimal result = (decimal)((double)d * Math.Pow(10, (double)i));
+            decimal result = (decimal)((double)d * Math.Pow(10, i));
             if (Math.Round(result) == result)
             {
                 return i;

@@ -24,12 +24,12 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
         }
 
         /// <summary>Gets the cached expanded state of a group, or null when the group is not cached.</summary>
-        public Boolean? GetExpandedState(Object groupValue, Boolean makeGroupIfMissingIfExpanded)
+        public Boolean? GetExpandedState(Object groupValue, Boolean isRootGroup)
         {
             lock (this.syncLock)
             {
                 Boolean isExpanded;
-                if (this.GetGroups(makeGroupIfMissingIfExpanded).TryGetValue(groupValue ?? String.Empty, out isExpanded))
+                if (this.GetGroups(isRootGroup).TryGetValue(groupValue ?? String.Empty, out isExpanded))
                     return isExpanded;
 
                 return null;

@@ -490,7 +490,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                     this.isFormPaneToggled = value;
                     this.NotifyPropertyChanged("IsFormPaneToggled");
 
-                    this.IsFormTaskPaneToggledChanged();
+                    this.IsFormPaneToggledChanged();
                 }
             }
         }
@@ -550,7 +550,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
 
         private int taskPaneScope;
 
-        private void IsFormTaskPaneToggledChanged()
+        private void IsFormPaneToggledChanged()
         {
             this.taskPaneScope++;
             if (this.IsFormPaneToggled)
@@ -1096,15 +1096,15 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
             if (spViews != null)
             {
                 ItemsSource<ViewViewModel> viewsCollectionViewModel = new ItemsSource<ViewViewModel>();
-                foreach (ISPView spViewFolder in spViews)
+                foreach (ISPView spView in spViews)
                 {
-                    if (this.SelectedView != null && this.SelectedView.SPView.InternalName == spViewFolder.InternalName)
+                    if (this.SelectedView != null && this.SelectedView.SPView.InternalName == spView.InternalName)
                     {
                         viewsCollectionViewModel.Add(this.SelectedView);
                     }
                     else
                     {
-                        viewsCollectionViewModel.Add(new ViewViewModel(spViewFolder, this));
+                        viewsCollectionViewModel.Add(new ViewViewModel(spView, this));
                     }
                 }
                 this.Views = viewsCollectionViewModel;

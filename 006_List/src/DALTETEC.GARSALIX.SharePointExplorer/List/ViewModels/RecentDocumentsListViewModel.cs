@@ -190,7 +190,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         if (url != null)
                         {
                             Uri itemUri = new Uri(url);
-                            urlList.Add(itemUri.AbsoluteUri.ToString());
+                            urlList.Add(itemUri.AbsoluteUri);
                         }
                     }
                 }

@@ -670,17 +670,17 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         #region Create a new Detail Item in an existing or new Niveau Group
 
                         bool niveauGetExpanded = !collapseLevels;
-                        var niveauCacheGetExpanded = this.GroupStateCache.GetExpandedState(thisColVal0, makeGroupIfMissingIfExpanded: true);
+                        var niveauCacheGetExpanded = this.GroupStateCache.GetExpandedState(thisColVal0, isRootGroup: true);
                         if (niveauCacheGetExpanded.HasValue)
                             niveauGetExpanded = niveauCacheGetExpanded.Value;
 
-                        bool dtailGetExpanded = !collapseLevels;
-                        var dtailCacheGetExpanded = this.GroupStateCache.GetExpandedState(thisColVal1, makeGroupIfMissingIfExpanded: false);
-                        if (dtailCacheGetExpanded.HasValue)
-                            dtailGetExpanded = dtailCacheGetExpanded.Value;
+                        bool detailGetExpanded = !collapseLevels;
+                        var detailCacheGetExpanded = this.GroupStateCache.GetExpandedState(thisColVal1, isRootGroup: false);
+                        if (detailCacheGetExpanded.HasValue)
+                            detailGetExpanded = detailCacheGetExpanded.Value;
 
                         // Detail-Item
-                        var newDetailNode = new ItemGroupViewModel(groupByField1, thisColVal1, thisColDisp1, isRootGroup: false, isExpanded: niveauGetExpanded && dtailGetExpanded, view: this);
+                        var newDetailNode = new ItemGroupViewModel(groupByField1, thisColVal1, thisColDisp1, isRootGroup: false, isExpanded: niveauGetExpanded && detailGetExpanded, view: this);
                         detailGroepen.Add(tsDetailVal, newDetailNode);
 
                         if (niveauGroepen.ContainsKey(tsNiveauVal))
@@ -729,7 +729,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.ViewModels
                         #region Create a new Item in an existing or new Group
 
                         bool niveauGetExpanded = !collapseLevels;
-                        var niveauCacheGetExpanded = this.GroupStateCache.GetExpandedState(thisColVal0, makeGroupIfMissingIfExpanded: true);
+                        var niveauCacheGetExpanded = this.GroupStateCache.GetExpandedState(thisColVal0, isRootGroup: true);
                         if (niveauCacheGetExpanded.HasValue)
                             niveauGetExpanded = niveauCacheGetExpanded.Value;
 

@@ -132,10 +132,10 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Behaviors {
 
     private void AddSite(DataObject dataObject) {
       try {
-        if (dataObject.GetData("UniformResourceLocator") is MemoryStream urlStream2) {
+        if (dataObject.GetData("UniformResourceLocator") is MemoryStream urlStream) {
           string url = null;
 
-          using (StreamReader reader = new StreamReader(urlStream2)) {
+          using (StreamReader reader = new StreamReader(urlStream)) {
             url = reader.ReadToEnd();
             url = url.Replace("\0", String.Empty);
           }

@@ -23,12 +23,12 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
         {
             BitmapImage cachedImage = null;
             Uri imageUri = null;
-            var baseStream = "pack://application:,,,/DALTETEC.GARSALIX.SharePointExplorer;component/Assets/Images/";
+            var imagesBaseUri = "pack://application:,,,/DALTETEC.GARSALIX.SharePointExplorer;component/Assets/Images/";
 
             var navigationViewModel = value as NavigationItemViewModel;
             if (navigationViewModel == null)
             {
-                imageUri = new Uri(baseStream + "favorite.png");
+                imageUri = new Uri(imagesBaseUri + "favorite.png");
             }
             else
             {
@@ -41,32 +41,32 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
                             if ((model.BaseTemplate != null && model.BaseTemplate.Equals("SPSPERS", StringComparison.InvariantCultureIgnoreCase)) ||
                                 (model.BaseTemplate != null && model.BaseTemplate.Equals("SPSMSITEHOST", StringComparison.InvariantCultureIgnoreCase)))
                             {
-                                imageUri = new Uri(baseStream + "onedrive16.png");
+                                imageUri = new Uri(imagesBaseUri + "onedrive16.png");
                             }
                             else
                             {
-                                imageUri = new Uri(baseStream + "sharepointfoundation16.png");
+                                imageUri = new Uri(imagesBaseUri + "sharepointfoundation16.png");
                             }
                             break;
                         case SPNavigationElementType.List:
                             string imageName = string.Empty;
                             GetListIcon(model, out imageName);
-                            imageUri = new Uri(baseStream + imageName);
+                            imageUri = new Uri(imagesBaseUri + imageName);
                             break;
                         case SPNavigationElementType.NavigationUrl:
-                            imageUri = new Uri(baseStream + "link.png");
+                            imageUri = new Uri(imagesBaseUri + "link.png");
                             break;
                         case SPNavigationElementType.SiteGroup:
-                            imageUri = new Uri(baseStream + "folder.gif");
+                            imageUri = new Uri(imagesBaseUri + "folder.gif");
                             break;
                         case SPNavigationElementType.Link:
-                            imageUri = new Uri(baseStream + "link.png");
+                            imageUri = new Uri(imagesBaseUri + "link.png");
                             break;
                     }
                 }
                 catch
                 {
-                    imageUri = new Uri(baseStream + "itblank.png");
+                    imageUri = new Uri(imagesBaseUri + "itblank.png");
                 }
             }
 
@@ -100,13 +100,12 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.Converters
             throw new NotSupportedException();
         }
 
-        private void GetListIcon(ISPNavigationElement NavigationModel, out string imageName)
+        private void GetListIcon(ISPNavigationElement navigationElement, out string imageName)
         {
             imageName = "itgen.png";
             SPListType spListType = SPListType.Generic;
-            Enum.TryParse<SPListType>(NavigationModel.BaseTemplate, out spListType);
-            var result = spListType;
-            switch (result)
+            Enum.TryParse<SPListType>(navigationElement.BaseTemplate, out spListType);
+            switch (spListType)
             {
                 case SPListType.Generic:
                     imageName = "itgen.png";

@@ -81,18 +81,18 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
 
         #region PROPERTIES
         #region ObservableSPNavigationElements
-        private ItemsSource<ISPNavigationElement> observableSPNavigationItems;
+        private ItemsSource<ISPNavigationElement> observableSPNavigationElements;
         public ItemsSource<ISPNavigationElement> ObservableSPNavigationElements
         {
             get
             {
-                return observableSPNavigationItems;
+                return observableSPNavigationElements;
             }
             set
             {
-                if (observableSPNavigationItems != value)
+                if (observableSPNavigationElements != value)
                 {
-                    observableSPNavigationItems = value;
+                    observableSPNavigationElements = value;
                     this.NotifyPropertyChanged("SPNavigationElements");
                 }
             }

@@ -63,8 +63,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
         /// <param name="navigationChangeNotificationService"> INavigationChangeNotificationService initializing navigationChangeNotificationService </param>
         public NavigationViewModel(IConfigurationService configurationService, INavigationCacheService navigationCacheService, INavigationChangeNotificationService navigationChangeNotificationService)
         {
-            DateTime startTime = DateTime.Now;
-
             ConfigurationProvider = configurationService.GetConfigurationProvider<ConfigurationProvider>();
 
             NavigationCacheService = navigationCacheService;
@@ -115,8 +113,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.Navigation.ViewModels
             {
                 ServicePointManager.DefaultConnectionLimit = ConfigurationProvider.AppConnectionLimit;
             }
-
-            TimeSpan time = DateTime.Now - startTime;
         }
         #endregion
 

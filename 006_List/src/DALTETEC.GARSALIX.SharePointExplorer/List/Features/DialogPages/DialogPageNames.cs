@@ -37,8 +37,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.DialogPages
                 urlCompare.Contains(DialogPageNames.SubNew.ToLower()) ||
                 urlCompare.Contains(DialogPageNames.Upload.ToLower()) ||
                 urlCompare.Contains(DialogPageNames.UploadEx.ToLower()) ||
-                urlCompare.Contains(DialogPageNames.UploadEx.ToLower()) ||
-                urlCompare.Contains(DialogPageNames.UploadEx.ToLower()) ||
                 urlCompare.Contains(DialogPageNames.UploadPage.ToLower()) ||
                 urlCompare.Contains(DialogPageNames.CheckIn.ToLower()) ||
                 urlCompare.Contains(DialogPageNames.Versions.ToLower()) ||

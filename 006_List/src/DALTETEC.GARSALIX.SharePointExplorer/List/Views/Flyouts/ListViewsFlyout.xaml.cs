@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.Flyouts
 {
     /// <summary>
-    /// Interaction logic for ViewsFlyout.xaml
+    /// Interaction logic for ListViewsFlyout.xaml
     /// </summary>
     public partial class ListViewsFlyout : UserControl
     {

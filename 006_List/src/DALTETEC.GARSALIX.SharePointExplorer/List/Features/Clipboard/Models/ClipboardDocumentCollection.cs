@@ -94,14 +94,14 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Clipboard.Models
 
         public ClipboardDocumentList GetClipboardDocumentList()
         {
-            var ruls = new List<string>();
+            var fileRefs = new List<string>();
 
             foreach (var item in items)
             {
-                ruls.Add(item.SPItem.FileRef);
+                fileRefs.Add(item.SPItem.FileRef);
             }
 
-            return new ClipboardDocumentList(ruls, WebServiceContract);
+            return new ClipboardDocumentList(fileRefs, WebServiceContract);
         }
 
         #endregion

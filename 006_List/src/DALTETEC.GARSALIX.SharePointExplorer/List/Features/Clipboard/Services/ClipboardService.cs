@@ -83,7 +83,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Clipboard.Services
                 if (spList.IsDocumentLibrary && !string.IsNullOrWhiteSpace(spItem.FileRef))
                 {
                     var fullUrl = new Uri(new Uri(spList.ParentWebUrl), "/" + spItem.FileRef);
-                    url = fullUrl.AbsoluteUri.ToString();
+                    url = fullUrl.AbsoluteUri;
                 }
 
                 plainTextBody += url + Environment.NewLine;

@@ -20,9 +20,9 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Views
         {
             InitializeComponent();
 
-            Loaded += new RoutedEventHandler(EmailPreviewPane_Loaded);
-            DataContextChanged += new DependencyPropertyChangedEventHandler(EmailPreviewPane_DataContextChanged);
-            Unloaded += new RoutedEventHandler(EmailPreviewPane_Unloaded);
+            Loaded += new RoutedEventHandler(FormPreviewPane_Loaded);
+            DataContextChanged += new DependencyPropertyChangedEventHandler(FormPreviewPane_DataContextChanged);
+            Unloaded += new RoutedEventHandler(FormPreviewPane_Unloaded);
 
             CheckItemChangesAsyncCommand = new AsyncCommand(CheckItemChangesAsyncCommandExecute, CheckItemChangesAsyncCommandCanExecute, CheckItemChangesAsyncCommandOnError);
         }
@@ -219,16 +219,16 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.EmailPreview.Views
 
 
 
-        private void EmailPreviewPane_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void FormPreviewPane_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             SetParentView(this.DataContext as ViewViewModel);
         }
-        private void EmailPreviewPane_Loaded(object sender, RoutedEventArgs e)
+        private void FormPreviewPane_Loaded(object sender, RoutedEventArgs e)
         {
             SetParentView(this.DataContext as ViewViewModel);
             this.PART_HOST.PageClosed += new RoutedEventHandler(PART_HOST_PageClosed);
         }
-        private void EmailPreviewPane_Unloaded(object sender, RoutedEventArgs e)
+        private void FormPreviewPane_Unloaded(object sender, RoutedEventArgs e)
         {
             SetParentView(null);
             this.PART_HOST.PageClosed -= new RoutedEventHandler(PART_HOST_PageClosed);

@@ -16,9 +16,9 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Converters
             var gridView = listView.View as GridView;
             
             int minValueWidth = 0;
-            bool isParamValueAnInt = parameter != null && !int.TryParse(parameter.ToString(), out minValueWidth);
+            bool isPercentage = parameter != null && !int.TryParse(parameter.ToString(), out minValueWidth);
 
-            if (isParamValueAnInt)
+            if (isPercentage)
             {
                 //parameter is a procentage.
                 var procent = parameter.ToString();

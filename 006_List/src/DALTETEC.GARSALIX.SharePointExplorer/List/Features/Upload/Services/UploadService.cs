@@ -195,20 +195,20 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
-                IUploadItemCollection distinctItems = this.FindDistinctItemsInCollection(uploadItem, uploadItems, cancellationToken);
-                if (distinctItems != null && distinctItems.Count > 0)
+                IUploadItemCollection duplicateItems = this.FindDuplicateItemsInCollection(uploadItem, uploadItems, cancellationToken);
+                if (duplicateItems != null && duplicateItems.Count > 0)
                 {
-                    for (Int32 i = distinctItems.Count - 1; i > -1; i--)
+                    for (Int32 i = duplicateItems.Count - 1; i > -1; i--)
                     {
-                        distinctItems[i].CounterValue = distinctItems[i].CounterValue + (i + 1);
+                        duplicateItems[i].CounterValue = duplicateItems[i].CounterValue + (i + 1);
                     }
                 }
             }
         }
 
-        private IUploadItemCollection FindDistinctItemsInCollection(IUploadItem sourceUploadItem, IUploadItemCollection uploadItems, CancellationToken cancellationToken)
+        private IUploadItemCollection FindDuplicateItemsInCollection(IUploadItem sourceUploadItem, IUploadItemCollection uploadItems, CancellationToken cancellationToken)
         {
-            IUploadItemCollection distinctItems = null;
+            IUploadItemCollection duplicateItems = null;
 
             foreach (IUploadItem uploadItem in uploadItems)
             {
@@ -218,20 +218,20 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
                 {
                     if (uploadItem.FileRef.Equals(sourceUploadItem.FileRef, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        if (distinctItems == null)
+                        if (duplicateItems == null)
                         {
-                            distinctItems = new UploadItemCollection();
+                            duplicateItems = new UploadItemCollection();
                         }
 
-                        distinctItems.Add(uploadItem);
+                        duplicateItems.Add(uploadItem);
                     }
                 }
             }
 
-            return distinctItems;
+            return duplicateItems;
         }
 
-        private ISPItemCollection FindDistinctItemsOnSharePoint(IUploadContext uploadContext, IUploadItemCollection uploadItems, CancellationToken cancellationToken)
+        private ISPItemCollection FindExistingItemsOnSharePoint(IUploadContext uploadContext, IUploadItemCollection uploadItems, CancellationToken cancellationToken)
         {
             ISPItemCollection spItems = null;
 
@@ -422,7 +422,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
                     IUploadItemCollection currentRootLevelFolders = spLimitedRootLevelFolders[i];
                     cancellationToken.ThrowIfCancellationRequested();
                 
-                    ISPItemCollection spItems = this.FindDistinctItemsOnSharePoint(uploadContext, currentRootLevelFolders, cancellationToken);
+                    ISPItemCollection spItems = this.FindExistingItemsOnSharePoint(uploadContext, currentRootLevelFolders, cancellationToken);
                     if (spItems != null)
                     {
                         foreach (IUploadItem currentRootLevelFolder in currentRootLevelFolders)
@@ -463,15 +463,15 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
 
             while (!isFixed)
             {
-                IUploadItemCollection distinctItems = this.FindDistinctItemsInCollection(uploadItem, uploadItems, cancellationToken);
+                IUploadItemCollection duplicateItems = this.FindDuplicateItemsInCollection(uploadItem, uploadItems, cancellationToken);
                 
-                if (distinctItems != null && distinctItems.Count > 0)
+                if (duplicateItems != null && duplicateItems.Count > 0)
                 {
                     uploadItem.CounterValue++;
                 }
                 else
                 {
-                    ISPItemCollection spItems = this.FindDistinctItemsOnSharePoint(uploadContext, rootLevelFolders, cancellationToken);
+                    ISPItemCollection spItems = this.FindExistingItemsOnSharePoint(uploadContext, rootLevelFolders, cancellationToken);
                     if (spItems != null && spItems.Count > 0)
                     {
                         uploadItem.CounterValue++;
@@ -518,7 +518,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
                     IUploadItemCollection currentUploadFiles = spLimitedUploadFiles[i];
                     cancellationToken.ThrowIfCancellationRequested();
                 
-                    ISPItemCollection spItems = this.FindDistinctItemsOnSharePoint(uploadContext, currentUploadFiles, cancellationToken);
+                    ISPItemCollection spItems = this.FindExistingItemsOnSharePoint(uploadContext, currentUploadFiles, cancellationToken);
                     if (spItems != null)
                     {
                         foreach (IUploadItem currentUploadFile in currentUploadFiles)
@@ -586,17 +586,17 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
 
             while (!isFixed)
             {
-                IUploadItemCollection distinctItems = this.FindDistinctItemsInCollection(uploadItem, uploadItems, cancellationToken);
+                IUploadItemCollection duplicateItems = this.FindDuplicateItemsInCollection(uploadItem, uploadItems, cancellationToken);
                 
-                if (distinctItems != null && distinctItems.Count > 0)
+                if (duplicateItems != null && duplicateItems.Count > 0)
                 {
                     uploadItem.CounterValue++;
                 }
                 else
                 {
-                    ISPItemCollection spItems = this.FindDistinctItemsOnSharePoint(uploadContext, renamedItems, cancellationToken);
+                    ISPItemCollection spItems = this.FindExistingItemsOnSharePoint(uploadContext, renamedItems, cancellationToken);
 
-                    uploadItem.ExistsOnSharePoint = ((spItems != null && spItems.Count > 0) ? true : false);
+                    uploadItem.ExistsOnSharePoint = spItems != null && spItems.Count > 0;
 
                     if (uploadItem.ExistsOnSharePoint)
                     {
@@ -1820,7 +1820,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
         {
             if (uploadItem is UploadFolderItem)
             {
-                this.CreateFolder(uploadContext, (UploadFolderItem)uploadItem, cancellationToken);
+                this.CreateFolder(uploadContext, uploadItem, cancellationToken);
             }
             else if (uploadItem is UploadFileItem)
             {
@@ -1828,7 +1828,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Upload.Services
             }
             else if (uploadItem is UploadOutlookFolderItem)
             {
-                this.CreateFolder(uploadContext, (UploadOutlookFolderItem)uploadItem, cancellationToken);
+                this.CreateFolder(uploadContext, uploadItem, cancellationToken);
             }
             else if (uploadItem is UploadMailItem)
             {

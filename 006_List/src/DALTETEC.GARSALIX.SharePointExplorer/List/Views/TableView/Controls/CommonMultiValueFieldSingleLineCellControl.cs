@@ -33,10 +33,10 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
 
     internal void UpdateText()
     {
-      var enummerable2 = DataContext as System.Collections.Generic.IList<string>;
-      if (null != enummerable2)
+      var stringList = DataContext as System.Collections.Generic.IList<string>;
+      if (null != stringList)
       {
-        SetText(enummerable2);
+        SetText(stringList);
       }
       else
       {

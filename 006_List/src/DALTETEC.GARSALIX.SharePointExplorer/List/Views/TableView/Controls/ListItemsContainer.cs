@@ -150,9 +150,9 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
             this.DragEnter += new DragEventHandler(ListItemsContainer_DragEnter);
             this.DragOver += new DragEventHandler(ListItemsContainer_DragOver);
             this.Drop += new DragEventHandler(ListItemsContainer_Drop);
-            this.PreviewDragOver += new DragEventHandler(NavigationTree_PreviewDragOver);
-            this.PreviewDragLeave += new DragEventHandler(NavigationTree_PreviewDragLeave);
-            this.PreviewDrop += new DragEventHandler(NavigationTree_PreviewDrop);
+            this.PreviewDragOver += new DragEventHandler(ListItemsContainer_PreviewDragOver);
+            this.PreviewDragLeave += new DragEventHandler(ListItemsContainer_PreviewDragLeave);
+            this.PreviewDrop += new DragEventHandler(ListItemsContainer_PreviewDrop);
         }
 
         /// <summary>
@@ -185,9 +185,9 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
             this.DragEnter -= new DragEventHandler(ListItemsContainer_DragEnter);
             this.DragOver -= new DragEventHandler(ListItemsContainer_DragOver);
             this.Drop -= new DragEventHandler(ListItemsContainer_Drop);
-            this.PreviewDragOver -= new DragEventHandler(NavigationTree_PreviewDragOver);
-            this.PreviewDragLeave -= new DragEventHandler(NavigationTree_PreviewDragLeave);
-            this.PreviewDrop -= new DragEventHandler(NavigationTree_PreviewDrop);
+            this.PreviewDragOver -= new DragEventHandler(ListItemsContainer_PreviewDragOver);
+            this.PreviewDragLeave -= new DragEventHandler(ListItemsContainer_PreviewDragLeave);
+            this.PreviewDrop -= new DragEventHandler(ListItemsContainer_PreviewDrop);
 
             this.ViewModel = null;
         }
@@ -556,7 +556,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
             return result;
         }
 
-        private void NavigationTree_PreviewDragOver(object sender, DragEventArgs e)
+        private void ListItemsContainer_PreviewDragOver(object sender, DragEventArgs e)
         {
             try
             {
@@ -611,14 +611,14 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
             }
         }
 
-        private void NavigationTree_PreviewDragLeave(object sender, DragEventArgs e)
+        private void ListItemsContainer_PreviewDragLeave(object sender, DragEventArgs e)
         {
             IsDragOver = false;
             autoScrolling = false;
             autoExpandPendingItem = null;
         }
 
-        private void NavigationTree_PreviewDrop(object sender, DragEventArgs e)
+        private void ListItemsContainer_PreviewDrop(object sender, DragEventArgs e)
         {
             IsDragOver = false;
             autoScrolling = false;

@@ -298,7 +298,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
 
         private void ResizeColumns()
         {
-            DateTime start = DateTime.Now;
             try
             {
                 foreach (var c in this.Columns)
@@ -316,7 +315,6 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Views.TableView.Controls
             catch (Exception)
             {
             }
-            var timeToResize = DateTime.Now - start;
         }
 
         #endregion

@@ -403,8 +403,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Forms.Controls
                 this.PART_FileDropArea.AllowDrop = true;
                 this.PreviewDragEnter += ItemBrowserHost_PreviewDragEnter;
                 this.PreviewDragLeave += ItemBrowserHost_PreviewDragLeave;
-                this.PreviewDragOver += PART_FileDropArea_PreviewDragOver;
-                this.PreviewDrop += PART_FileDropArea_PreviewDrop;
+                this.PreviewDragOver += ItemBrowserHost_PreviewDragOver;
+                this.PreviewDrop += ItemBrowserHost_PreviewDrop;
                 
                 browser = new ItemBrowser();
                 browser.PreAuthenticate = true;
@@ -437,8 +437,8 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Forms.Controls
                 {
                     this.PreviewDragEnter -= ItemBrowserHost_PreviewDragEnter;
                     this.PreviewDragLeave -= ItemBrowserHost_PreviewDragLeave;
-                    this.PreviewDragOver -= PART_FileDropArea_PreviewDragOver;
-                    this.PreviewDrop -= PART_FileDropArea_PreviewDrop;
+                    this.PreviewDragOver -= ItemBrowserHost_PreviewDragOver;
+                    this.PreviewDrop -= ItemBrowserHost_PreviewDrop;
                 }
                 catch 
                 { 
@@ -767,7 +767,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Forms.Controls
         }
         
 
-        private void PART_FileDropArea_PreviewDragOver(object sender, DragEventArgs e)
+        private void ItemBrowserHost_PreviewDragOver(object sender, DragEventArgs e)
         {
 
             if (CanHandleFileDrop())
@@ -867,7 +867,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Forms.Controls
 
         private UploadContext pendingUploadContext;
         DateTime navigatingTime;
-        private void PART_FileDropArea_PreviewDrop(object sender, DragEventArgs e)
+        private void ItemBrowserHost_PreviewDrop(object sender, DragEventArgs e)
         {
             Action save = null;
             try
