@@ -129,23 +129,13 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Features.Versioning.ViewMode
 
         private void LoadItemsAsyncCommandOnError(Exception error)
         {
-            try
+            if (error != null)
             {
-                if (error != null)
-                {
-                    Logger.Current.Log(error.ToString(), Category.Debug, Priority.Highest);
-                }
+                Logger.Current.Log(error.ToString(), Category.Debug, Priority.Highest);
+            }
 
-                if (this.Session.Dialog.ShowViewCommand.CanExecute(ViewNames.IssueResolverView))
-                {
-                    this.Session.HasError = true;
-                    this.Session.Dialog.ShowViewCommand.Execute(ViewNames.IssueResolverView);
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Current.Log(ex.ToString(), Category.Debug, Priority.Highest);
-            }
+            // Items are loaded from SharePoint for a check-in: its error path shows the issue resolver
+            this.CheckInAsyncCommandOnError(error);
         }
 
         #endregion LoadItemsAsyncCommand
