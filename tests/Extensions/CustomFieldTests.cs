@@ -60,8 +60,7 @@ namespace DALTETEC.GARSALIX.Tests.Extensions
                             "<OperatorsList><string>Eq</string><string>Eq</string></OperatorsList>" +
                             "<ValuesList><string>Done</string><string>Late</string></ValuesList>" +
                             "<TooltipList><string>Done</string><string>Overdue</string></TooltipList></Values>";
-            var field = new DisplayValueAsIconField(list, Field("Type='DisplayValueAsIcon' Name='State'",
-                "<Customization><ArrayOfProperty><Property><Name>Values</Name><Value>" + SecurityElementEscape(values) + "</Value></Property></ArrayOfProperty></Customization>"));
+            var field = new DisplayValueAsIconField(list, Field("Type='DisplayValueAsIcon' Name='State'", ValuesCustomization(values)));
 
             Assert.Equal(new List<string> { "/_layouts/images/ok.png", "/_layouts/images/late.png" }, field.IconUrlList);
             Assert.Equal(new List<string> { "Done", "Overdue" }, field.TooltipList);
@@ -85,7 +84,12 @@ namespace DALTETEC.GARSALIX.Tests.Extensions
         {
             string values = "<Values><IconUrlList><string>/_layouts/images/" + icon + "</string></IconUrlList></Values>";
             return "<Field ID='{a1b2c3d4-0000-4000-8000-0000000000" + name + name + "}' DisplayName='" + name + "' Type='DisplayValueAsIcon2013' Name='" + name + "'>" +
-                   "<Customization><ArrayOfProperty><Property><Name>Values</Name><Value>" + SecurityElementEscape(values) + "</Value></Property></ArrayOfProperty></Customization></Field>";
+                   ValuesCustomization(values) + "</Field>";
+        }
+
+        private static string ValuesCustomization(string values)
+        {
+            return "<Customization><ArrayOfProperty><Property><Name>Values</Name><Value>" + SecurityElementEscape(values) + "</Value></Property></ArrayOfProperty></Customization>";
         }
 
         [Fact]
