@@ -92,13 +92,15 @@ namespace DALTETEC.GARSALIX.Tests.Infrastructure
         }
 
         [Fact]
-        public void Registered_instance_is_returned_and_unknown_type_throws()
+        public void Registered_instance_or_factory_product_is_returned_and_unknown_type_throws()
         {
             var container = new CompositionContainer();
             var instance = new PartA();
             container.RegisterInstance(typeof(IPart), typeof(PartA), instance);
+            container.RegisterInstanceFactory(typeof(Consumer), () => new Consumer(instance, null));
 
             Assert.Same(instance, container.GetInstance<IPart>());
+            Assert.Same(instance, container.GetInstance<Consumer>().Part);
             Assert.Throws<ActivationException>(() => container.GetInstance<PartB>());
         }
 

@@ -123,7 +123,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Composition.Containers
             RegisterType(fromType, toType, CreationPolicy.Shared);
         }
 
-        public void RegisterInstanceFactory(Type type, Func<Type> instanceFactory)
+        public void RegisterInstanceFactory(Type type, Func<object> instanceFactory)
         {
             if (instanceFactories.ContainsKey(type))
             {
@@ -134,7 +134,7 @@ namespace DALTETEC.GARSALIX.Infrastructure.Composition.Containers
             RegisterType(type, CreationPolicy.NonShared);
         }
 
-        public void RegisterInstanceFactory(Type fromType, Type toType, Func<Type> instanceFactory)
+        public void RegisterInstanceFactory(Type fromType, Type toType, Func<object> instanceFactory)
         {
             if (instanceFactories.ContainsKey(toType))
             {
