@@ -101,6 +101,30 @@ namespace DALTETEC.GARSALIX.Tests.SharePoint
         }
 
         [Fact]
+        public void Contexts_of_one_site_with_other_credentials_get_their_own_request_digest()
+        {
+            Compose();
+            var connectionManager = ServiceLocator.Current.GetInstance<SpConnectionManager>();
+            var digests = new List<string>();
+
+            using (var server = SharePointStandInHost.Start(WindowsSite))
+            {
+                foreach (var credentials in new[] { new NetworkCredential("alice", "secret", "contoso"), new NetworkCredential("bob", "other", "contoso") })
+                {
+                    using (var context = connectionManager.CreateClientContext(new SpConnectionRequest(server.Url, null, default(CancellationToken), false, false)))
+                    {
+                        context.Credentials = credentials;
+                        context.Load(context.Web, w => w.Id);
+                        context.ExecuteQuery();
+                        digests.Add(SpClientContext.GetPrivateFieldValue<Microsoft.SharePoint.Client.FormDigestInfo>(context, "m_formDigestInfo").DigestValue);
+                    }
+                }
+            }
+
+            Assert.Equal(2, digests.Distinct().Count());
+        }
+
+        [Fact]
         public void Refused_default_credentials_lead_to_the_saved_credentials_pass()
         {
             Compose();

@@ -70,13 +70,13 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
                 var digestInfo = GetPrivateFieldValue<FormDigestInfo>(this, "m_formDigestInfo");
                 if (digestInfo != null)
                 {
-                    AddFormDigestInfoToCache(new SPClientContextFormDigest() { Url = this.Url, Info = digestInfo });
+                    AddFormDigestInfoToCache(new SPClientContextFormDigest() { Url = this.Url, Info = digestInfo, Credentials = this.Credentials });
                 }
             }
         }
 
         /// <summary>
-        /// searches the static formDigestCache for an existing entry that haven't expired then returns it to the caller 
+        /// searches the static formDigestCache for an existing entry of this url and credentials that haven't expired then returns it to the caller 
         /// (only one entry is returned).
         /// </summary>
         private SPClientContextFormDigest GetFormDigestFromCache()
@@ -88,7 +88,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
 
                 foreach (var formDigestCacheEntry in formDigestCache)
                 {
-                    if (formDigestCacheEntry.Url.Equals(Url, StringComparison.OrdinalIgnoreCase))
+                    if (formDigestCacheEntry.Url.Equals(Url, StringComparison.OrdinalIgnoreCase) && Equals(formDigestCacheEntry.Credentials, Credentials))
                     {
                         formDigest = formDigestCacheEntry;
                         break;
@@ -126,7 +126,7 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
         {
             lock (syncLock)
             {
-                //should never return more than 1 because we always remove all entries for the same url
+                //removes the first entry for the url; there is one per url and credentials
                 SPClientContextFormDigest formDigestToRemove = null;
                 foreach (var formDigestCacheEntry in formDigestCache)
                 {

@@ -1,3 +1,4 @@
+using System.Net;
 using Microsoft.SharePoint.Client;
 
 namespace DALTETEC.GARSALIX.SharePoint.Net
@@ -11,6 +12,12 @@ namespace DALTETEC.GARSALIX.SharePoint.Net
 		}
 
 		public FormDigestInfo Info
+		{
+			get;
+			set;
+		}
+
+		public ICredentials Credentials
 		{
 			get;
 			set;
