@@ -26,6 +26,8 @@ namespace DALTETEC.GARSALIX.Tests.Extensions
     {
         private const string FileManagerImages = SharePointXml.WebUrl + "/_layouts/15/images/DALTETEC.Sharxx.FileManager.Main/";
 
+        private static readonly DateTime StatusLastChange = new DateTime(2024, 3, 1, 12, 0, 0, DateTimeKind.Utc);
+
         [Fact]
         public void FieldsAreCreatedByTheirSchemaType()
         {
@@ -104,6 +106,8 @@ namespace DALTETEC.GARSALIX.Tests.Extensions
             var displayValue = Assert.IsType<FileManagerStatusFieldCellDisplayValue>(field.GetDisplayValue(list, new SPView { ResourceProvider = resources }, null, rawValue));
             Assert.Equal("Name does not match", displayValue.TooltipText);
             Assert.Equal(FileManagerImages + "Error.png", displayValue.ImageResource.Url);
+            // The stored status keeps the time of its last change.
+            Assert.Equal(StatusLastChange, new FileManagerStatusFieldValue((string)rawValue).Status.LastChange.ToUniversalTime());
         }
 
         [Fact]
@@ -159,7 +163,7 @@ namespace DALTETEC.GARSALIX.Tests.Extensions
         /// </summary>
         private static string StatusValue(params PluginRowStatus[] rows)
         {
-            var status = new FileManagerItemStatus();
+            var status = new FileManagerItemStatus { LastChange = StatusLastChange };
             status.RowStatusPlugins.AddRange(rows);
             return ";#" + HttpUtility.UrlEncode(new JavaScriptSerializer().Serialize(status)) + ";#";
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Web.Script.Serialization;
 using System.Xml.Serialization;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomFields.FileManagerStatus.Core {
@@ -31,6 +32,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
         public bool _ignoreItem { get; set; }
 
         [XmlIgnore]
+        [ScriptIgnore]
         public Guid? ExclusiveLockByIdPlugin {
             get { return _exclusiveLockByIdPlugin; }
             set {
@@ -40,6 +42,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
         }
 
         [XmlIgnore]
+        [ScriptIgnore]
         public Guid? CriticalProgressByIdPlugin {
             get { return _criticalProgressByIdPlugin; }
             set {
@@ -49,6 +52,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.SharxXLiveExtensions.List.CustomF
         }
 
         [XmlIgnore]
+        [ScriptIgnore]
         public bool IgnoreItem {
             get { return _ignoreItem; }
             set {
