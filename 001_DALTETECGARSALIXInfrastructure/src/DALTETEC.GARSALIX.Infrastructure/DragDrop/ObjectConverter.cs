@@ -1,4 +1,8 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace DALTETEC.GARSALIX.Infrastructure.DragDrop
@@ -31,8 +35,9 @@ namespace DALTETEC.GARSALIX.Infrastructure.DragDrop
         /// Deserializes the bytes made by <see cref="ObjectToByteArray" /> back into the object.
         /// </summary>
         /// <param name="bytes">The serialized bytes.</param>
+        /// <param name="knownTypes">The types that the object and its members may have; any other type is refused.</param>
         /// <returns>The object, or null for null or empty bytes.</returns>
-        public static object ByteArrayToObject(byte[] bytes)
+        public static object ByteArrayToObject(byte[] bytes, params Type[] knownTypes)
         {
             if (bytes == null || bytes.Length == 0)
             {
@@ -41,7 +46,31 @@ namespace DALTETEC.GARSALIX.Infrastructure.DragDrop
 
             using (var stream = new MemoryStream(bytes))
             {
-                return new BinaryFormatter().Deserialize(stream);
+                return new BinaryFormatter { Binder = new KnownTypesBinder(knownTypes) }.Deserialize(stream);
+            }
+        }
+
+        /// <summary>
+        /// Binds only the known types, so bytes from another source cannot build any other type.
+        /// </summary>
+        private sealed class KnownTypesBinder : SerializationBinder
+        {
+            private readonly Type[] knownTypes;
+
+            public KnownTypesBinder(Type[] knownTypes)
+            {
+                this.knownTypes = knownTypes;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var knownType = knownTypes.FirstOrDefault(type => type.FullName == typeName && type.Assembly.GetName().Name == new AssemblyName(assemblyName).Name);
+                if (knownType == null)
+                {
+                    throw new SerializationException(string.Format("Type '{0}' is not expected here.", typeName));
+                }
+
+                return knownType;
             }
         }
     }

@@ -12,6 +12,7 @@ using DALTETEC.GARSALIX.Infrastructure.Logging;
 using DALTETEC.GARSALIX.Outlook;
 using DALTETEC.GARSALIX.Outlook.Core;
 using DALTETEC.GARSALIX.SharePoint.Client;
+using DALTETEC.GARSALIX.SharePoint.WebServices;
 using DALTETEC.GARSALIX.SharePointExplorer.List.Features.Clipboard.Models;
 
 namespace DALTETEC.GARSALIX.SharePointExplorer.List.Services
@@ -142,7 +143,7 @@ namespace DALTETEC.GARSALIX.SharePointExplorer.List.Services
                 bytes = stream.ToArray();
             }
 
-            return ObjectConverter.ByteArrayToObject(bytes) as ClipboardDocumentList;
+            return ObjectConverter.ByteArrayToObject(bytes, typeof(ClipboardDocumentList), typeof(List<string>), typeof(WebServiceContract)) as ClipboardDocumentList;
         }
 
         /// <summary>
