@@ -64,7 +64,8 @@ namespace DALTETEC.GARSALIX.Infrastructure.DragDrop
 
             public override Type BindToType(string assemblyName, string typeName)
             {
-                var knownType = knownTypes.FirstOrDefault(type => type.FullName == typeName && type.Assembly.GetName().Name == new AssemblyName(assemblyName).Name);
+                var assemblySimpleName = new AssemblyName(assemblyName).Name;
+                var knownType = knownTypes.FirstOrDefault(type => type.FullName == typeName && type.Assembly.GetName().Name == assemblySimpleName);
                 if (knownType == null)
                 {
                     throw new SerializationException(string.Format("Type '{0}' is not expected here.", typeName));
